@@ -1,0 +1,8 @@
+namespace Compliance.Core.Models;
+
+public class DateRange : NullableDateRange
+{
+    public DateRange(
+        DateTimeOffset startDateTime, 
+        DateTimeOffset endDateTime) : base(startDateTime, endDateTime) { }
+}

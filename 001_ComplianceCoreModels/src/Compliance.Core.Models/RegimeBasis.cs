@@ -1,0 +1,7 @@
+namespace Compliance.Core.Models;
+
+public enum RegimeBasis
+{
+    Rest,
+    Work
+}

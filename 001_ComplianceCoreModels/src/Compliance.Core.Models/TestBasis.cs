@@ -1,0 +1,8 @@
+namespace Compliance.Core.Models;
+
+public enum TestBasis
+{
+    MLC,
+    STCW,
+    USLW8104
+}

@@ -1,0 +1,39 @@
+using Compliance.Core.Interfaces;
+using Compliance.Core.Models;
+
+namespace Compliance.Core.Tests;
+
+public class MaxTotalWorkOneDayTest : ITestInterface
+{
+    private readonly double _checkValue;
+
+    public NonConformityType NonConformityType => NonConformityType.MaxWorkDaily;
+    public int Days => 1;
+    public int IntervalsPerHour { get; }
+
+    public bool Calculate(int[] hours)
+    {
+        return TestHelper.BasisTotal(hours, RegimeBasis.Work) > _checkValue * IntervalsPerHour;
+    }
+
+    public bool CheckForConflicting(int index)
+    {
+        return false;
+    }
+
+    public bool CheckForZenlelinExceptionCandidate(int[] hours)
+    {
+        return false;
+    }
+
+    public bool CheckForZenlelinCompliance(int[] previousDailyZenlelinUsage, bool[] previousWeeklyZenlelinUsage)
+    {
+        return false;
+    }
+
+    public MaxTotalWorkOneDayTest(double checkVal, int intervalsPerHour)
+    {
+        _checkValue = checkVal;
+        IntervalsPerHour = intervalsPerHour;
+    }
+}

@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Compliance.Core.Models;
+using System.Globalization;
+using System.ComponentModel;
+using NJsonSchema;
+using Compliance.Engine.Exceptions;
+
+namespace Compliance.Engine
+{
+    public class ComplianceHelper
+    {
+        public static bool CheckForHours(int[] hours, RegimeBasis basis)
+        {
+            return Array.IndexOf(hours, (int)basis) != -1;
+        }
+
+        public static DateTimeOffset DateTimeFromIndex(DateTimeOffset baseDate, int index, int intervalsPerHour)
+        {
+            return baseDate.AddMinutes(index * (60 / intervalsPerHour));
+        }
+
+        public static int IndexFromDateTime(DateTimeOffset baseDate, DateTimeOffset datetime, int intervalsPerHour)
+        {
+            int minutes = (int)(datetime - baseDate).TotalMinutes;
+            return minutes / (60 / intervalsPerHour);
+        }
+
+        public static int[] BuildNonConformingHours(DateTimeOffset baseDate, NonConformity[] ncs, int intervalsPerHour)
+        {
+            int[] ret = new int[intervalsPerHour * 24];
+            foreach(var nc in ncs)
+            {
+                var dateRange = (NullableDateRange)nc.DateRange;
+                for (int i = IndexFromDateTime(baseDate, dateRange.StartDateTime, intervalsPerHour); i < IndexFromDateTime(baseDate, dateRange.EndDateTime.Value, intervalsPerHour); i++)
+                {
+                    ret[i] = 1;
+                }
+            }
+            return ret;
+        }
+
+        public static Regime GetActiveRegime(DateTimeOffset date, Regime[] regimes)
+        {
+            Regime ret = null;
+            foreach(var regime in regimes)
+            {
+                if(regime.DateRange.StartDateTime <= date && (regime.DateRange.EndDateTime == null || regime.DateRange.EndDateTime > date))
+                {
+                    ret = regime;
+                }
+            }
+
+            if (ret == null) throw new OverlappingRegimeException("No Regime found for date " + date.ToString("d", CultureInfo.InvariantCulture) + ".");
+            return ret;
+        }
+
+        public static bool ValidateRegimeConfiguration(TestBasis testBasis, string testConfiguration)
+        {
+            JsonSchema jsonSchema;
+            ICollection<NJsonSchema.Validation.ValidationError> validationResult;
+
+            switch (testBasis)
+            {
+                case TestBasis.Flight: 
+                    jsonSchema = JsonSchema.FromJsonAsync(@"{
+            'type': 'object',
+            'properties': {
+                'minTotalRestInSevenDays': {'type': 'number', 'multipleOf': 0.01},
+                'maxTotalWorkInSevenDays': {'type': 'number', 'multipleOf': 0.01},
+                'maxTotalWorkInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
+                'minTotalRestInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
+                'minContRestInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
+                'checkOpa90': {'type': 'boolean'},
+                'opa90MaxWorkInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
+                'opa90MaxWorkInSeventyTwoHours': {'type': 'number', 'multipleOf': 0.01}
+            },
+            'required': [
+                'maxTotalWorkInSevenDays', 'maxTotalWorkInTwentyFourHours', 'minTotalRestInTwentyFourHours', 
+                'minContRestInTwentyFourHours', 'checkOpa90', 'opa90MaxWorkInTwentyFourHours', 'opa90MaxWorkInSeventyTwoHours'
+            ],
+            'additionalProperties': false
+        }").GetAwaiter().GetResult();
+                    break;
+                case TestBasis.Duty:
+                    jsonSchema = JsonSchema.FromJsonAsync(@"{
+            'type': 'object',
+            'properties': {
+                'minTotalRestInSevenDays': {'type': 'number', 'multipleOf': 0.01},
+                'minTotalRestInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
+                'minContRestInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
+                'checkOpa90': {'type': 'boolean'},
+                'opa90MaxWorkInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
+                'opa90MaxWorkInSeventyTwoHours': {'type': 'number', 'multipleOf': 0.01},
+                'checkZenlelinException': {'type': 'boolean'},
+                'zenlelinExceptionMinRest': {'type': 'number', 'multipleOf': 0.01}
+            },
+            'required': [
+                'minTotalRestInSevenDays', 'minTotalRestInTwentyFourHours', 'minContRestInTwentyFourHours', 'checkOpa90', 
+                'opa90MaxWorkInTwentyFourHours', 'opa90MaxWorkInSeventyTwoHours', 'checkZenlelinException', 'zenlelinExceptionMinRest'
+            ],
+            'additionalProperties': false
+        }").GetAwaiter().GetResult();
+                    break;
+                case TestBasis.Scheduled:
+                    jsonSchema = JsonSchema.FromJsonAsync(@"{
+            'type': 'object',
+            'properties': {
+                'maxTotalWorkInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
+                'checkOpa90': {'type': 'boolean'},
+                'opa90MaxWorkInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
+                'opa90MaxWorkInSeventyTwoHours': {'type': 'number', 'multipleOf': 0.01}
+            },
+            'required': [
+                'maxTotalWorkInTwentyFourHours', 'checkOpa90', 'opa90MaxWorkInTwentyFourHours', 'opa90MaxWorkInSeventyTwoHours'
+            ],
+            'additionalProperties': false
+        }").GetAwaiter().GetResult();
+                    break;
+                default:
+                    throw new InvalidEnumArgumentException($"Unexpected test basis encountered: '{testBasis}'");
+            }
+
+            validationResult = jsonSchema.Validate(testConfiguration);
+            return !validationResult.Any();
+        }
+    }
+}

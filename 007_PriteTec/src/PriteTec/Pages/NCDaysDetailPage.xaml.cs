@@ -1,0 +1,46 @@
+using PriteTec.Core;
+using Xamarin.Forms;
+
+namespace PriteTec.Pages
+{
+    public partial class NCDaysDetailPage : ContentPage
+    {
+        public NCDaysDetailPage()
+        {
+            InitializeComponent();
+
+            DayZero.GestureRecognizers.Add(CreateDayTapGesture());
+            DayOneLabel.SetBinding(Label.TextProperty, "Days[25].Text");
+            DayOneLabel.SetBinding(Label.BackgroundColorProperty, "Days[25].Color");
+            DayOne.GestureRecognizers.Add(CreateDayTapGesture());
+            DayTwoLabel.SetBinding(Label.TextProperty, "Days[26].Text");
+            DayTwoLabel.SetBinding(Label.BackgroundColorProperty, "Days[26].Color");
+            DayTwo.GestureRecognizers.Add(CreateDayTapGesture());
+            DayThreeLabel.SetBinding(Label.TextProperty, "Days[27].Text");
+            DayThreeLabel.SetBinding(Label.BackgroundColorProperty, "Days[27].Color");
+            DayThree.GestureRecognizers.Add(CreateDayTapGesture());
+            DayFourLabel.SetBinding(Label.TextProperty, "Days[28].Text");
+            DayFourLabel.SetBinding(Label.BackgroundColorProperty, "Days[28].Color");
+            DayFour.GestureRecognizers.Add(CreateDayTapGesture());
+            DayFiveLabel.SetBinding(Label.TextProperty, "Days[29].Text");
+            DayFiveLabel.SetBinding(Label.BackgroundColorProperty, "Days[29].Color");
+            DayFive.GestureRecognizers.Add(CreateDayTapGesture());
+            DaySixLabel.SetBinding(Label.TextProperty, "Days[30].Text");
+            DaySixLabel.SetBinding(Label.BackgroundColorProperty, "Days[30].Color");
+            DaySix.GestureRecognizers.Add(CreateDayTapGesture());
+            DaySevenLabel.SetBinding(Label.TextProperty, "Days[31].Text");
+            DaySevenLabel.SetBinding(Label.BackgroundColorProperty, "Days[31].Color");
+            DaySeven.GestureRecognizers.Add(CreateDayTapGesture());
+            DayEightLabel.SetBinding(Label.TextProperty, "Days[32].Text");
+            DayEightLabel.SetBinding(Label.BackgroundColorProperty, "Days[32].Color");
+            DayEight.GestureRecognizers.Add(CreateDayTapGesture());
+        }
+
+        private static TapGestureRecognizer CreateDayTapGesture()
+        {
+            var tapGesture = new TapGestureRecognizer();
+            tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, "TapCalendarDayCommand");
+            return tapGesture;
+        }
+    }
+}

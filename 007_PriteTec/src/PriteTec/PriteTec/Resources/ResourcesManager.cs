@@ -1,0 +1,18 @@
+using Xamarin.Forms;
+
+namespace PriteTec.Resources
+{
+    public class ResourcesManager
+    {
+        public static Color GetColorValue(string key)
+        {
+            var hasColor = Application.Current.Resources.TryGetValue(key, out var color);
+            return (Color) color;
+        }
+        public static double GetFontSizeValue(string key)
+        {
+            var hasSize = Application.Current.Resources.TryGetValue(key, out var fontSize);
+            return (double)fontSize;
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using Android.Content.Res;
+using Android.Database;
+using Android.Service.Autofill;
+using PriteTec.Core.Configuration;
+using PriteTec.Core.Services;
+
+namespace PriteTec.Droid.Services
+{
+    public class PackageService : PackageServiceBase
+    {
+        private readonly Android.App.Activity _activity;
+
+        public PackageService(Android.App.Activity activity)
+        {
+            this._activity = activity;
+            InitializeConfig();
+        }
+
+        public override string AppVersion
+        {
+            get
+            {
+                return _activity?.PackageManager.GetPackageInfo(_activity.PackageName, 0).VersionName;
+            }
+        }
+
+        public override string AppName
+        {
+            get
+            {
+                return _activity?.PackageManager.GetPackageInfo(_activity.PackageName, 0).ApplicationInfo.NonLocalizedLabel.ToString();
+            }
+        }
+
+        public override int AppCode
+        {
+            get
+            {
+                return _activity?.PackageManager.GetPackageInfo(_activity.PackageName, 0).VersionCode ?? -1;
+            }
+        }
+
+        public override string ReadConfigFromAssets()
+        {
+            string text = null;
+
+            AssetManager assets = _activity.Assets;
+
+            using (var reader = new System.IO.StreamReader(assets.Open("config.json")))
+            {
+                text = reader.ReadToEnd();
+            }
+
+            return text;
+        }
+    }
+}

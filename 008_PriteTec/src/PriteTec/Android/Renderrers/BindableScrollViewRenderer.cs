@@ -1,0 +1,23 @@
+using PriteTec.Controls;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+namespace PriteTec.Droid.Renderrers
+{
+    public class BindableScrollViewRenderer : ScrollViewRenderer
+    {
+        public BindableScrollViewRenderer(Android.Content.Context context) : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(VisualElementChangedEventArgs e)
+        {
+            base.OnElementChanged(e);
+
+            if (e.NewElement is BindableScrollView bindableScrollView)
+            {
+                bindableScrollView.Render();
+            }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Android.Content;
+using PriteTec.Controls;
+using Xamarin.Forms.Platform.Android;
+
+namespace PriteTec.Droid.Renderrers
+{
+    public class ExtendedLabelRenderer : LabelRenderer
+    {
+        public ExtendedLabelRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.Label> e)
+        {
+            base.OnElementChanged(e);
+
+            if (Control != null && Element is ExtendedLabel extendedLabel && extendedLabel.JustifyText)
+            {
+                Control.JustificationMode = Android.Text.JustificationMode.InterWord;
+            }
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using Android.Content;
+using Android.Views;
+using Android.Widget;
+using Google.Android.Material.Tabs;
+using Xamarin.Forms.Platform.Android.AppCompat;
+
+namespace PriteTec.Droid.Renderrers
+{
+    public class ExtendedTabbedPageRenderer : TabbedPageRenderer
+    {
+        public ExtendedTabbedPageRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override void OnVisibilityChanged(View changedView, [Android.Runtime.GeneratedEnum] ViewStates visibility)
+        {
+            base.OnVisibilityChanged(changedView, visibility);
+
+            if (visibility == ViewStates.Visible)
+            {
+                var tabLayout = changedView.FindViewById<TabLayout>(Resource.Id.sliding_tabs);
+
+                var tabStrip = (ViewGroup)tabLayout.GetChildAt(0);
+
+                ShowFirstTab(tabStrip);
+            }
+
+        }
+        private void ShowFirstTab(ViewGroup tabStrip)
+        {
+            for (int i = 0; i < tabStrip.ChildCount; i++)
+            {
+                var tabView = (ViewGroup)tabStrip.GetChildAt(i);
+
+                for (int j = 0; j < tabView.ChildCount; j++)
+                {
+                    var tabViewChild = tabView.GetChildAt(j);
+                    if (tabViewChild is TextView)
+                    {
+                        var textView = tabViewChild as TextView;
+                        textView.TextScaleX = (float)0.9;
+
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using Android.Graphics;
+using System.IO;
+using PriteTec.Core.Services;
+using Android.App;
+
+namespace PriteTec.Droid.Services
+{
+    public class ImageProcessingService : IImageProcessingService
+    {
+        private readonly Activity _activity;
+
+        public ImageProcessingService(Activity activity)
+        {
+            _activity = activity;
+        }
+
+        public byte[] CompressImage(byte[] data)
+        {
+            var bitmap = Bitmap.CreateBitmap(200, 200, Bitmap.Config.Rgb565);
+            using (var ms = new MemoryStream(data))
+            {
+                bitmap.Compress(Bitmap.CompressFormat.Jpeg, 30, ms);
+                return ms.ToArray();
+            }
+            
+        }
+    }
+}

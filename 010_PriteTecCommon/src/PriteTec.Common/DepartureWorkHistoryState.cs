@@ -1,0 +1,17 @@
+using System.ComponentModel;
+
+namespace PriteTec.Common
+{
+    public enum DepartureWorkHistoryState
+    {
+        Training = 3,
+        [Description("Off Pay")]
+        OffPay = 4,
+        [Description("On Leave")]
+        OnLeave = 5,
+        Secondment = 6,
+        Sick = 7,
+        [Description("Other")]
+        Other = 8,
+    }
+}

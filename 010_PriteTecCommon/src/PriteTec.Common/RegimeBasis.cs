@@ -1,0 +1,8 @@
+namespace PriteTec.Common
+{
+    public enum RegimeBasis
+    {
+        Rest = 0,
+        Work = 1
+    }
+}

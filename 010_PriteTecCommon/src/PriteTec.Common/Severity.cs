@@ -1,0 +1,8 @@
+namespace PriteTec.Common
+{
+    public enum Severity
+    {
+        Low = 0,
+        High = 1
+    }
+}

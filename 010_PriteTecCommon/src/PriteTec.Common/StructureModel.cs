@@ -1,0 +1,12 @@
+using System.ComponentModel;
+
+namespace PriteTec.Common
+{
+    public enum StructureModel
+    {
+        [Description("Hubs")]
+        Hub,
+        [Description("Vessels")]
+        Vessel
+    }
+}

@@ -1,0 +1,9 @@
+namespace PriteTec.Common
+{
+    public enum TestBasis
+    {
+        MLC,
+        STCW,
+        USLW8104
+    }
+}

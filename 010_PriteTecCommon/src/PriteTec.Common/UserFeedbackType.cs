@@ -1,0 +1,7 @@
+namespace PriteTec.Common
+{
+    public enum UserFeedbackType
+    {
+        Application
+    }
+}

@@ -1,0 +1,10 @@
+namespace PriteTec.Core.Models.Enums
+{
+	public enum AppEnvironment
+	{
+		None,
+		Develop,
+		Staging,
+		Live
+	}
+}

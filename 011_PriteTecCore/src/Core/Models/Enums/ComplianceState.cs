@@ -1,0 +1,10 @@
+namespace PriteTec.Core.Models.Enums
+{
+    public enum ComplianceState
+    {
+        Unknown,
+        Compliant,
+        NonCompliant,
+        NonCompliantButResting
+    }
+}

@@ -1,0 +1,9 @@
+namespace PriteTec.Core.Models.Enums
+{
+    public enum DayOfMonthSelection
+    {
+        Selected,
+        Selectable,
+        None
+    }
+}

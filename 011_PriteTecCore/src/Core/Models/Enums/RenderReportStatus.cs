@@ -1,0 +1,14 @@
+namespace PriteTec.Core.Models.Enums
+{
+    public enum RenderReportStatus
+    {
+        None,
+        Requested,
+        RenderReport,
+        DownloadReport,
+        Done,
+        Error,
+        Timeout,
+        NoOfflineVersion
+    }
+}

@@ -1,0 +1,9 @@
+namespace PriteTec.Core.Models.Enums
+{
+    public enum TimesheetViewingStatus
+    {
+        None,
+        Requested,
+        Viewed
+    }
+}

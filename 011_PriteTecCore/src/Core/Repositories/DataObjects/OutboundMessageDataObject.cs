@@ -1,0 +1,11 @@
+using SQLite;
+
+namespace PriteTec.Core.Repositories.DataObjects
+{
+    public class OutboundMessageDataObject : IDataObject
+    {
+        [PrimaryKey]
+        public string Key { get; set; }
+        public string Value { get; set; }
+    }
+}

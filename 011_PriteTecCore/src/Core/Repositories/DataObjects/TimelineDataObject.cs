@@ -1,0 +1,11 @@
+using SQLite;
+
+namespace PriteTec.Core.Repositories.DataObjects
+{
+    public class TimelineDataObject : IDataObject
+    {
+        [PrimaryKey]
+        public string Key { get; set; }
+        public string Value { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace PriteTec.Core.Models.Enums;
+
+public enum UserPromptType
+{
+    SyncOverdue,
+    PendingTimesheetSignoff,
+    VersionUpdate
+}

@@ -1,0 +1,12 @@
+namespace PriteTec.Core.Models.Enums
+{
+    public enum ValidationStatus
+    {
+        NotUsed,
+        NotValid,
+        NotReady,
+        NotSignedOff,
+        SignedOff,
+        FullyValidated
+    }
+}

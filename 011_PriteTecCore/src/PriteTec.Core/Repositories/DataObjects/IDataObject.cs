@@ -1,0 +1,7 @@
+namespace PriteTec.Core.Repositories.DataObjects
+{
+    public interface IDataObject
+    {
+        string Key { get; set; }
+    }
+}

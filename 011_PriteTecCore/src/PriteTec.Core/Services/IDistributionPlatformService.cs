@@ -1,0 +1,6 @@
+namespace PriteTec.Core.Services;
+
+public interface IDistributionPlatformService
+{
+    void LaunchToStore();
+}

@@ -1,0 +1,7 @@
+namespace PriteTec.Core.Services
+{
+    public interface IImageProcessingService
+    {
+        byte[] CompressImage(byte[] data);
+    }
+}

@@ -1,0 +1,6 @@
+namespace PriteTec.Services;
+
+public interface IRoutingService
+{
+    void SetupRouting();
+}

@@ -1,0 +1,5 @@
+using System.Threading.Tasks;
+
+namespace PriteTec.Core.ViewModels;
+
+public delegate Task SelectedDayChangedDelegate();

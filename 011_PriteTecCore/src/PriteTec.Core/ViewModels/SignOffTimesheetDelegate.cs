@@ -1,0 +1,6 @@
+using System.Threading.Tasks;
+
+namespace PriteTec.Core.ViewModels
+{
+    public delegate Task SignOffTimesheetDelegate();
+}

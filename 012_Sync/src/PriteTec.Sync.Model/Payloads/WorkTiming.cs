@@ -1,0 +1,31 @@
+using Newtonsoft.Json;
+using PriteTec.Common.Converters;
+using System;
+
+namespace PriteTec.Sync.Model.Payloads
+{
+    public class WorkTiming
+    {
+        [JsonConverter(typeof(TimeSpanConverter))]
+        public TimeSpan StartTime { get; set; }
+
+        [JsonConverter(typeof(TimeSpanConverter))]
+        public TimeSpan EndTime { get; set; }
+
+        public int PlaceOfWorkId { get; set; }
+
+        public double Hours
+        {
+            get
+            {
+                TimeSpan endTime = EndTime;
+                if (EndTime == TimeSpan.Zero)
+                {
+                    endTime = new TimeSpan(1, 0, 0, 0);
+                }
+
+                return endTime.Subtract(StartTime).TotalHours;
+            }
+        }
+    }
+}

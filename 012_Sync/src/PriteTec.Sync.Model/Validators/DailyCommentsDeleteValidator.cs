@@ -1,0 +1,21 @@
+using FluentValidation;
+using PriteTec.Sync.Model.Interfaces;
+using PriteTec.Sync.Model.Payloads;
+using System;
+
+namespace PriteTec.Sync.Model.Validators
+{
+    public class DailyCommentsDeleteValidator : AbstractValidator<DailyCommentsDelete>
+    {
+        public DailyCommentsDeleteValidator(IValidator<IPayload> payloadValidator)
+        {
+            RuleForEach(entry => entry.DailyCommentsDates)
+                .Must(BeAValidDate);
+        }
+
+        private static bool BeAValidDate(DateTime dateTime)
+        {
+            return dateTime != default && DateTime.SpecifyKind(dateTime, DateTimeKind.Utc).TimeOfDay == default;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using PriteTec.Common;
+namespace PriteTec.Sync.Model.Payloads
+{
+    public class WorkState
+    {
+        public TimeSpan StartTime { get; set; }
+        public TimeSpan EndTime { get; set; }
+        public TimingState State { get; set; }
+    }
+}

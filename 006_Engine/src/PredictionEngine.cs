@@ -67,7 +67,7 @@ namespace Prediction.Engine
             var regimeConfiguration = JsonConvert.DeserializeObject<dynamic>(activeRegime.TestConfiguration);
 			
             List<int> previousDailyZenlelinUsage = null;
-            if (activeRegime.TestBasis == TestBasis.STCWBasis && (bool) regimeConfiguration.checkZenlelinException)
+            if (activeRegime.TestBasis == TestBasis.STCW && (bool) regimeConfiguration.checkZenlelinException)
             {
                 var regimeStartDateTime = currentDateTime.AddDays(-7);
                 previousDailyZenlelinUsage = PredictionHelper.BuildNonConformingHours(regimeStartDateTime, previousMinTotalRest2Periods24.Where(n => !n.Fatal), _intervalsPerHour, 7).ToList();
@@ -88,6 +88,7 @@ namespace Prediction.Engine
                 var checkResult = await ComplianceCheck(predictionTestRunner,
                     sevenDayHours.ToArray(),
                     activeRegime.TestBasis,
+                    activeRegime.Basis,
                     regimeConfiguration,
                     previousDailyZenlelinUsage?.ToArray(),
                     weeklyZenlelinExceptionCache);
@@ -115,7 +116,7 @@ namespace Prediction.Engine
             var regimeConfiguration = JsonConvert.DeserializeObject<dynamic>(activeRegime.TestConfiguration);
 			
             List<int> previousDailyZenlelinUsage = null;
-            if (activeRegime.TestBasis == TestBasis.STCWBasis && (bool) regimeConfiguration.checkZenlelinException)
+            if (activeRegime.TestBasis == TestBasis.STCW && (bool) regimeConfiguration.checkZenlelinException)
             {
                 var regimeStartDateTime = currentDateTime.AddDays(-7);
                 previousDailyZenlelinUsage = PredictionHelper
@@ -140,6 +141,7 @@ namespace Prediction.Engine
                 var checkResult = await ComplianceCheck(predictionTestRunner,
                     sevenDayHours.ToArray(),
                     activeRegime.TestBasis,
+                    activeRegime.Basis,
                     regimeConfiguration,
                     previousDailyZenlelinUsage?.ToArray(),
                     weeklyZenlelinExceptionCache);
@@ -153,6 +155,7 @@ namespace Prediction.Engine
         private async Task<bool> ComplianceCheck(PredictionTestRunner predictionTestRunner, 
             int[] sevenDayHours, 
             TestBasis testBasis, 
+            RegimeBasis regimeBasis,
             dynamic regimeConfiguration, 
             int[] previousDailyZenlelinUsage,
             bool[] previousWeeklyZenlelinExceptionUsage)
@@ -163,15 +166,16 @@ namespace Prediction.Engine
 
             switch (testBasis)
             {
-                case TestBasis.MLCBasis:
+                case TestBasis.MLC:
                     CheckForMLCBasisCompliance(
                         predictionTestRunner,
                         sevenDayHours,
+                        regimeBasis,
                         regimeConfiguration,
                         twentyFourHourArr,
                         tasks);
                     break;
-                case TestBasis.STCWBasis:
+                case TestBasis.STCW:
                     CheckForSTCWBasisCompliance(
                         predictionTestRunner,
                         sevenDayHours,
@@ -181,7 +185,7 @@ namespace Prediction.Engine
                         twentyFourHourArr,
                         tasks);
                     break;
-                case TestBasis.USLW8104Basis:
+                case TestBasis.USLW8104:
                     CheckForUSLW8104BasisCompliance(
                         predictionTestRunner,
                         regimeConfiguration,
@@ -206,12 +210,13 @@ namespace Prediction.Engine
 
         private void CheckForMLCBasisCompliance(PredictionTestRunner predictionTestRunner, 
             int[] sevenDayHours,
+            RegimeBasis regimeBasis,
             dynamic regimeConfiguration,
             int[] twentyFourHourArr,
             ConcurrentBag<Task> tasks)
         {
 
-            if (regimeConfiguration.basis == RegimeBasis.MLCBasis)
+            if (regimeBasis == RegimeBasis.Work)
             {
                 tasks.Add(predictionTestRunner.Run(twentyFourHourArr,
                     new MinContinuousRestOneDayTest((double) regimeConfiguration.minContRestInTwentyFourHours, _intervalsPerHour)));

@@ -1,7 +1,4 @@
 using Android.Content.Res;
-using Android.Database;
-using Android.Service.Autofill;
-using PriteTec.Core.Configuration;
 using PriteTec.Core.Services;
 
 namespace PriteTec.Droid.Services
@@ -28,7 +25,8 @@ namespace PriteTec.Droid.Services
         {
             get
             {
-                return _activity?.PackageManager.GetPackageInfo(_activity.PackageName, 0).ApplicationInfo.NonLocalizedLabel.ToString();
+                var applicationInfo = _activity?.PackageManager.GetPackageInfo(_activity.PackageName, 0).ApplicationInfo;
+                return applicationInfo?.NonLocalizedLabel?.ToString() ?? applicationInfo?.LoadLabel(_activity.PackageManager);
             }
         }
 
@@ -46,9 +44,16 @@ namespace PriteTec.Droid.Services
 
             AssetManager assets = _activity.Assets;
 
-            using (var reader = new System.IO.StreamReader(assets.Open("config.json")))
+            try
             {
-                text = reader.ReadToEnd();
+                using (var reader = new System.IO.StreamReader(assets.Open("config.json")))
+                {
+                    text = reader.ReadToEnd();
+                }
+            }
+            catch (Java.IO.FileNotFoundException)
+            {
+                return null;
             }
 
             return text;

@@ -1,3 +1,5 @@
+using System;
+
 namespace Compliance.Core.Models;
 
 public class NonConformity

@@ -4,7 +4,7 @@ public enum NonConformityType
 {
     MaxTotalWork24,
     MaxTotalWork7,
-    MinContRest24,
+    MinContinuousRest24,
     MinTotalRest24,
     MinTotalRest7,
     TwoDayDerogation = 7,

@@ -7,7 +7,7 @@ public class MaxTotalWorkOneDayTest : ITestInterface
 {
     private readonly double _checkValue;
 
-    public NonConformityType NonConformityType => NonConformityType.MaxWorkDaily;
+    public NonConformityType NonConformityType => NonConformityType.MaxTotalWork24;
     public int Days => 1;
     public int IntervalsPerHour { get; }
 

@@ -7,7 +7,7 @@ public class MaxTotalWorkSevenDayTest : ITestInterface
 {
     private readonly double _checkValue;
 
-    public NonConformityType NonConformityType => NonConformityType.MaxWorkWeekly;
+    public NonConformityType NonConformityType => NonConformityType.MaxTotalWork7;
     public int Days => 7;
     public int IntervalsPerHour { get; }
 

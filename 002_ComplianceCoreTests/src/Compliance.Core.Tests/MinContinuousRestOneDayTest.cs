@@ -7,7 +7,7 @@ public class MinContinuousRestOneDayTest : ITestInterface
 {
     private readonly double _checkValue;
 
-    public NonConformityType NonConformityType => NonConformityType.MinRestContinually;
+    public NonConformityType NonConformityType => NonConformityType.MinContinuousRest24;
     public int Days => 1;
     public int IntervalsPerHour { get; }
 

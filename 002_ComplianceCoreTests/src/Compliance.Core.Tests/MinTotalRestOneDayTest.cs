@@ -7,7 +7,7 @@ public class MinTotalRestOneDayTest : ITestInterface
 {
     private readonly double _checkValue;
 
-    public NonConformityType NonConformityType => NonConformityType.MinRestDaily;
+    public NonConformityType NonConformityType => NonConformityType.MinTotalRest24;
     public int Days => 1;
     public int IntervalsPerHour { get; }
 

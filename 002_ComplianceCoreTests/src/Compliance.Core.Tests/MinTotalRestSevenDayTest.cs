@@ -10,7 +10,7 @@ public class MinTotalRestSevenDayTest : ITestInterface
     private readonly double _checkValue;
     private readonly double? _checkValueForWeeklyMe;
 
-    public NonConformityType NonConformityType => NonConformityType.MinRestWeekly;
+    public NonConformityType NonConformityType => NonConformityType.MinTotalRest7;
     public int Days => 7;
     public int IntervalsPerHour { get; }
 

@@ -10,7 +10,7 @@ public class MinTotalRestTwoPeriodOneDayTest : ITestInterface
     private readonly double? _checkValueForDailyMe;
     private readonly int[] _checkHours;
 
-    public NonConformityType NonConformityType => NonConformityType.MinRestTwoPeriods;
+    public NonConformityType NonConformityType => NonConformityType.MinTotalRest2Periods24;
     public int Days => 1;
     public int IntervalsPerHour { get; }
 

@@ -101,7 +101,7 @@ namespace Zenlelin.Compliance.Engine
 
             var previousValue = 0;
             int? framesBefore = null;
-            for (var i = endIndex; i >= 0; i--)
+            for (var i = endIndex - 1; i >= 0; i--)
             {
                 res[i] = previousZenlelinUsage[i];
                 if (previousValue == 1 && previousZenlelinUsage[i] != previousValue)

@@ -12,6 +12,7 @@ namespace PriteTec.Pages
         public DashboardPage()
         {
             InitializeComponent();
+            BuildLayout();
 
             LoadedContentView.IsVisible = false;
             LoadingContentView.IsVisible = true;

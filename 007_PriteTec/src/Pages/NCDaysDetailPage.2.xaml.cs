@@ -24,6 +24,7 @@ namespace PriteTec.Pages
 
             var tap = new TapGestureRecognizer();
             tap.SetBinding(TapGestureRecognizer.CommandProperty, nameof(NCDaysDetailViewModel.TapCalendarDayCommand));
+            tap.CommandParameter = index;
             day.GestureRecognizers.Add(tap);
 
             return day;

@@ -4,6 +4,8 @@ using Android.Widget;
 using Google.Android.Material.Tabs;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.TabbedPage), typeof(PriteTec.Droid.Renderrers.ExtendedTabbedPageRenderer))]
+
 namespace PriteTec.Droid.Renderrers
 {
     public class ExtendedTabbedPageRenderer : TabbedPageRenderer

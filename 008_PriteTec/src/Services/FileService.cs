@@ -22,7 +22,7 @@ namespace PriteTec.Droid.Services
 
         private bool CanAccessExternalStorage()
         {
-            if ((int)Build.VERSION.SdkInt <= 23)
+            if ((int)Build.VERSION.SdkInt < 23)
                 return true;
 
             var isReadOnly = "mounted_ro".Equals(Android.OS.Environment.ExternalStorageState);

@@ -16,8 +16,8 @@ namespace PriteTec.Droid.Services
 
         public byte[] CompressImage(byte[] data)
         {
-            var bitmap = Bitmap.CreateBitmap(200, 200, Bitmap.Config.Rgb565);
-            using (var ms = new MemoryStream(data))
+            var bitmap = BitmapFactory.DecodeByteArray(data, 0, data.Length);
+            using (var ms = new MemoryStream())
             {
                 bitmap.Compress(Bitmap.CompressFormat.Jpeg, 30, ms);
                 return ms.ToArray();

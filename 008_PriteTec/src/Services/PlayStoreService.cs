@@ -22,7 +22,7 @@ namespace PriteTec.Droid.Services
 
         private async Task LaunchToPlayStore()
         {
-            var appId = "YOUR_PLAY_STORE_APP_ID";
+            var appId = _activity.PackageName;
             var playStoreUrl = new System.Uri($"market://details?id={appId}");
             var webUrl = new System.Uri($"https://play.google.com/store/apps/details?id={appId}");
 

@@ -3,6 +3,7 @@ namespace PriteTec.Common
     public enum TimingState
     {
         Watchkeeping = 1,
-        UnPaid = 2
+        Unpaid = 2,
+        Sleep = 3
     }
 }

@@ -2,6 +2,7 @@ namespace PriteTec.Common
 {
     public enum UserFeedbackType
     {
-        Application
+        Application,
+        NewReport
     }
 }

@@ -63,7 +63,7 @@ namespace Compliance.Engine
 
             switch (testBasis)
             {
-                case TestBasis.Flight: 
+                case TestBasis.MLC: 
                     jsonSchema = JsonSchema.FromJsonAsync(@"{
             'type': 'object',
             'properties': {
@@ -83,7 +83,7 @@ namespace Compliance.Engine
             'additionalProperties': false
         }").GetAwaiter().GetResult();
                     break;
-                case TestBasis.Duty:
+                case TestBasis.STCW:
                     jsonSchema = JsonSchema.FromJsonAsync(@"{
             'type': 'object',
             'properties': {
@@ -103,7 +103,7 @@ namespace Compliance.Engine
             'additionalProperties': false
         }").GetAwaiter().GetResult();
                     break;
-                case TestBasis.Scheduled:
+                case TestBasis.USLW8104:
                     jsonSchema = JsonSchema.FromJsonAsync(@"{
             'type': 'object',
             'properties': {

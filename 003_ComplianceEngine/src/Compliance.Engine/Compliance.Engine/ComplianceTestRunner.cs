@@ -46,7 +46,7 @@ namespace Compliance.Engine
         {
             var subHours = hours[i..(arrayLength + i)];
 
-            if (!ComplianceHelper.CheckForHours(subHours, RegimeBasis.Flight) || (outsideStart == null && complianceTest.CheckForConflicting(i - 1)))
+            if (!ComplianceHelper.CheckForHours(subHours, RegimeBasis.Work) || (outsideStart == null && complianceTest.CheckForConflicting(i - 1)))
             {
                 return;
             }

@@ -32,13 +32,13 @@ namespace Compliance.Engine
 
             switch (regime.TestBasis)
             {
-                case TestBasis.MLCBasis:
+                case TestBasis.MLC:
                     await CheckForMLCBasisCompliance(testDate, eightDayHours, intervalsPerHour, regime, nonComplianceInfo, compTestRunner, twentyFourHourArr);
                     break;
-                case TestBasis.STCWBasis:
+                case TestBasis.STCW:
                     await CheckForSTCWBasisCompliance(testDate, eightDayHours, intervalsPerHour, regime, nonComplianceInfo, compTestRunner, twentyFourHourArr);
                     break;
-                case TestBasis.USLW8104Basis:
+                case TestBasis.USLW8104:
                     await CheckForUSLW8104BasisCompliance(intervalsPerHour, regime, nonComplianceInfo, compTestRunner, twentyFourHourArr);
                     break;
                 default:

@@ -39,7 +39,7 @@ namespace Prediction.Engine
             JsonSchema schema;
             switch (testBasis)
             {
-                case TestBasis.AccaDgca:
+                case TestBasis.MLC:
                     schema = JsonSchema.FromJsonAsync(@"{
             'type': 'object',
             'properties': {
@@ -59,7 +59,7 @@ namespace Prediction.Engine
             'additionalProperties': false
         }").GetAwaiter().GetResult();
                     break;
-                case TestBasis.Caac:
+                case TestBasis.STCW:
                     schema = JsonSchema.FromJsonAsync(@"{
             'type': 'object',
             'properties': {
@@ -79,7 +79,7 @@ namespace Prediction.Engine
             'additionalProperties': false
         }").GetAwaiter().GetResult();
                     break;
-                case TestBasis.RegulatoryGuidance:
+                case TestBasis.USLW8104:
                     schema = JsonSchema.FromJsonAsync(@"{
             'type': 'object',
             'properties': {
@@ -161,7 +161,7 @@ namespace Prediction.Engine
 
                 int ncEndIndex = IndexFromDateTime(baseDate, nc.DateRange.EndDateTime.Value, intervalsPerHour);
 
-                for (int i = ncIndex; i < ncEndIndex; i++)
+                for (int i = Math.Max(ncIndex, 0); i < Math.Min(ncEndIndex, nonConformingHours.Length); i++)
                 {
                     nonConformingHours[i] = 1;
                 }

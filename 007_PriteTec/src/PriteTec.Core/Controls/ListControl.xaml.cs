@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PriteTec.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListControl : ContentView
     {
         public object ItemsSource

@@ -3,14 +3,8 @@ using Xamarin.Forms.Xaml;
 
 namespace PriteTec.Controls
 {
-  [XamlCompilation(XamlCompilationOptions.Compile)]
   public partial class ListControl : ContentView
   {
-    public ListControl()
-    {
-      InitializeComponent();
-    }
-
     private DataTemplate CreateListItemTemplate()
     {
       return new DataTemplate(() =>

@@ -14,6 +14,7 @@ namespace PriteTec.Pages
         public TimeEntryPage()
         {
             InitializeComponent();
+            BuildLayout();
 
             LoadedContentView.IsVisible = false;
             LoadingContentView.IsVisible = true;

@@ -4,9 +4,9 @@ using Xamarin.Forms.Xaml;
 namespace PriteTec.Controls
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class ListControl : ContentView
+	public partial class CollectionListControl : ContentView
 	{
-		public ListControl()
+		public CollectionListControl()
 		{
 			InitializeComponent();
 		}

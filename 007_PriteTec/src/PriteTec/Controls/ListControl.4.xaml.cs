@@ -5,14 +5,14 @@ using Xamarin.Forms.Xaml;
 
 namespace PriteTec.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListControl : ContentView
     {
 
 	    public ListControl ()
         {
             InitializeComponent ();
-            List.ItemTemplate = new DataTemplate(() => {
+            BindingContext = this;
+            ItemsListview.ItemTemplate = new DataTemplate(() => {
                 var ContentHost = new StackLayout ();
                 ContentHost.VerticalOptions = LayoutOptions.Center;
 

@@ -22,6 +22,7 @@ namespace PriteTec.Pages
 
             var tap = new TapGestureRecognizer();
             tap.SetBinding(TapGestureRecognizer.CommandProperty, nameof(NCDaysDetailViewModel.TapCalendarDayCommand));
+            tap.CommandParameter = dayIndex;
             label.GestureRecognizers.Add(tap);
 
             return label;

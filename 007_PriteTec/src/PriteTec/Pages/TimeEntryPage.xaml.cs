@@ -1,28 +1,20 @@
 using System.Linq.Expressions;
 using Microsoft.AppCenter.Analytics;
 using PriteTec.Controls;
-using PriteTec.Core.Extensions;
 using PriteTec.Core.Helpers;
 using PriteTec.Core.Models.DisplayModels;
-using PriteTec.Core.Services.FetchTimeEntry;
-using PriteTec.Core.ViewModelArguments;
 using PriteTec.Core.ViewModels;
-using PriteTec.Helpers;
-using PriteTec.Modals;
-using PriteTec.ViewCells;
-using SkiaSharp;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace PriteTec.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TimeEntryPage : ContentPage
     {
-        public TimeEntryPage()
-        {
-            BuildLayout();
-        }
+        private ContentView LoadingContentView;
+        private ContentView LoadedContentView;
+        private BindableScrollView DaysOfMonthView;
+        private BindableScrollView HoursOfDayView;
 
         private void BuildLayout()
         {
@@ -64,11 +56,13 @@ namespace PriteTec.Pages
             timeEntryLayout.Children.Add(monthHeader);
 
             DaysOfMonthView = new BindableScrollView();
+            DaysOfMonthView.ItemTemplate = (DataTemplate)Resources["DayOfMonthTemplate"];
             DaysOfMonthView.SetBinding(BindableScrollView.ItemsSourceProperty, nameof(TimeEntryViewModel.DaysOfMonth));
             DaysOfMonthView.SetBinding(BindableScrollView.SelectedCommandProperty, nameof(TimeEntryViewModel.SelectedDayOfMonthCommand));
             timeEntryLayout.Children.Add(DaysOfMonthView);
 
             HoursOfDayView = new BindableScrollView();
+            HoursOfDayView.ItemTemplate = (DataTemplate)Resources["LoadDataTemplate"];
             HoursOfDayView.SetBinding(BindableScrollView.ItemsSourceProperty, nameof(TimeEntryViewModel.HoursOfDay));
             HoursOfDayView.SetBinding(VisualElement.HeightRequestProperty, nameof(TimeEntryViewModel.HoursHeightRequest));
             timeEntryLayout.Children.Add(HoursOfDayView);

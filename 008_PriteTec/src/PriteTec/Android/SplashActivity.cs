@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Util;
 using Xamarin.Forms.Platform.Android;
 
 namespace PriteTec.Droid

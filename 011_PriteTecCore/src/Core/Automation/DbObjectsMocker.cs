@@ -20,17 +20,18 @@ namespace PriteTec.Core.Automation
                 LastName = "Bloggs",
                 EmailAddress = "Joe@Bloggs.com",
                 WorkspaceId = 10,
-                ActiveWorkHistory = new WorkHistory
+                WorkHistories = new List<WorkHistory> { new WorkHistory
                 {
                     ActiveFrom = DateTime.UtcNow.AddMonths(-3),
                     ActiveTo = DateTime.UtcNow.AddMonths(3),
-                    PlaceOfWorkId = 22
-                }
+                    PlaceOfWorkId = 22,
+                    RankId = 1
+                } }
             });
 
             var dataObject = new SeafarerDataObject
             {
-                Key = "CurrentCrew",
+                Key = "Seafarer",
                 Value = JsonConvert.SerializeObject(crew)
             };
             return dataObject;
@@ -177,10 +178,10 @@ namespace PriteTec.Core.Automation
                     Regime = new Regime
                     {
                         Description = "IMO STCW 2010 Convention (Regulation VIII/1) concerning minimum rest hours",
-                        TestBasis = TestBasis.Day,
+                        TestBasis = TestBasis.STCW,
                         TestConfiguration =
                             "{\"minTotalRestInSevenDays\":77.00,\"minTotalRestInTwentyFourHours\":10.00,\"minContRestInTwentyFourHours\":6.00,\"checkOpa90\":false,\"opa90MaxWorkInTwentyFourHours\":15.00,\"opa90MaxWorkInSeventyTwoHours\":36.00,\"checkZenlelinException\":true,\"zenlelinExceptionMinRest\":10.00}",
-                        Basis = RegimeBasis.Maritime,
+                        Basis = RegimeBasis.Rest,
                         Global = true,
                         Id = 3,
                         IsNew = false,

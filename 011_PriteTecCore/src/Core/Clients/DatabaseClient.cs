@@ -113,7 +113,7 @@ namespace PriteTec.Core.Clients
 
             if (connection.GetTableInfo(nameof(AppDataDataObject)).Count() > 0)
             {
-                var appData = connection.Find<AppDataDataObject>(nameof(AppData.AppInfo));
+                var appData = connection.Find<AppDataDataObject>(AppDataDataObject.AppInfoKey);
 
                 if (appData != null)
                 {

@@ -13,6 +13,8 @@ namespace PriteTec.Core.Clients
 
         private IApiClient _apiClient;
 
+        private string _token;
+
         public async Task<Crew> GetCurrentCrew(Uri uri, string token)
         {
             _apiClient = null;
@@ -105,9 +107,10 @@ namespace PriteTec.Core.Clients
 
         private async Task<T> ProcessRequest<T>(Func<Task<T>> request, Uri uri, string token)
         {
+            _token = token;
             if (_apiClient is null)
             {
-                _apiClient = ClientFactory.CreateApiClient(uri.AbsoluteUri, _httpClient, () => Task.FromResult(token));
+                _apiClient = ClientFactory.CreateApiClient(uri.AbsoluteUri, _httpClient, () => Task.FromResult(_token));
             }
 
             return await request();
@@ -115,9 +118,10 @@ namespace PriteTec.Core.Clients
 
         private async Task ProcessRequest(Func<Task> request, Uri uri, string token)
         {
+            _token = token;
             if (_apiClient is null)
             {
-                _apiClient = ClientFactory.CreateApiClient(uri.AbsoluteUri, _httpClient, () => Task.FromResult(token));
+                _apiClient = ClientFactory.CreateApiClient(uri.AbsoluteUri, _httpClient, () => Task.FromResult(_token));
             }
 
             await request();

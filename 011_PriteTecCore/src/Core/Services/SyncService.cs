@@ -16,6 +16,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using AlteredSession = PriteTec.Sync.Model.Payloads.AlteredSession;
+using AppInfo = PriteTec.Sync.Model.Payloads.AppInfo;
 using AppVersionInfo = PriteTec.Api.Mobile.Client.Contracts.AppVersionInfo;
 using Crew = PriteTec.Api.Mobile.Client.Contracts.Crew;
 using CrewSchedule = PriteTec.Api.Mobile.Client.Contracts.CrewSchedule;
@@ -26,7 +27,9 @@ using DailyComment = PriteTec.Sync.Model.Payloads.DailyComment;
 using DepartureWorkHistoryState = PriteTec.Api.Mobile.Client.Contracts.DepartureWorkHistoryState;
 using NonComplianceInfo = PriteTec.Sync.Model.Payloads.NonComplianceInfo;
 using Rank = PriteTec.Api.Mobile.Client.Contracts.Rank;
+using SignOffStatus = PriteTec.Api.Mobile.Client.Contracts.SignOffStatus;
 using TimeEntry = PriteTec.Api.Mobile.Client.Contracts.TimeEntry;
+using TimingState = PriteTec.Common.TimingState;
 using UserFeedback = PriteTec.Core.Models.DisplayModels.UserFeedback;
 using UserFeedbackType = PriteTec.Common.UserFeedbackType;
 using Vessel = PriteTec.Api.Mobile.Client.Contracts.Vessel;
@@ -740,7 +743,6 @@ namespace PriteTec.Core.Services
                     .Concat(c.MaxTotalWork24NCs)
                     .Concat(c.MinContinuousRest24NCs)
                     .Concat(c.MinTotalRest24NCs)
-                    .Concat(c.MinTotalRest7NCs)
                     .Concat(c.Opa9024NCs)
                     .Concat(c.Opa9072NCs)
                     .Concat(c.TwoDayDerogationNCs)

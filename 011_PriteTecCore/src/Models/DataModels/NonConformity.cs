@@ -1,4 +1,3 @@
-using Compliance.Core.Model;
 using PriteTec.Core.Models.Constants;
 using PriteTec.Core.Models.Enums;
 using System;

@@ -1,4 +1,3 @@
-using Compliance.Core.Model;
 using Newtonsoft.Json;
 using System;
 
@@ -19,7 +18,7 @@ namespace PriteTec.Core.Models.DataModels
         [JsonProperty]
         public string Hash { get; set; }
 
-        public OutboundMessage(string type, object data, string hashValue)
+        public OutboundMessage(string type, object data, string hashValue = null)
         {
             Type = type;
             Data = data;

@@ -1,4 +1,3 @@
-using Compliance.Core.Model;
 using Newtonsoft.Json;
 using System;
 

@@ -10,7 +10,7 @@ namespace PriteTec.Core.Helpers
 {
     public static class ComplianceExtension
     {
-        public static string GetRegimeName(DatedRegime datedRegime) => datedRegime?.Regime?.Name;
+        public static string GetRegimeName(this DatedRegime datedRegime) => datedRegime?.Regime?.Name;
 
         public static string GetRegimeDescription(this DatedRegime datedRegime)
         {
@@ -43,12 +43,12 @@ namespace PriteTec.Core.Helpers
 
         public static global::Compliance.Core.Models.TestBasis ToEngineTestBasis(this PriteTec.Api.Mobile.Client.Contracts.TestBasis? testBasis)
         {
-            if (testBasis == PriteTec.Api.Mobile.Client.Contracts.TestBasis.Voyage)
-                return global::Compliance.Core.Models.TestBasis.Voyage;
-            return testBasis == PriteTec.Api.Mobile.Client.Contracts.TestBasis.Week ? global::Compliance.Core.Models.TestBasis.Week : global::Compliance.Core.Models.TestBasis.Global;
+            if (testBasis == PriteTec.Api.Mobile.Client.Contracts.TestBasis.MLC)
+                return global::Compliance.Core.Models.TestBasis.MLC;
+            return testBasis == PriteTec.Api.Mobile.Client.Contracts.TestBasis.STCW ? global::Compliance.Core.Models.TestBasis.STCW : global::Compliance.Core.Models.TestBasis.USLW8104;
         }
 
-        public static global::Compliance.Core.Models.RegimeBasis ToEngineRegimeBasis(this PriteTec.Api.Mobile.Client.Contracts.RegimeBasis? regimeBasis) => regimeBasis == PriteTec.Api.Mobile.Client.Contracts.RegimeBasis.OnBoard ? global::Compliance.Core.Models.RegimeBasis.OnBoard : global::Compliance.Core.Models.RegimeBasis.Basic;
+        public static global::Compliance.Core.Models.RegimeBasis ToEngineRegimeBasis(this PriteTec.Api.Mobile.Client.Contracts.RegimeBasis? regimeBasis) => regimeBasis == PriteTec.Api.Mobile.Client.Contracts.RegimeBasis.Work ? global::Compliance.Core.Models.RegimeBasis.Work : global::Compliance.Core.Models.RegimeBasis.Rest;
 
         public static List<NC> ToNCs(this NonComplianceInfo result)
         {
@@ -223,7 +223,7 @@ namespace PriteTec.Core.Helpers
         }
 
         public static global::Compliance.Core.Models.NonConformity[] GetPreviousMinTotalRest2Periods24(
-            List<Timeline> timelines,
+            this List<Timeline> timelines,
             DateTime checkFrom)
         {
             DateTime dateTime168hAgo = checkFrom.AddHours(-168.0);
@@ -236,7 +236,7 @@ namespace PriteTec.Core.Helpers
               .ToArray();
         }
 
-        public static bool[] GetWeeklyZenlelinExceptionCache(List<Timeline> timelines)
+        public static bool[] GetWeeklyZenlelinExceptionCache(this List<Timeline> timelines)
         {
             var sunday1 = timelines.FirstOrDefault(t => t.Date.DayOfWeek == DayOfWeek.Sunday)?.Date ?? DateTime.MaxValue;
             var sunday2 = timelines.LastOrDefault(t => t.Date.DayOfWeek == DayOfWeek.Sunday)?.Date ?? DateTime.MinValue;
@@ -272,7 +272,7 @@ namespace PriteTec.Core.Helpers
         }
 
         public static List<int> GetPredictionWorkTimings(
-          List<Timeline> timelines,
+          this List<Timeline> timelines,
           DateTime now)
         {
             IEnumerable<DateTime> dateTimes = (from d in Enumerable.Range(0, 8)

@@ -37,7 +37,7 @@ namespace PriteTec.Core.Helpers
             return time == DateTimeProviderService.Midnight ? DateTimeProviderService.Midnight24 : time;
         }
 
-        public static List<TimeSpan> CalculateTimeRange(TimeSpan min, TimeSpan max, TimeSpan selected, bool addFirst, bool addLast,
+        public static List<TimeSpan> CalculateTimeRange(this TimeSpan min, TimeSpan max, TimeSpan selected, bool addFirst, bool addLast,
             int hourInterval)
         {
             var timeRanges = new List<TimeSpan>();

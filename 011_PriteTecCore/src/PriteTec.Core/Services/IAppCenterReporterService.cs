@@ -11,6 +11,6 @@ public interface IAppCenterReporterService
     void ReportException(Exception exception, List<string> attachments);
     void ReportException(Exception exception, List<string> attachments, Dictionary<string, string> properties);
     void ReportTrace(TracingException exception, List<string> attachments,
-        Dictionary<string, string> properties);
+        Dictionary<string, string> properties = null);
     void TrackEvent(TrackEventType trackEventType, Dictionary<string, string> properties);
 }

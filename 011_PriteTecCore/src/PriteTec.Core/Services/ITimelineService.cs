@@ -12,7 +12,7 @@ public interface ITimelineService
     void SetTimelines(List<Timeline> timelines);
     void UpdateTimeline(Timeline timeline);
     void DeleteTimelines();
-    Task<DataToSync> SaveTimelineHours(List<Timeline> asTimelines, bool isSoftSave);
+    Task<DataToSync> SaveTimelineHours(List<Timeline> asTimelines, bool isSoftSave = false);
     Task<DataToSync> SaveTimelineComment(Timeline timeline, bool isSoftSave);
     Task LockTimelines(DateTime from, DateTime to);
     void UnlockTimelines(DateTime from, DateTime to);

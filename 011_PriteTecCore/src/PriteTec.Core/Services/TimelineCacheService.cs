@@ -1,6 +1,5 @@
 using PriteTec.Core.Models.DataModels;
 using PriteTec.Core.Models.Enums;
-using PriteTec.Core.Services.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -112,11 +112,11 @@ namespace PriteTec.Core.ViewModels
                 var items = new List<ListControlItem>();
 
                 if (_realtimeService.HasInternetConnection && _realtimeService.HasRealtimeConnection)
-                    items.Add(ListControlItem.CreateLabel(text: "You are currently Online", textColour: "Black"));
+                    items.Add(ListControlItem.CreateLabel(null, "You are currently Online", "Black"));
                 else if (!_realtimeService.HasInternetConnection)
-                    items.Add(ListControlItem.CreateLabel(text: "No internet connection detected", textColour: "Red"));
+                    items.Add(ListControlItem.CreateLabel(null, "No internet connection detected", "Red"));
                 else if (!_realtimeService.HasRealtimeConnection)
-                    items.Add(ListControlItem.CreateLabel(text: "Disconnected from sync server", textColour: "Orange"));
+                    items.Add(ListControlItem.CreateLabel(null, "Disconnected from sync server", "Orange"));
 
                 var syncDetailsOutboundMessages = _realtimeService.GetOutboundMessages().Count;
                 if (_realtimeService.PublishStatus.IsPublishing && syncDetailsOutboundMessages > 0)

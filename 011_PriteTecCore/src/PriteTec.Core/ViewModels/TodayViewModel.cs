@@ -718,7 +718,7 @@ namespace PriteTec.Core.ViewModels
                 var workSegments = new List<TimelineSegment>();
 
                 if (date.AddDays(1) == OpenSegment.End && OpenSegment.WorkType == "Work")
-                    workSegments.Add(TimelineSegment.CreateWork(TodaysTimeline.Date, TodaysTimeline.Date.AddDays(1)));
+                    workSegments.Add(TimelineSegment.CreateWork(date, date.AddDays(1)));
 
                 timelines.Insert(1, Timeline.Create(date, workSegments, null, null, Models.Enums.ValidationStatus.NotUsed));
             }

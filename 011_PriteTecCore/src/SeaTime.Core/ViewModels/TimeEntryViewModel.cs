@@ -8,7 +8,6 @@ using PriteTec.Core.Models.DataModels;
 using PriteTec.Core.Models.DisplayModels;
 using PriteTec.Core.Models.Enums;
 using PriteTec.Core.Services;
-using PriteTec.Core.Views;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -31,7 +30,6 @@ namespace PriteTec.Core.ViewModels
         private readonly IAnalyticsService _analyticsService;
 
         // month
-        public delegate void SelectedMonthChangedDelegate();
         public event SelectedMonthChangedDelegate SelectedMonthChanged;
 
         public TimeEntryViewModel(IRealtimeService realtimeService,
@@ -352,7 +350,7 @@ namespace PriteTec.Core.ViewModels
                     {
                         if (day.Date == _prevSelectedDayOfMonth.Date)
                         {
-                            day.DayOfMonthSelection = day.IsSelectable ? DayOfMonthSelection.Enabled : DayOfMonthSelection.Disabled;
+                            day.DayOfMonthSelection = day.IsSelectable ? DayOfMonthSelection.Selectable : DayOfMonthSelection.None;
                         }
                     }
 
@@ -394,10 +392,10 @@ namespace PriteTec.Core.ViewModels
                     var timeSlot = SelectedDayOfMonth.Date.AddMinutes(m);
 
                     var workType = CurrentTimeline.WorkSegments.FirstOrDefault(s => s.StartDateTime <= timeSlot && s.EndDateTime > timeSlot)?.WorkType 
-                                        ?? ScheduleType.Rest;
+                                        ?? WorkType.Rest;
 
                     var hasNonConformity = CurrentTimeline.NCs?.Any(nc => nc.StartDateTime <= timeSlot && nc.EndDateTime > timeSlot) ?? false;
-                    hasNonConformity = hasNonConformity && workType == ScheduleType.Work;
+                    hasNonConformity = hasNonConformity && workType == WorkType.Work;
 
                     if (SelectedDayOfMonth.Date == _dateTimeProviderService.DateNow)
                     {
@@ -448,9 +446,9 @@ namespace PriteTec.Core.ViewModels
             var selectedHour = this.HoursOfDay?.FirstOrDefault(x => x.Hour == _selectedHourOfDay?.Hour);
             if (selectedHour != null)
             {
-                selectedHour.WorkType = selectedHour.WorkType == ScheduleType.Rest
-                    ? ScheduleType.Work
-                    : ScheduleType.Rest;
+                selectedHour.WorkType = selectedHour.WorkType == WorkType.Rest
+                    ? WorkType.Work
+                    : WorkType.Rest;
 
                 SetDisplayRecordedSegmentsFull(ConvertHoursIntoSegments(HoursOfDay));
 
@@ -565,7 +563,7 @@ namespace PriteTec.Core.ViewModels
             {
                 var timeSlot = SelectedDayOfMonth.Date.AddMinutes(hourOfDay.Hour.TotalMinutes);
                 var hasNonConformity = CurrentTimeline.NCs?.Any(nc => nc.StartDateTime <= timeSlot && nc.EndDateTime > timeSlot) ?? false;
-                hourOfDay.HasNonConformity = hasNonConformity && hourOfDay.WorkType == ScheduleType.Work;
+                hourOfDay.HasNonConformity = hasNonConformity && hourOfDay.WorkType == WorkType.Work;
             }
         }
         #endregion HourOfDay
@@ -743,7 +741,7 @@ namespace PriteTec.Core.ViewModels
         {
             List<TimelineSegment> result = new List<TimelineSegment>();
 
-            foreach (var workHourOfDay in hoursOfDay.Where(h => h.WorkType == ScheduleType.Work))
+            foreach (var workHourOfDay in hoursOfDay.Where(h => h.WorkType == WorkType.Work))
             {
 
                 var startTime = workHourOfDay.Hour;

@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using PriteTec.Common;
 using PriteTec.Common.Converters;
 using System;
 
@@ -13,6 +14,8 @@ namespace PriteTec.Sync.Model.Payloads
         public TimeSpan EndTime { get; set; }
 
         public int PlaceOfWorkId { get; set; }
+
+        public TimingState State { get; set; }
 
         public double Hours
         {

@@ -10,7 +10,7 @@ namespace Zenlelin.Compliance.Core.Tests
             var lastThreeDays = 3;
             var lastTimeItWasIncluded =  previousWeeklyZenlelinUsage.Length - lastThreeDays < 0 ? 0 : previousWeeklyZenlelinUsage.Length - lastThreeDays ;
             if (previousWeeklyZenlelinUsage[lastTimeItWasIncluded..]
-                .Where(m => m).Count() >= 2)
+                .Where(m => m).Count() < 2)
             {
                 var maxGap = 0;
                 var currentGap= 0;

@@ -9,9 +9,15 @@ namespace PriteTec.Pages
 {
     public partial class NCDaysDetailPage : ContentPage
     {
+        private readonly NCDaysDetailViewModel _vm;
+
         public NCDaysDetailPage()
         {
             InitializeComponent();
+            BindDays09To17();
+            BindDays24To32();
+            AddCalendarDays();
+            BindDetailsHeight(NCDetails);
             _vm = App.LocateInstance<NCDaysDetailViewModel>();
             BindingContext = _vm;
         }
@@ -30,6 +36,20 @@ namespace PriteTec.Pages
 
             var height = Application.Current.MainPage.Height;
             _vm.Init(colors, height);
+        }
+
+        private void AddCalendarDays()
+        {
+            void Place(View day, int index) => CalendarGrid.Children.Add(day, index % 7, index / 7);
+
+            for (var index = 0; index < 8; index++)
+                Place(CreateCalendarDayCell(index), index);
+            var dayIndex = 16;
+            foreach (var day in CreateCalendarDays16To24())
+                Place(day, dayIndex++);
+            var lastDays = CreateLastCalendarDayCells();
+            Place(lastDays[0], 33);
+            Place(lastDays[1], 34);
         }
     }
 }

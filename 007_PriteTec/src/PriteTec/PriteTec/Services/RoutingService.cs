@@ -1,7 +1,6 @@
 using PriteTec.Core;
 using PriteTec.Core.Services;
 using PriteTec.Core.ViewModels;
-using PriteTec.Helpers.Animations;
 using PriteTec.Pages;
 using System;
 using System.Collections.Generic;
@@ -265,7 +264,7 @@ namespace PriteTec.Services
 
         private async Task PopModalAsync()
         {
-            _semaphore.Wait();
+            await _semaphore.WaitAsync();
             try
             {
                 await (_app.MainPage as MasterDetailPage).Detail.Navigation.PopModalAsync(true);

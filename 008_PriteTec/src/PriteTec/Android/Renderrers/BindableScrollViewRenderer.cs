@@ -2,6 +2,8 @@ using PriteTec.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(BindableScrollView), typeof(PriteTec.Droid.Renderrers.BindableScrollViewRenderer))]
+
 namespace PriteTec.Droid.Renderrers
 {
     public class BindableScrollViewRenderer : ScrollViewRenderer

@@ -5,6 +5,8 @@ using PriteTec.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(ExtendedButton), typeof(PriteTec.Droid.Renderrers.ExtendedButtonRenderer))]
+
 namespace PriteTec.Droid.Renderrers
 {
     public class ExtendedButtonRenderer : ButtonRenderer

@@ -2,6 +2,8 @@ using Android.Content;
 using PriteTec.Controls;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ExtendedLabel), typeof(PriteTec.Droid.Renderrers.ExtendedLabelRenderer))]
+
 namespace PriteTec.Droid.Renderrers
 {
     public class ExtendedLabelRenderer : LabelRenderer

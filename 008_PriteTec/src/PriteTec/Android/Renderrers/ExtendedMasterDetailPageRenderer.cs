@@ -2,6 +2,8 @@ using Android.Content;
 using AndroidX.AppCompat.Widget;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.MasterDetailPage), typeof(PriteTec.Droid.Renderrers.ExtendedMasterDetailPageRenderer))]
+
 namespace PriteTec.Droid.Renderrers
 {
     public class ExtendedMasterDetailPageRenderer : MasterDetailPageRenderer

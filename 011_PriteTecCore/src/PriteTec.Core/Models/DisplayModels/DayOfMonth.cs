@@ -19,7 +19,7 @@ namespace PriteTec.Core.Models.DisplayModels
             IsLocked = isLocked;
             IsPastDate = isPastDate;
             Date = date;
-            DayOfMonthSelection = isSelected ? DayOfMonthSelection.Selected : isSelectable ? DayOfMonthSelection.Selectable : DayOfMonthSelection.NonSelectable;
+            DayOfMonthSelection = isSelected ? DayOfMonthSelection.Selected : isSelectable ? DayOfMonthSelection.Selectable : DayOfMonthSelection.None;
             _hasNonConformity = hasNonConformity;
         }
 

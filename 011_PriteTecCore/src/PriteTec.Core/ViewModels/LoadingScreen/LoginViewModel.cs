@@ -12,10 +12,10 @@ using PriteTec.Core.Models.Enums;
 
 using Newtonsoft.Json;
 using PriteTec.Sync.Model.Payloads;
-using PriteTec.Core.Extensions;
 using PriteTec.Core.Services.UserPrompts;
 using PriteTec.Core.Services.UserPrompts.Handlers;
 using PriteTec.Core.Models.DisplayModels;
+using AppInfo = PriteTec.Core.Models.DataModels.AppInfo;
 
 namespace PriteTec.Core.ViewModels
 {
@@ -181,7 +181,7 @@ namespace PriteTec.Core.ViewModels
         {
             await UpdateLoadingControlLabel(25, 100);
 
-            var identityLoginResult = await _identityService.OnlineLogin(withPrompt: false);
+            var identityLoginResult = await _identityService.OnlineLogin(isRetry: false);
 
             if (identityLoginResult?.AuthResult == AuthResult.Authenticated)
             {
@@ -189,7 +189,7 @@ namespace PriteTec.Core.ViewModels
 
                 if (seafarerId != null)
                 {
-                    var saveAccountResult = await _accountService.SaveAccount(seafarerId.Value, identityLoginResult.LoginResult);
+                    await _accountService.SaveAccount(seafarerId.Value, identityLoginResult.LoginResult);
                 }
                 else
                 {
@@ -227,7 +227,7 @@ namespace PriteTec.Core.ViewModels
 
                 if (seafarerId != null)
                 {
-                    var saveAccountResult = await _accountService.SaveAccount(seafarerId.Value, refreshTokenResult.RefreshTokenResult);
+                    await _accountService.SaveAccount(seafarerId.Value, refreshTokenResult.RefreshTokenResult);
                 }
                 else
                 {

@@ -58,18 +58,18 @@ namespace PriteTec.Core.ViewModels
 
             if (result.AuthResult == AuthResult.UnAuthenticated)
             {
-                _ = _accountService.DeleteAccount();
+                _accountService.DeleteAccount();
                 _seafarerService.DeleteSeafarer();
                 _timelineService.DeleteTimelines();
 
                 await UpdateLoadingControlLabel(60, 200);
 
-                _ = _notificationService.RemoveAllNotifications();
-                _ = _userPromptService.DeleteAllUserPrompts();
+                _notificationService.RemoveAllNotifications();
+                _userPromptService.DeleteAllUserPrompts();
 
                 await UpdateLoadingControlLabel(80, 200);
 
-                _ = _realtimeService.ResetLastSyncOn();
+                _realtimeService.ResetLastSyncOn();
 
                 await UpdateLoadingControlLabel(90, 200);
 

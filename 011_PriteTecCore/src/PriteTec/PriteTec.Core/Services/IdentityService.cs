@@ -168,6 +168,7 @@ namespace PriteTec.Core.Services
                     return IdentityRefreshTokenResult.Failure(AuthResult.UnAuthenticated);
                 }
                 
+                await _accountService.SaveAccount(_seafarerService.CrewId, refreshTokenResult);
                 return IdentityRefreshTokenResult.Success(refreshTokenResult);
             }
             catch (System.InvalidOperationException ex)

@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using PriteTec.Core.Clients;
 using PriteTec.Core.Helpers;
 using PriteTec.Core.Models.DataModels;
+using PriteTec.Core.Models.Enums;
 using PriteTec.Core.Repositories;
 using PriteTec.Core.Repositories.DataObjects;
 
@@ -176,7 +177,7 @@ namespace PriteTec.Core.Services
 			// [**2. Possible NC Nudge]
 			if (!timelines.First(t => t.Date == _dateTimeProviderService.DateNow).NCs.Any(nc =>
 				nc.StartDateTime <= _dateTimeProviderService.Now && nc.EndDateTime >= _dateTimeProviderService.Now) &&
-				openSegment.WorkType == OpenSegment.OpenSegmentWorkType.Work && calculatedPossibleNC < openSegment.End)
+				openSegment.WorkType == WorkType.Work && calculatedPossibleNC < openSegment.End)
 			{
 				// Context Data
 				var title = string.Format("Possible NC at {0}", calculatedPossibleNC.Value.ToString("HH\\:mm"));

@@ -6,7 +6,7 @@ namespace PriteTec.Sync.Model.Payloads
     {
         public string AffectedDeviceId { get; set; }
 
-        public KillSwitch() : base(new PayloadValidator())
+        public KillSwitch() : base(new KillSwitchValidator(new PayloadValidator()))
         {
         }
     }

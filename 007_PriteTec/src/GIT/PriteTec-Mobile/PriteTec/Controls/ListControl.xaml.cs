@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PriteTec.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListControl : ContentView
     {
         private static DataTemplate LoadDataTemplate() =>

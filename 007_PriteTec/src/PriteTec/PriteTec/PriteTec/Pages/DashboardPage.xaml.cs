@@ -10,12 +10,10 @@ namespace PriteTec.Pages
         #region Constructor
 
         /// <summary>
-        /// Constructs a <see cref="DashboardPage" />.
+        /// Builds the dashboard's layout into the loaded content view.
         /// </summary>
-        public DashboardPage()
+        private void BuildLayout()
         {
-            this.InitializeComponent();
-
             var onlineToolbarItem = new ToolbarItem();
             onlineToolbarItem.SetBinding(MenuItem.TextProperty, nameof(DashboardViewModel.OnlineToolbarItemText));
             onlineToolbarItem.SetBinding(MenuItem.CommandProperty, nameof(DashboardViewModel.OnlineToolbarItemCommand));

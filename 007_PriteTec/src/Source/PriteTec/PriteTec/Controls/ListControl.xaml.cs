@@ -13,14 +13,14 @@ namespace PriteTec.Controls
 				var layout = new StackLayout ();
 
 				var line = new BoxView {
-					Style = (Style)FindStaticResource ("PseudoTableSectionLineStyle")
+					Style = (Style)FindStaticResourceOrDefault ("PseudoTableSectionLineStyle")
 				};
 				layout.Children.Add (line);
 
 				var subtitle = new Label ();
-				subtitle.SetBinding (VisualElement.IsVisibleProperty, new Binding ("Subtitle", converter: (IValueConverter)FindStaticResource ("NullConverter"), converterParameter: "checkifnotnull"));
+				subtitle.SetBinding (VisualElement.IsVisibleProperty, new Binding ("Subtitle", converter: (IValueConverter)FindStaticResourceOrDefault ("NullConverter"), converterParameter: "checkifnotnull"));
 				subtitle.SetBinding (Label.TextProperty, new Binding ("Subtitle"));
-				subtitle.Style = (Style)FindStaticResource ("SectionSubtitleStyle");
+				subtitle.Style = (Style)FindStaticResourceOrDefault ("SectionSubtitleStyle");
 				layout.Children.Add (subtitle);
 
 				var label = new Label ();
@@ -45,7 +45,7 @@ namespace PriteTec.Controls
 			});
 		}
 
-		private object FindStaticResource (string key)
+		private object FindStaticResourceOrDefault (string key)
 		{
 			if (Resources != null && Resources.TryGetValue (key, out var value)) {
 				return value;

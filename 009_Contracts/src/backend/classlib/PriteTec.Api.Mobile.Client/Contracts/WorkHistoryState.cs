@@ -1,7 +1,7 @@
-using System= global::System;
-
 namespace PriteTec.Api.Mobile.Client.Contracts
 {
+    using System = global::System;
+
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("NJsonSchema", "10.1.23.0 (Newtonsoft.Json v12.0.0.0)")]
     public enum WorkHistoryState
     {

@@ -1,3 +1,4 @@
+using PriteTec.Core.Helpers;
 using PriteTec.Core.Models.DataModels;
 using PriteTec.Core.Models.DisplayModels;
 using PriteTec.Core.Models.Enums;

@@ -27,7 +27,7 @@ namespace PriteTec.Core.Services
 
         public void TimeEntryHourReelEdit(string userFullName)
         {
-            _appCenterReporterService.TrackEvent(TrackEventType.HourReel,
+            _appCenterReporterService.TrackEvent(TrackEventType.TimeEntryHourReelEdit,
                                                  new Dictionary<string, string>()
                                                  {
                                                      {TrackEventProperty.User.ToString(), userFullName ?? string.Empty}
@@ -36,7 +36,7 @@ namespace PriteTec.Core.Services
 
         public void CreateTimeEntrySegment(TimeSpan startTime, TimeSpan endTime)
         {
-            _appCenterReporterService.TrackEvent(TrackEventType.TimeEntry,
+            _appCenterReporterService.TrackEvent(TrackEventType.TimeEntrySegmentEdit,
                                                  new Dictionary<string, string>()
                                                  {
                                                      {TrackEventProperty.Action.ToString(), TrackEventAction.Create.ToString()},
@@ -46,7 +46,7 @@ namespace PriteTec.Core.Services
 
         public void DeleteTimeEntrySegment(TimelineSegment segmentToDelete)
         {
-            _appCenterReporterService.TrackEvent(TrackEventType.TimeEntry,
+            _appCenterReporterService.TrackEvent(TrackEventType.TimeEntrySegmentEdit,
                                                  new Dictionary<string, string>()
                                                      {
                                                          {TrackEventProperty.Action.ToString(), TrackEventAction.Delete.ToString()},
@@ -56,7 +56,7 @@ namespace PriteTec.Core.Services
 
         public void EditTimeEntrySegment(TimelineSegment originalTimelineSegment, TimeSpan editedStartTime, TimeSpan editedEndTime)
         {
-            _appCenterReporterService.TrackEvent(TrackEventType.TimeEntry,
+            _appCenterReporterService.TrackEvent(TrackEventType.TimeEntrySegmentEdit,
                                                  new Dictionary<string, string>()
                                                  {
                                                      { TrackEventProperty.Action.ToString(), TrackEventAction.Edit.ToString() },
@@ -67,7 +67,7 @@ namespace PriteTec.Core.Services
 
         public void SwitchWorkMode(TimeSpan time, string workType)
         {
-            _appCenterReporterService.TrackEvent(TrackEventType.WorkMode,
+            _appCenterReporterService.TrackEvent(TrackEventType.SwitchWorkMode,
                 new Dictionary<string, string>()
                 {
                     {TrackEventProperty.Action.ToString(), TrackEventAction.Edit.ToString()},
@@ -77,7 +77,7 @@ namespace PriteTec.Core.Services
 
         public void CancelEditTimeEntrySegment()
         {
-            _appCenterReporterService.TrackEvent(TrackEventType.TimeEntry,
+            _appCenterReporterService.TrackEvent(TrackEventType.TimeEntrySegmentEdit,
                                                  new Dictionary<string, string>()
                                                  {
                                                      {TrackEventProperty.Action.ToString(), TrackEventAction.Cancel.ToString()}
@@ -86,7 +86,7 @@ namespace PriteTec.Core.Services
 
         public void DownloadTimesheet()
         {
-            _appCenterReporterService.TrackEvent(TrackEventType.Timesheet,
+            _appCenterReporterService.TrackEvent(TrackEventType.Timesheets,
                                                  new Dictionary<string, string>()
                                                  {
                                                      {TrackEventProperty.Action.ToString(), TrackEventAction.Download.ToString()}
@@ -95,7 +95,7 @@ namespace PriteTec.Core.Services
 
         public void SignOffTimesheet()
         {
-            _appCenterReporterService.TrackEvent(TrackEventType.Timesheet,
+            _appCenterReporterService.TrackEvent(TrackEventType.Timesheets,
                                                  new Dictionary<string, string>()
                                                  {
                                                      {TrackEventProperty.Action.ToString(), TrackEventAction.SignOff.ToString()}
@@ -104,7 +104,7 @@ namespace PriteTec.Core.Services
 
         public void WithdrawTimesheet()
         {
-            _appCenterReporterService.TrackEvent(TrackEventType.Timesheet,
+            _appCenterReporterService.TrackEvent(TrackEventType.Timesheets,
                                                  new Dictionary<string, string>()
                                                  {
                                                      {TrackEventProperty.Action.ToString(), TrackEventAction.Withdraw.ToString()}
@@ -113,17 +113,17 @@ namespace PriteTec.Core.Services
 
         public void VersionUpdatePrompt(string oldVersion, string newVersion)
         {
-            _appCenterReporterService.TrackEvent(TrackEventType.Prompt,
+            _appCenterReporterService.TrackEvent(TrackEventType.UserPrompts,
                                                  new Dictionary<string, string>()
                                                  {
                                                      {TrackEventProperty.Action.ToString(), TrackEventAction.VersionUpdatePrompt.ToString()},
-                                                     {TrackEventProperty.JoinVesselDetails.ToString(), $"{(oldVersion ?? "NO Old Version")} - {(newVersion ?? "NO New Version")}"}
+                                                     {TrackEventProperty.VersionUpdateDetails.ToString(), $"{(oldVersion ?? "NO Old Version")} - {(newVersion ?? "NO New Version")}"}
                                                  });
         }
 
         public void SyncOverduePrompt()
         {
-            _appCenterReporterService.TrackEvent(TrackEventType.Prompt,
+            _appCenterReporterService.TrackEvent(TrackEventType.UserPrompts,
                                                  new Dictionary<string, string>()
                                                  {
                                                      {TrackEventProperty.Action.ToString(), TrackEventAction.SyncOverduePrompt.ToString()}
@@ -132,7 +132,7 @@ namespace PriteTec.Core.Services
 
         public void PendingTimesheetPrompt()
         {
-            _appCenterReporterService.TrackEvent(TrackEventType.Prompt,
+            _appCenterReporterService.TrackEvent(TrackEventType.UserPrompts,
                                                  new Dictionary<string, string>()
                                                  {
                                                      {TrackEventProperty.Action.ToString(), TrackEventAction.PendingTimesheetPrompt.ToString()}
@@ -141,7 +141,7 @@ namespace PriteTec.Core.Services
 
         public void JoinVessel(bool success, string vessel, string rank)
         {
-            _appCenterReporterService.TrackEvent(TrackEventType.Vessel,
+            _appCenterReporterService.TrackEvent(TrackEventType.JoinDepartVessel,
                                                  new Dictionary<string, string>()
                                                  {
                                                      {TrackEventProperty.Action.ToString(), TrackEventAction.JoinVessel.ToString()},
@@ -151,7 +151,7 @@ namespace PriteTec.Core.Services
 
         public void DepartVessel(bool success, string reason)
         {
-            _appCenterReporterService.TrackEvent(TrackEventType.Vessel,
+            _appCenterReporterService.TrackEvent(TrackEventType.JoinDepartVessel,
                                                  new Dictionary<string, string>()
                                                  {
                                                      {TrackEventProperty.Action.ToString(), TrackEventAction.DepartVessel.ToString()},
@@ -161,7 +161,7 @@ namespace PriteTec.Core.Services
 
         public void Login(bool isRefreshToken, bool isOnlineLogin)
         {
-            _appCenterReporterService.TrackEvent(TrackEventType.User,
+            _appCenterReporterService.TrackEvent(TrackEventType.LoginLogout,
                                                  new Dictionary<string, string>()
                                                  {
                                                      {TrackEventProperty.Action.ToString(),TrackEventAction.Login.ToString() },
@@ -171,7 +171,7 @@ namespace PriteTec.Core.Services
 
         public void Logout()
         {
-            _appCenterReporterService.TrackEvent(TrackEventType.User,
+            _appCenterReporterService.TrackEvent(TrackEventType.LoginLogout,
                                                  new Dictionary<string, string>()
                                                  {
                                                      {TrackEventProperty.Action.ToString(), TrackEventAction.Logout.ToString()},

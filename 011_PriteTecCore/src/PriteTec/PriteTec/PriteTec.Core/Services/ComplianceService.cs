@@ -59,7 +59,9 @@ namespace PriteTec.Core.Services
                                                                                           previous24hTimelines,
                                                                                           weeklyZenlelinExceptions);
 
-                    ncs = nextNcInfo.ToNCs();
+                    nonComplianceInfo.MinTotalRest2Periods24NonConformities = nextNcInfo.MinTotalRest2Periods24NonConformities;
+                    nonComplianceInfo.MinTotalRest7NonConformities = nextNcInfo.MinTotalRest7NonConformities;
+                    ncs = nonComplianceInfo.ToNCs();
                 }
 
                 return ncs;

@@ -33,7 +33,7 @@ namespace PriteTec.Core.Services
 
         public List<string> GetFiles(string path,string pattern)
         {
-            return Directory.GetFiles(path, "db*.sqlite").ToList();
+            return Directory.GetFiles(path, pattern).ToList();
         }
 
         public DateTime GetFileCreatedOnUtc(string reportPath)

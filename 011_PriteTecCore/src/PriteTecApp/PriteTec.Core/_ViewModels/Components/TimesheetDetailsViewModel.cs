@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Newtonsoft.Json;
 using PriteTec.Core.Commands;
-using PriteTec.Core.Extensions;
 using PriteTec.Core.Helpers;
 using PriteTec.Core.Models.DataModels;
 using PriteTec.Core.Models.Enums;
@@ -98,7 +97,7 @@ namespace PriteTec.Core.ViewModels
                                      validationStatus == ValidationStatus.NotSignedOff;
 
             var hasPendingHourRecords = _realtimeService.GetOutboundMessages().Any(x => 
-                x.Type == "HourRecordUpdated" || x.Type == "HourRecordUpdated");
+                x.Type == "HourRecordUpdated" || x.Type == "HourRecordDeleted");
 
             IsSignOffNotAvailableTextVisible = validationStatus == ValidationStatus.NotReady || hasPendingHourRecords;
             

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Input;
 using PriteTec.Core.Commands;
-using PriteTec.Core.Extensions;
 using PriteTec.Core.Helpers;
 using PriteTec.Core.Models.DataModels;
 using PriteTec.Core.Models.DisplayModels;

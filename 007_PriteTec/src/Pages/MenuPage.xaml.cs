@@ -1,5 +1,3 @@
-using PriteTec.Converters;
-using PriteTec.Core.Models.DisplayModels;
 using PriteTec.Core.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -7,21 +5,21 @@ using Xamarin.Forms.Xaml;
 namespace PriteTec.Pages
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class TimeEntryPage : ContentPage
+    public partial class MenuPage : ContentPage
     {
-        public TimeEntryPage()
+        private readonly MenuViewModel _vm;
+
+        public MenuPage()
         {
             InitializeComponent();
-
-            BindingContext = new TimeEntryViewModel();
+            _vm = App.LocateInstance<MenuViewModel>();
+            BindingContext = _vm;
         }
 
         protected override void OnAppearing()
         {
             base.OnAppearing();
-
-            (BindingContext as TimeEntryViewModel)?.LoadDataCommand.Execute(null);
+            _vm.Init();
         }
-
     }
 }

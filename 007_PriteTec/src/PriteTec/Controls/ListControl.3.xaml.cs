@@ -1,9 +1,0 @@
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-
-namespace PriteTec.Controls
-{
-    public partial class ListControl : ContentView
-    {
-    }
-}

@@ -1,0 +1,5 @@
+namespace PriteTec.Core.Services.UserPrompts.Handlers;
+
+public interface IVersionUpdateHandler : IUserPromptReceiver
+{
+}

@@ -1,0 +1,5 @@
+namespace PriteTec.Core.Services.UserPrompts.Notifiers;
+
+public interface ISyncOverdueNotifier : IUserPromptNotifier
+{
+}

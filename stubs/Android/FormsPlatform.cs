@@ -41,19 +41,28 @@ namespace Xamarin.Forms.Platform.Android
 {
     public class FormsAppCompatActivity : AppCompatActivity
     {
+        Application _application;
+
         public AColor StatusBarColor { get; private set; }
 
         public void SetStatusBarColor(AColor color) => StatusBarColor = color;
 
+        // Hosts the app: its main page (and each one that replaces it) is shown, with its renderers.
         protected void LoadApplication(Application application)
         {
-            if (application == null) throw new ArgumentNullException(nameof(application));
+            _application = application ?? throw new ArgumentNullException(nameof(application));
+            Application.Current = application;
             application.PropertyChanged += (sender, e) =>
             {
                 if (e.PropertyName == nameof(Application.MainPage)) Platform.Render(this, application.MainPage);
             };
-            application.PageAppearing += (sender, page) => Platform.Render(this, page);
             Platform.Render(this, application.MainPage);
+        }
+
+        protected override void OnStart()
+        {
+            base.OnStart();
+            _application?.SendStart();
         }
     }
 

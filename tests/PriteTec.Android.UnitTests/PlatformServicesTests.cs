@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Threading.Tasks;
 using Android;
 using Android.App;
 using Android.Content.PM;
@@ -46,6 +48,27 @@ namespace PriteTec.Droid.UnitTests
             }
 
             Assert.Equal(Permission.Granted, activity.CheckSelfPermission(Manifest.Permission.WriteExternalStorage));
+        }
+
+        [Fact]
+        public async Task LaunchToStoreOpensTheAppsOwnStorePage()
+        {
+            Apk.Install(null);
+            var activity = new Activity();
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(output));
+            try
+            {
+                new PlayStoreService(activity).LaunchToStore();
+                for (var i = 0; i < 50 && !output.ToString().Contains("Launcher: open"); i++) await Task.Delay(100);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            Assert.Contains($"details?id={activity.PackageName}", output.ToString());
         }
 
         [Fact]

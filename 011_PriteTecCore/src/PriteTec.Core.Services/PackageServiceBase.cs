@@ -105,7 +105,7 @@ namespace PriteTec.Core.Services
 
             PriteTecAdminUrl = config.PriteTecAdminUrl;
 
-            AppEnvironment = (AppEnvironment)Enum.Parse(typeof(AppEnvironment), config.AppEnvironment, true);
+            AppEnvironment = (AppEnvironment)Enum.Parse(typeof(AppEnvironment), (string)config.AppEnvironment, true);
         }
 
         public Task<bool> IsUsingLatestVersion()

@@ -6,6 +6,7 @@ using PriteTec.Core.Models.DisplayModels;
 using PriteTec.Core.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using MenuItem = Xamarin.Forms.MenuItem;
 
 namespace PriteTec.Pages
 {

@@ -34,9 +34,9 @@ namespace PriteTec.Core.Clients
             var synchronousCommand = connection.CreateCommand("PRAGMA synchronous = OFF;");
             var tempStoreCommand = connection.CreateCommand("PRAGMA temp_store = MEMORY;");
 
-            journalCommand.ExecuteQuery<object>();
-            synchronousCommand.ExecuteQuery<object>();
-            tempStoreCommand.ExecuteQuery<object>();
+            journalCommand.ExecuteScalar<string>();
+            synchronousCommand.ExecuteScalar<string>();
+            tempStoreCommand.ExecuteScalar<string>();
 
             connection.CreateTable<TimelineDataObject>();
             connection.CreateTable<SeafarerDataObject>();
@@ -65,14 +65,14 @@ namespace PriteTec.Core.Clients
                             {
                                 if (table != nameof(OutboundMessageDataObject))
                                 {
-                                    connection.CreateCommand("DROP TABLE IF EXISTS " + QuoteIdentifier(table) + ";").ExecuteQuery<object>();
+                                    connection.CreateCommand("DROP TABLE IF EXISTS " + QuoteIdentifier(table) + ";").ExecuteNonQuery();
                                 }
                             }
                             else
                             {
                                 if (table != nameof(OutboundMessageDataObject) && table != nameof(AppDataDataObject))
                                 {
-                                    connection.CreateCommand("DROP TABLE IF EXISTS " + QuoteIdentifier(table) + ";").ExecuteQuery<object>();
+                                    connection.CreateCommand("DROP TABLE IF EXISTS " + QuoteIdentifier(table) + ";").ExecuteNonQuery();
                                 }
                             }
                         }

@@ -1,0 +1,70 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using IdentityModel.OidcClient.Browser;
+using PriteTec.Core.Automation;
+using PriteTec.Core.Clients;
+using PriteTec.Core.Services;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xunit;
+
+namespace PriteTec.AppUnitTests
+{
+    /// <summary>
+    /// Starts the app once, as MainActivity does: the platform services first, then <c>new App()</c>.
+    /// The database lives in a temporary home folder (the app keeps it in MyDocuments), seeded as the head's
+    /// SeedDatabase backdoor does, and the device is offline, so the sign-in lands on the offline main page.
+    /// </summary>
+    public sealed class AppFixture
+    {
+        public AppFixture()
+        {
+            var home = Path.Combine(Path.GetTempPath(), "pritetec-app-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", home);
+            SeedDatabase();
+            Connectivity.NetworkAccess = NetworkAccess.None;
+
+            App.RegisterInstance<IBrowser>(new TestBrowser());
+            App.RegisterInstance<IPackageService>(new TestPackageService());
+            App.RegisterInstance<IImageProcessingService>(new TestImageProcessingService());
+            App.RegisterInstance<IFileService>(new TestFileService());
+            App.RegisterInstance<IDistributionPlatformService>(new TestDistributionPlatformService());
+
+            App = new App();
+            WaitFor(() => !(App.MainPage is Pages.LoginPage));
+        }
+
+        public App App { get; }
+
+        public static void WaitFor(Func<bool> condition)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition() && clock.Elapsed < TimeSpan.FromSeconds(10))
+                Thread.Sleep(20);
+        }
+
+        private static void SeedDatabase()
+        {
+            var mocker = new DbObjectsMocker();
+            var db = new DatabaseClient().Get();
+            db.InsertOrReplace(mocker.MockCurrentCrew());
+            db.InsertOrReplace(mocker.MockCrewSchedules());
+            db.InsertOrReplace(mocker.MockAppPackageStatus());
+            db.InsertOrReplace(mocker.MockLockingMode());
+            db.InsertOrReplace(mocker.MockHourInterval());
+            db.InsertOrReplace(mocker.MockCanNotify());
+            db.InsertOrReplace(mocker.MockLastSyncOn());
+            db.InsertOrReplace(mocker.MockAppInfo());
+            db.InsertOrReplace(mocker.MockRegimes());
+            db.InsertOrReplace(mocker.MockTimelineSegments());
+        }
+    }
+
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<AppFixture>
+    {
+    }
+}

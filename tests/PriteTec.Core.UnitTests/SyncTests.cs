@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using PriteTec.Api.Mobile.Client.Contracts;
+using PriteTec.Core.UnitTests.Composition;
+using Xunit;
+
+namespace PriteTec.Core.UnitTests
+{
+    public class SyncTests
+    {
+        private static readonly DateTime Today = new DateTime(2024, 3, 13);
+
+        [Fact]
+        public async Task Time_entry_gives_each_non_conformity_of_a_day_once()
+        {
+            var ncs = new TimeEntryNonConformities
+            {
+                TestDate = Today,
+                MinTotalRest7NCs = new List<NonConformity> { new NonConformity
+                {
+                    NonConformityType = NonConformityType.MinTotalRest7, OccurredOn = Today, StartDateTime = Today.AddHours(20), EndDateTime = Today.AddHours(24), Fatal = true
+                } },
+                MaxTotalWork7NCs = new List<NonConformity>(), MaxTotalWork24NCs = new List<NonConformity>(), MinContinuousRest24NCs = new List<NonConformity>(),
+                MinTotalRest24NCs = new List<NonConformity>(), Opa9024NCs = new List<NonConformity>(), Opa9072NCs = new List<NonConformity>(),
+                TwoDayDerogationNCs = new List<NonConformity>(), TwoPeriod24NCs = new List<NonConformity>()
+            };
+            var timeEntry = JsonConvert.SerializeObject(new TimeEntry
+            {
+                NonConformities = new List<TimeEntryNonConformities> { ncs }, TimesheetSignOffDateRanges = new List<DateRange>(),
+                AlteredSessions = new List<TimeEntryAlteredSession>(), DailyComments = new List<TimeEntryDailyComment>()
+            });
+            using var api = new LocalHttp(path => path.EndsWith("/time-entry") ? (200, timeEntry) : path.EndsWith("/timesheet-signoffs") ? (200, "[]") : (404, ""));
+            using var app = new CoreApp(apiUrl: api.Url);
+            app.Clock.Now = Today.AddHours(12);
+            Seed.SignedIn(app, Today);
+            await Seed.Tokens(app, "auth-1");
+
+            var crewTimeEntry = await app.Sync.GetTimeEntry();
+
+            var nc = Assert.Single(crewTimeEntry.Timelines.Single(t => t.Date == Today).NCs);
+            Assert.Equal(Models.Enums.NCType.MinTotalRest7, nc.NonConformityType);
+        }
+
+        [Fact]
+        public async Task Api_calls_go_out_with_the_current_token()
+        {
+            using var api = new LocalHttp(path => (200, "[]"));
+            using var app = new CoreApp(apiUrl: api.Url);
+            app.Clock.Now = Today.AddHours(12);
+            Seed.SignedIn(app, Today);
+            await Seed.Tokens(app, "auth-1");
+
+            await app.Sync.GetVessels();
+            await app.Storage.SetAsync($"{Seed.CrewId}_AccessToken", "access-2");
+            await app.Sync.GetVessels();
+
+            Assert.Equal(new[] { "Bearer access-1", "Bearer access-2" }, api.Requests.Select(r => r.authorization));
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Threading.Tasks;
+using PriteTec.Core.Models.DataModels;
+using PriteTec.Core.Models.Enums;
+using PriteTec.Core.UnitTests.Composition;
+using PriteTec.Core.ViewModels;
+using Xunit;
+
+namespace PriteTec.Core.UnitTests
+{
+    public class ViewModelTests
+    {
+        private static readonly DateTime Today = new DateTime(2024, 3, 13);
+
+        [Fact]
+        public async Task Manual_work_started_tonight_fills_tomorrow_with_tomorrows_hours()
+        {
+            using var app = new CoreApp();
+            app.Clock.Now = Today.AddHours(21);
+            app.Settings.LoggingMode = "Manual";
+            Seed.SignedIn(app, Today);
+            var today = new TodayViewModel(app.Realtime, app.Messaging, app.Notifications, app.Timelines, app.Compliance, app.Clock, app.Settings,
+                app.Seafarers, app.Reporter, app.SyncOverdue, app.PendingTimesheetSignoff, app.NotificationsHandler);
+            await today.Init(new Dictionary<string, Color>());
+
+            await today.UpdateWorkSegments(new List<TimelineSegment> { Seed.Work(Today, 20, 24) });
+
+            var tomorrow = Today.AddDays(1);
+            var segment = Assert.Single(app.Timelines.GetTimeline(tomorrow).WorkSegments);
+            Assert.Equal((tomorrow, tomorrow.AddDays(1)), (segment.StartDateTime, segment.EndDateTime));
+        }
+
+        [Fact]
+        public async Task Timesheet_sign_off_warns_while_an_hour_record_delete_waits_to_sync()
+        {
+            using var app = new CoreApp();
+            app.Clock.Now = Today.AddHours(12);
+            Seed.SignedIn(app, Today);
+            await app.Sync.SendHourRecordDelete(app.Timelines.GetTimelines(Today, Today), app.Timelines.GetTimelines(Today, Today));
+            var timesheets = new TimesheetsViewModel(app.Realtime, app.Messaging, app.Files, app.Package, app.Clock, app.Seafarers)
+            {
+                SelectedTimesheet = new Timesheet(new DateTime(2024, 2, 1), new DateTime(2024, 2, 29), ValidationStatus.NotSignedOff)
+            };
+            var details = new TimesheetDetailsViewModel(app.Realtime, app.Messaging, app.Seafarers, app.Timelines, app.Sync, app.Reports, app.Clock,
+                app.Reporter, app.UserPrompts, app.Analytics);
+
+            details.Init(timesheets);
+
+            Assert.Equal("HourRecordDeleted", Assert.Single(app.Realtime.GetOutboundMessages()).Type);
+            Assert.True(details.IsSignOffNotAvailableTextVisible);
+            Assert.Contains("pending data to sync", details.SignOffNotAvailableText);
+        }
+    }
+}

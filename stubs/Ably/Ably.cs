@@ -116,17 +116,11 @@ namespace IO.Ably
 
 namespace IO.Ably.Realtime
 {
-    public enum ConnectionState { Initialized, Connecting, Connected, Disconnected, Suspended, Closing, Closed, Failed }
+    public enum ConnectionState { Connecting, Connected, Disconnected, Suspended, Closed, Failed }
 
     public class ConnectionStateChange
     {
-        public ConnectionStateChange(ConnectionState previous, ConnectionState current)
-        {
-            Previous = previous;
-            Current = current;
-        }
-
-        public ConnectionState Previous { get; }
+        public ConnectionStateChange(ConnectionState current) => Current = current;
 
         public ConnectionState Current { get; }
     }
@@ -146,8 +140,8 @@ namespace IO.Ably.Realtime
 
         internal void SetState(ConnectionState state)
         {
-            var change = new ConnectionStateChange(State, state);
             State = state;
+            var change = new ConnectionStateChange(state);
             Action<ConnectionStateChange>[] handlers;
             lock (_handlers) handlers = _handlers.ToArray();
             foreach (var handler in handlers) handler(change);
@@ -156,8 +150,6 @@ namespace IO.Ably.Realtime
 
     public interface IRealtimeChannel
     {
-        string Name { get; }
-
         void Subscribe(Action<Message> handler);
 
         void Unsubscribe();
@@ -202,7 +194,6 @@ namespace IO.Ably.Realtime
         public RealtimeChannel(AblyRealtime client, string name)
         {
             _client = client;
-            Name = name;
             lock (_stores)
             {
                 if (!_stores.TryGetValue(name, out _store))
@@ -210,8 +201,6 @@ namespace IO.Ably.Realtime
             }
             lock (_store) _store.Channels.Add(this);
         }
-
-        public string Name { get; }
 
         public void Subscribe(Action<Message> handler)
         {

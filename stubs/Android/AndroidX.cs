@@ -22,6 +22,11 @@ namespace AndroidX.AppCompat.Widget
     {
         public Toolbar(Context context) : base(context) { }
     }
+
+    public class AppCompatButton : Android.Widget.TextView
+    {
+        public AppCompatButton(Context context) : base(context) { }
+    }
 }
 
 namespace AndroidX.Core.Content
@@ -77,6 +82,7 @@ namespace AndroidX.Browser.CustomTabs
                             if (next.Scheme != Uri.UriSchemeHttp && next.Scheme != Uri.UriSchemeHttps)
                             {
                                 var link = location.IsAbsoluteUri ? location.OriginalString : next.AbsoluteUri;
+                                Console.WriteLine($"[browser] hands {next.Scheme}://{next.Host} to the app");
                                 context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(link))
                                     .AddCategory(Intent.CategoryBrowsable));
                                 return;

@@ -149,14 +149,14 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    public class ButtonRenderer : ViewRenderer<Button, global::Android.Widget.Button>
+    public class ButtonRenderer : ViewRenderer<Button, AndroidX.AppCompat.Widget.AppCompatButton>
     {
         public ButtonRenderer(Context context) : base(context) { }
 
         protected override void OnElementChanged(ElementChangedEventArgs<Button> e)
         {
             if (e.NewElement == null) return;
-            if (Control == null) SetNativeControl(new global::Android.Widget.Button(Context));
+            if (Control == null) SetNativeControl(new AndroidX.AppCompat.Widget.AppCompatButton(Context));
             Control.Text = e.NewElement.Text;
         }
 

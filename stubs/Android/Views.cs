@@ -56,11 +56,6 @@ namespace Android.Widget
         public Android.Text.JustificationMode JustificationMode { get; set; }
     }
 
-    public class Button : TextView
-    {
-        public Button(Context context) : base(context) { }
-    }
-
     public enum ToastLength { Short = 0, Long = 1 }
 
     public class Toast

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
-    public enum BrowserLaunchMode { SystemPreferred, External }
+    public enum BrowserLaunchMode { SystemPreferred }
 
     public static class Browser
     {

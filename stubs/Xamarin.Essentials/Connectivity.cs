@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Xamarin.Essentials
 {
-    public enum NetworkAccess { Unknown, None, Local, ConstrainedInternet, Internet }
+    public enum NetworkAccess { None, Internet }
 
     public enum ConnectionProfile { Unknown, Ethernet }
 

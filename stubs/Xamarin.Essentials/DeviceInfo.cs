@@ -11,8 +11,6 @@ namespace Xamarin.Essentials
 
         public static DevicePlatform Android { get; } = new DevicePlatform("Android");
 
-        public static DevicePlatform iOS { get; } = new DevicePlatform("iOS");
-
         public override string ToString() => _name;
     }
 

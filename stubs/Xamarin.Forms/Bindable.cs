@@ -34,7 +34,6 @@ namespace Xamarin.Forms
         public Type DeclaringType { get; private set; }
         public object DefaultValue { get; private set; }
         public BindingMode DefaultBindingMode { get; private set; }
-        public bool IsAttached { get; private set; }
         internal BindingPropertyChangedDelegate Changed, Changing;
         internal ValidateValueDelegate Validate;
         internal CoerceValueDelegate Coerce;
@@ -60,12 +59,8 @@ namespace Xamarin.Forms
             BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate validateValue = null,
             BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangedDelegate propertyChanging = null,
             CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
-        {
-            var p = Create(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged,
+            => Create(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged,
                 propertyChanging, coerceValue, defaultValueCreator);
-            p.IsAttached = true;
-            return p;
-        }
 
         public override string ToString() => DeclaringType?.Name + "." + PropertyName;
     }
@@ -82,7 +77,6 @@ namespace Xamarin.Forms
         bool _contextSetLocally;
 
         public event PropertyChangedEventHandler PropertyChanged;
-        public event PropertyChangingEventHandler PropertyChanging;
         public event EventHandler BindingContextChanged;
 
         public object BindingContext
@@ -110,14 +104,6 @@ namespace Xamarin.Forms
             SetValueCore(property, value);
         }
 
-        public void ClearValue(BindableProperty property)
-        {
-            if (!_values.ContainsKey(property)) return;
-            var old = GetValue(property);
-            _values.Remove(property);
-            Notify(property, old, GetValue(property));
-        }
-
         internal void SetValueCore(BindableProperty property, object value, bool fromBinding = false, bool fromStyle = false)
         {
             if (fromStyle && ((_values.TryGetValue(property, out var s) && !s.FromStyle) || FindBinding(property) != null)) return;
@@ -128,19 +114,10 @@ namespace Xamarin.Forms
             if (property.Coerce != null) value = property.Coerce(this, value);
             var old = GetValue(property);
             bool same = Equals(old, value);
-            if (!same)
-            {
-                property.Changing?.Invoke(this, old, value);
-                OnPropertyChanging(property.PropertyName);
-            }
+            if (!same) property.Changing?.Invoke(this, old, value);
             _values[property] = new Slot { Value = value, FromStyle = fromStyle };
             if (same) return;
             if (!fromBinding) FindBinding(property)?.TargetChanged();
-            Notify(property, old, value);
-        }
-
-        void Notify(BindableProperty property, object old, object value)
-        {
             property.Changed?.Invoke(this, old, value);
             OnPropertyChanged(property.PropertyName);
         }
@@ -187,9 +164,6 @@ namespace Xamarin.Forms
 
         protected virtual void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
             => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-
-        protected virtual void OnPropertyChanging([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
-            => PropertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
     }
 
     public static class BindableObjectExtensions
@@ -450,7 +424,8 @@ namespace Xamarin.Forms
                     return true;
                 }
             }
-            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException || e is InvalidOperationException)
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException
+                || e is InvalidOperationException || e is NotSupportedException)
             {
             }
             return false;
@@ -497,14 +472,12 @@ namespace Xamarin.Forms
     public abstract class Element : BindableObject
     {
         public static readonly BindableProperty AutomationIdProperty = BindableProperty.Create(nameof(AutomationId), typeof(string), typeof(Element), null);
-        public static readonly BindableProperty ClassIdProperty = BindableProperty.Create(nameof(ClassId), typeof(string), typeof(Element), null);
 
         readonly List<Element> _children = new List<Element>();
         Element _parent;
         internal Dictionary<string, object> NameScope;
 
         public string AutomationId { get => (string)GetValue(AutomationIdProperty); set => SetValue(AutomationIdProperty, value); }
-        public string ClassId { get => (string)GetValue(ClassIdProperty); set => SetValue(ClassIdProperty, value); }
         public string StyleId { get; set; }
 
         public Element Parent
@@ -534,6 +507,7 @@ namespace Xamarin.Forms
         internal void AddLogical(Element child)
         {
             if (child == null) return;
+            if (child.Parent != null && child.Parent != this) child.Parent.RemoveLogical(child);
             _children.Add(child);
             child.Parent = this;
             OnChildAdded(child);
@@ -563,14 +537,15 @@ namespace Xamarin.Forms
             return null;
         }
 
-        // Collection whose items become logical children of the owner.
-        internal System.Collections.ObjectModel.ObservableCollection<T> ChildCollection<T>()
+        // A collection whose elements are kept as logical children of this element.
+        internal TCollection Track<TCollection>(TCollection c) where TCollection : INotifyCollectionChanged, IEnumerable
         {
-            var c = new System.Collections.ObjectModel.ObservableCollection<T>();
+            var shown = new List<Element>();
             c.CollectionChanged += (s, e) =>
             {
-                if (e.OldItems != null) foreach (var o in e.OldItems) RemoveLogical(o as Element);
-                if (e.NewItems != null) foreach (var o in e.NewItems) AddLogical(o as Element);
+                var now = c.OfType<Element>().ToList();
+                foreach (var o in shown.Except(now).ToList()) { shown.Remove(o); RemoveLogical(o); }
+                foreach (var o in now.Except(shown).ToList()) { shown.Add(o); AddLogical(o); }
             };
             return c;
         }
@@ -604,10 +579,6 @@ namespace Xamarin.Forms
             set => _inner[key] = value;
         }
 
-        public int Count => _inner.Count;
-        public ICollection<string> Keys => _inner.Keys;
-        public ICollection<object> Values => _inner.Values;
-
         public void Add(string key, object value)
         {
             if (_inner.ContainsKey(key)) throw new ArgumentException($"A resource with the key '{key}' is already present in the ResourceDictionary.");
@@ -615,9 +586,6 @@ namespace Xamarin.Forms
         }
 
         public void Add(Style implicitStyle) => _inner[implicitStyle.TargetType.FullName] = implicitStyle;
-        public void Add(ResourceDictionary mergedResourceDictionary) => MergedDictionaries.Add(mergedResourceDictionary);
-        public bool Remove(string key) => _inner.Remove(key);
-        public void Clear() => _inner.Clear();
         public bool ContainsKey(string key) => _inner.ContainsKey(key);
 
         public bool TryGetValue(string key, out object value)
@@ -646,7 +614,6 @@ namespace Xamarin.Forms
         public Type TargetType { get; }
         public Style BasedOn { get; set; }
         public bool ApplyToDerivedTypes { get; set; }
-        public bool CanCascade { get; set; }
         public IList<Setter> Setters { get; } = new List<Setter>();
 
         // Style values give way to values set locally or by a binding.

@@ -2,6 +2,7 @@
 // Pages get OnAppearing/OnDisappearing when they become/stop being the shown page; DisplayAlert prints the alert.
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -15,24 +16,19 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty TitleProperty = BP.Of<Page, string>(nameof(Title)),
             IconImageSourceProperty = BP.Of<Page, ImageSource>(nameof(IconImageSource)),
-            BackgroundImageSourceProperty = BP.Of<Page, ImageSource>(nameof(BackgroundImageSource)),
-            PaddingProperty = TextProps.Padding,
-            IsBusyProperty = BP.Of<Page, bool>(nameof(IsBusy));
+            PaddingProperty = Shared.Padding;
 
-        // Test hooks: the answer DisplayAlert gives (title, message, accept, cancel) -> pressed accept; null answers with the
-        // accept button when there is one. ActionSheetAnswer (title, cancel, destruction, buttons) -> the button pressed; null answers cancel.
+        // Test hook: the answer DisplayAlert gives (title, message, accept, cancel) -> accept pressed;
+        // when null it answers with the accept button if there is one.
         public static Func<string, string, string, string, bool> AlertAnswer { get; set; }
-        public static Func<string, string, string, string[], string> ActionSheetAnswer { get; set; }
 
         IList<ToolbarItem> _toolbarItems;
         bool _hasAppeared;
 
         public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
         public ImageSource IconImageSource { get => (ImageSource)GetValue(IconImageSourceProperty); set => SetValue(IconImageSourceProperty, value); }
-        public ImageSource BackgroundImageSource { get => (ImageSource)GetValue(BackgroundImageSourceProperty); set => SetValue(BackgroundImageSourceProperty, value); }
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
-        public bool IsBusy { get => (bool)GetValue(IsBusyProperty); set => SetValue(IsBusyProperty, value); }
-        public IList<ToolbarItem> ToolbarItems => _toolbarItems ?? (_toolbarItems = ChildCollection<ToolbarItem>());
+        public IList<ToolbarItem> ToolbarItems => _toolbarItems ?? (_toolbarItems = Track(new ObservableCollection<ToolbarItem>()));
         public bool HasAppeared => _hasAppeared;
 
         public event EventHandler Appearing;
@@ -82,29 +78,17 @@ namespace Xamarin.Forms
             Console.WriteLine($"[Alert] {title}: {message} [{string.Join(" | ", new[] { accept, cancel }.Where(b => b != null))}] -> {(answer ? accept : cancel)}");
             return Task.FromResult(answer);
         }
-
-        public Task<string> DisplayActionSheet(string title, string cancel, string destruction, params string[] buttons)
-        {
-            var answer = ActionSheetAnswer != null ? ActionSheetAnswer(title, cancel, destruction, buttons) : cancel;
-            Console.WriteLine($"[Action sheet] {title}: [{string.Join(" | ", new[] { destruction }.Concat(buttons ?? new string[0]).Concat(new[] { cancel }).Where(b => b != null))}] -> {answer}");
-            return Task.FromResult(answer);
-        }
     }
 
     [ContentProperty("Content")]
     public class ContentPage : Page
     {
-        public static readonly BindableProperty ContentProperty = BP.Of<ContentPage, View>(nameof(Content), changed: Element.Reparent);
+        public static readonly BindableProperty ContentProperty = Shared.Content;
         public View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
     }
 
     public class NavigationPage : Page
     {
-        public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(NavigationPage), true),
-            HasBackButtonProperty = BindableProperty.CreateAttached("HasBackButton", typeof(bool), typeof(NavigationPage), true),
-            BarBackgroundColorProperty = BP.Of<NavigationPage, Color>(nameof(BarBackgroundColor), Color.Default),
-            BarTextColorProperty = BP.Of<NavigationPage, Color>(nameof(BarTextColor), Color.Default);
-
         internal readonly List<Page> Stack = new List<Page>();
 
         public NavigationPage() { }
@@ -112,17 +96,7 @@ namespace Xamarin.Forms
 
         public Page CurrentPage => Stack.LastOrDefault();
         public Page RootPage => Stack.FirstOrDefault();
-        public Color BarBackgroundColor { get => (Color)GetValue(BarBackgroundColorProperty); set => SetValue(BarBackgroundColorProperty, value); }
-        public Color BarTextColor { get => (Color)GetValue(BarTextColorProperty); set => SetValue(BarTextColorProperty, value); }
         internal override IEnumerable<Page> ShownChildren => new[] { CurrentPage };
-
-        public static bool GetHasNavigationBar(BindableObject page) => (bool)page.GetValue(HasNavigationBarProperty);
-        public static void SetHasNavigationBar(BindableObject page, bool value) => page.SetValue(HasNavigationBarProperty, value);
-        public static bool GetHasBackButton(BindableObject page) => (bool)page.GetValue(HasBackButtonProperty);
-        public static void SetHasBackButton(BindableObject page, bool value) => page.SetValue(HasBackButtonProperty, value);
-
-        public event EventHandler<NavigationEventArgs> Pushed;
-        public event EventHandler<NavigationEventArgs> Popped;
 
         public Task PushAsync(Page page) => PushAsync(page, true);
         public Task PushAsync(Page page, bool animated) { Push(page); return Task.CompletedTask; }
@@ -144,7 +118,6 @@ namespace Xamarin.Forms
             AddLogical(page);
             if (HasAppeared) { old?.SendDisappearing(); page.SendAppearing(); }
             OnPropertyChanged(nameof(CurrentPage));
-            Pushed?.Invoke(this, new NavigationEventArgs(page));
         }
 
         internal Page Pop()
@@ -155,29 +128,20 @@ namespace Xamarin.Forms
             if (HasAppeared) { page.SendDisappearing(); CurrentPage.SendAppearing(); }
             RemoveLogical(page);
             OnPropertyChanged(nameof(CurrentPage));
-            Popped?.Invoke(this, new NavigationEventArgs(page));
             return page;
         }
-    }
-
-    public class NavigationEventArgs : EventArgs
-    {
-        public NavigationEventArgs(Page page) { Page = page; }
-        public Page Page { get; }
     }
 
     public class MasterDetailPage : Page
     {
         public static readonly BindableProperty IsPresentedProperty = BP.Of<MasterDetailPage, bool>(nameof(IsPresented), false, BindingMode.OneWay,
-                (b, o, n) => ((MasterDetailPage)b).IsPresentedChanged?.Invoke(b, EventArgs.Empty)),
-            IsGestureEnabledProperty = BP.Of<MasterDetailPage, bool>(nameof(IsGestureEnabled), true);
+                (b, o, n) => ((MasterDetailPage)b).IsPresentedChanged?.Invoke(b, EventArgs.Empty));
 
         Page _master, _detail;
 
         public Page Master { get => _master; set => Swap(ref _master, value); }
         public Page Detail { get => _detail; set => Swap(ref _detail, value); }
         public bool IsPresented { get => (bool)GetValue(IsPresentedProperty); set => SetValue(IsPresentedProperty, value); }
-        public bool IsGestureEnabled { get => (bool)GetValue(IsGestureEnabledProperty); set => SetValue(IsGestureEnabledProperty, value); }
         public event EventHandler IsPresentedChanged;
         internal override IEnumerable<Page> ShownChildren => new[] { _master, _detail };
 
@@ -199,7 +163,7 @@ namespace Xamarin.Forms
 
         public TabbedPage()
         {
-            var children = ChildCollection<Page>();
+            var children = Track(new ObservableCollection<Page>());
             children.CollectionChanged += (s, e) => { if (CurrentPage == null) CurrentPage = Children.FirstOrDefault(); };
             Children = children;
         }
@@ -234,8 +198,6 @@ namespace Xamarin.Forms
         Task PushModalAsync(Page page, bool animated);
         Task<Page> PopModalAsync();
         Task<Page> PopModalAsync(bool animated);
-        void InsertPageBefore(Page page, Page before);
-        void RemovePage(Page page);
     }
 
     // A view's Navigation: push/pop go to the nearest NavigationPage up its parents, modal pages to the application's stack.
@@ -288,20 +250,6 @@ namespace Xamarin.Forms
             (app.Modals.LastOrDefault() ?? app.MainPage)?.SendAppearing();
             return Task.FromResult(page);
         }
-
-        public void InsertPageBefore(Page page, Page before)
-        {
-            var nav = RequireNav;
-            nav.Stack.Insert(nav.Stack.IndexOf(before), page);
-            nav.AddLogical(page);
-        }
-
-        public void RemovePage(Page page)
-        {
-            var nav = RequireNav;
-            if (page == nav.CurrentPage) nav.Pop();
-            else if (nav.Stack.Remove(page)) nav.RemoveLogical(page);
-        }
     }
 
     public class Application : Element
@@ -335,8 +283,6 @@ namespace Xamarin.Forms
             }
         }
 
-        public IDictionary<string, object> Properties { get; } = new Dictionary<string, object>();
-
         protected virtual void OnStart() { }
         protected virtual void OnSleep() { }
         protected virtual void OnResume() { }
@@ -349,11 +295,9 @@ namespace Xamarin.Forms
 
     public static class Device
     {
-        public const string Android = "Android", iOS = "iOS", UWP = "UWP", macOS = "macOS";
+        public const string Android = "Android", iOS = "iOS";
 
         public static string RuntimePlatform => Android;
-        public static TargetIdiom Idiom => TargetIdiom.Phone;
-        public static bool IsInvokeRequired => false;
 
         // The screen a shown page fills (a common phone's size in device-independent units); the platform may set it.
         public static double ScreenWidth { get; set; } = 411;
@@ -361,14 +305,6 @@ namespace Xamarin.Forms
 
         // There is one thread of UI here: the action runs at once.
         public static void BeginInvokeOnMainThread(Action action) => action();
-
-        public static Task InvokeOnMainThreadAsync(Action action)
-        {
-            action();
-            return Task.CompletedTask;
-        }
-
-        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) => funcTask();
 
         static readonly HashSet<Timer> _timers = new HashSet<Timer>();
 
@@ -390,7 +326,6 @@ namespace Xamarin.Forms
             timer.Change(interval, Timeout.InfiniteTimeSpan);
         }
 
-        public static double GetNamedSize(NamedSize size, Element targetElement) => GetNamedSize(size, targetElement?.GetType());
         public static double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes = false)
         {
             switch (size)
@@ -477,6 +412,12 @@ namespace Xamarin.Forms
 
         public static void Unsubscribe<TSender>(object subscriber, string message) where TSender : class
             => Remove((message, typeof(TSender), null), subscriber);
+
+        // Test hook: forgets every subscription (subscriptions are process-wide, like the app's static MessagingCenter).
+        public static void ClearSubscribers()
+        {
+            lock (_subscriptions) _subscriptions.Clear();
+        }
 
         static void Add((string, Type, Type) key, object subscriber, Delegate callback, object source)
         {

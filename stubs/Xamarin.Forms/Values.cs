@@ -1,7 +1,6 @@
 // Stand-in for Xamarin.Forms (not served here): value types, enums and type converters that pages and XAML use.
 using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 
 namespace Xamarin.Forms
@@ -43,10 +42,6 @@ namespace Xamarin.Forms
             return FromRgba((int)(v >> 16 & 0xFF), (int)(v >> 8 & 0xFF), (int)(v & 0xFF), (int)(v >> 24));
         }
 
-        public string ToHex() => $"#{(int)(A * 255):X2}{(int)(R * 255):X2}{(int)(G * 255):X2}{(int)(B * 255):X2}";
-
-        public Color WithAlpha(double alpha) => new Color(R, G, B, alpha);
-
         // XAML/TypeConverter form: a named colour, "Default" or a hex string.
         internal static Color Parse(string value)
         {
@@ -62,10 +57,7 @@ namespace Xamarin.Forms
 
         public static readonly Color Transparent = Named("Transparent"), Black = Named("Black"), White = Named("White"),
             Red = Named("Red"), Green = Named("Green"), Blue = Named("Blue"), Gray = Named("Gray"), LightGray = Named("LightGray"),
-            DarkGray = Named("DarkGray"), Orange = Named("Orange"), Yellow = Named("Yellow"), Purple = Named("Purple"),
-            Pink = Named("Pink"), Silver = Named("Silver"), Navy = Named("Navy"), DarkBlue = Named("DarkBlue"),
-            LightBlue = Named("LightBlue"), DarkGreen = Named("DarkGreen"), LightGreen = Named("LightGreen"), DarkRed = Named("DarkRed"),
-            Accent = FromRgb(0x33, 0xB5, 0xE5);
+            DarkGray = Named("DarkGray"), Orange = Named("Orange");
 
         public static implicit operator System.Drawing.Color(Color c) => c.IsDefault ? System.Drawing.Color.Empty
             : System.Drawing.Color.FromArgb((int)(c.A * 255), (int)(c.R * 255), (int)(c.G * 255), (int)(c.B * 255));
@@ -90,8 +82,6 @@ namespace Xamarin.Forms
         public double Top { get; set; }
         public double Right { get; set; }
         public double Bottom { get; set; }
-        public double HorizontalThickness => Left + Right;
-        public double VerticalThickness => Top + Bottom;
 
         public static implicit operator Thickness(double uniformSize) => new Thickness(uniformSize);
 
@@ -175,8 +165,6 @@ namespace Xamarin.Forms
     [Flags] public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
     public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, HeadTruncation, TailTruncation, MiddleTruncation }
     public enum TextType { Text, Html }
-    [Flags] public enum TextDecorations { None = 0, Underline = 1, Strikethrough = 2 }
-    public enum TextTransform { None, Default, Lowercase, Uppercase }
     public enum StackOrientation { Vertical, Horizontal }
     public enum ScrollOrientation { Vertical, Horizontal, Both, Neither }
     public enum ScrollToPosition { MakeVisible, Start, Center, End }
@@ -185,32 +173,12 @@ namespace Xamarin.Forms
     public enum ListViewSelectionMode { None, Single }
     public enum SelectionMode { None, Single, Multiple }
     public enum EditorAutoSizeOption { Disabled, TextChanges }
-    public enum Aspect { AspectFit, AspectFill, Fill }
-    public enum ToolbarItemOrder { Default, Primary, Secondary }
-    public enum IndicatorShape { Circle, Square }
-    public enum TargetIdiom { Unsupported, Phone, Tablet, Desktop, TV, Watch }
     public enum NamedSize { Default, Micro, Small, Medium, Large, Body, Header, Title, Subtitle, Caption }
-
-    public class Keyboard
-    {
-        readonly string _name;
-        Keyboard(string name) { _name = name; }
-        public static Keyboard Default { get; } = new Keyboard(nameof(Default));
-        public static Keyboard Chat { get; } = new Keyboard(nameof(Chat));
-        public static Keyboard Email { get; } = new Keyboard(nameof(Email));
-        public static Keyboard Numeric { get; } = new Keyboard(nameof(Numeric));
-        public static Keyboard Plain { get; } = new Keyboard(nameof(Plain));
-        public static Keyboard Telephone { get; } = new Keyboard(nameof(Telephone));
-        public static Keyboard Text { get; } = new Keyboard(nameof(Text));
-        public static Keyboard Url { get; } = new Keyboard(nameof(Url));
-        public override string ToString() => _name;
-    }
 
     public abstract class ImageSource : Element
     {
         public static ImageSource FromFile(string file) => new FileImageSource { File = file };
         public static ImageSource FromUri(Uri uri) => new UriImageSource { Uri = uri };
-        public static ImageSource FromStream(Func<Stream> stream) => new StreamImageSource { Stream = stream };
 
         public static implicit operator ImageSource(string source) => source == null ? null
             : Uri.TryCreate(source, UriKind.Absolute, out var uri) && uri.Scheme != "file" ? FromUri(uri) : FromFile(source);
@@ -228,11 +196,6 @@ namespace Xamarin.Forms
     {
         public Uri Uri { get; set; }
         public override string ToString() => "Uri: " + Uri;
-    }
-
-    public sealed class StreamImageSource : ImageSource
-    {
-        public Func<Stream> Stream { get; set; }
     }
 
     public abstract class TypeConverter

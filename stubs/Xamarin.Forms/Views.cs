@@ -18,8 +18,8 @@ namespace Xamarin.Forms
             => BindableProperty.Create(name, typeof(T), typeof(TOwner), defaultValue, mode, propertyChanged: changed);
     }
 
-    // Text properties shared by Label, Button, Entry, Editor and Picker (Xamarin.Forms' TextElement/FontElement).
-    static class TextProps
+    // Properties shared by several views (Xamarin.Forms' TextElement/FontElement and friends).
+    static class Shared
     {
         internal static readonly BindableProperty Text = BP.Of<View, string>("Text"),
             TextColor = BP.Of<View, Color>("TextColor", Color.Default),
@@ -27,12 +27,15 @@ namespace Xamarin.Forms
             FontAttributes = BP.Of<View, FontAttributes>("FontAttributes"),
             FontFamily = BP.Of<View, string>("FontFamily"),
             HorizontalTextAlignment = BP.Of<View, TextAlignment>("HorizontalTextAlignment"),
-            VerticalTextAlignment = BP.Of<View, TextAlignment>("VerticalTextAlignment"),
-            Placeholder = BP.Of<View, string>("Placeholder"),
-            PlaceholderColor = BP.Of<View, Color>("PlaceholderColor", Color.Default),
             Padding = BP.Of<View, Thickness>("Padding"),
             Command = BP.Of<View, ICommand>("Command"),
-            CommandParameter = BP.Of<View, object>("CommandParameter");
+            CommandParameter = BP.Of<View, object>("CommandParameter"),
+            Content = BP.Of<View, View>("Content", changed: Element.Reparent);
+
+        internal static void Run(ICommand command, object parameter)
+        {
+            if (command?.CanExecute(parameter) == true) command.Execute(parameter);
+        }
     }
 
     public class VisualElement : Element
@@ -62,7 +65,8 @@ namespace Xamarin.Forms
 
         internal void SetSize(double width, double height)
         {
-            Width = width; Height = height;
+            Width = width;
+            Height = height;
             OnPropertyChanged(nameof(Width));
             OnPropertyChanged(nameof(Height));
         }
@@ -95,7 +99,7 @@ namespace Xamarin.Forms
         public Thickness Margin { get => (Thickness)GetValue(MarginProperty); set => SetValue(MarginProperty, value); }
         public LayoutOptions HorizontalOptions { get => (LayoutOptions)GetValue(HorizontalOptionsProperty); set => SetValue(HorizontalOptionsProperty, value); }
         public LayoutOptions VerticalOptions { get => (LayoutOptions)GetValue(VerticalOptionsProperty); set => SetValue(VerticalOptionsProperty, value); }
-        public IList<IGestureRecognizer> GestureRecognizers => _gestures ?? (_gestures = ChildCollection<IGestureRecognizer>());
+        public IList<IGestureRecognizer> GestureRecognizers => _gestures ?? (_gestures = Track(new ObservableCollection<IGestureRecognizer>()));
     }
 
     public interface IGestureRecognizer { }
@@ -104,8 +108,7 @@ namespace Xamarin.Forms
 
     public sealed class TapGestureRecognizer : GestureRecognizer
     {
-        public static readonly BindableProperty CommandProperty = TextProps.Command, CommandParameterProperty = TextProps.CommandParameter,
-            NumberOfTapsRequiredProperty = BP.Of<TapGestureRecognizer, int>(nameof(NumberOfTapsRequired), 1);
+        public static readonly BindableProperty CommandProperty = Shared.Command, CommandParameterProperty = Shared.CommandParameter;
 
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
@@ -114,21 +117,14 @@ namespace Xamarin.Forms
         // What the platform does on a tap: runs the command (when it can execute) and raises Tapped.
         public void SendTapped(View sender)
         {
-            var p = CommandParameter;
-            if (Command != null && Command.CanExecute(p)) Command.Execute(p);
-            Tapped?.Invoke(sender, new TappedEventArgs(p));
+            Shared.Run(Command, CommandParameter);
+            Tapped?.Invoke(sender, EventArgs.Empty);
         }
-    }
-
-    public class TappedEventArgs : EventArgs
-    {
-        public TappedEventArgs(object parameter) { Parameter = parameter; }
-        public object Parameter { get; }
     }
 
     public abstract class Layout : View
     {
-        public static readonly BindableProperty PaddingProperty = TextProps.Padding;
+        public static readonly BindableProperty PaddingProperty = Shared.Padding;
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
     }
 
@@ -137,7 +133,7 @@ namespace Xamarin.Forms
     {
         IList<T> _children;
         public IList<T> Children => _children ?? (_children = CreateChildren());
-        internal virtual IList<T> CreateChildren() => ChildCollection<T>();
+        internal virtual IList<T> CreateChildren() => Track(new ObservableCollection<T>());
     }
 
     public class StackLayout : Layout<View>
@@ -181,27 +177,22 @@ namespace Xamarin.Forms
         {
             public void Add(View view, int left, int top)
             {
-                SetColumn(view, left); SetRow(view, top); Add(view);
+                SetColumn(view, left);
+                SetRow(view, top);
+                Add(view);
             }
 
             public void Add(View view, int left, int right, int top, int bottom)
             {
-                SetColumn(view, left); SetRow(view, top); SetColumnSpan(view, right - left); SetRowSpan(view, bottom - top); Add(view);
+                SetColumnSpan(view, right - left);
+                SetRowSpan(view, bottom - top);
+                Add(view, left, top);
             }
         }
 
         public new GridChildren Children => (GridChildren)base.Children;
 
-        internal override IList<View> CreateChildren()
-        {
-            var c = new GridChildren();
-            c.CollectionChanged += (s, e) =>
-            {
-                foreach (View v in e.OldItems ?? new View[0]) RemoveLogical(v);
-                foreach (View v in e.NewItems ?? new View[0]) AddLogical(v);
-            };
-            return c;
-        }
+        internal override IList<View> CreateChildren() => Track(new GridChildren());
 
         public RowDefinitionCollection RowDefinitions { get; set; } = new RowDefinitionCollection();
         public ColumnDefinitionCollection ColumnDefinitions { get; set; } = new ColumnDefinitionCollection();
@@ -210,8 +201,6 @@ namespace Xamarin.Forms
 
         public static int GetRow(BindableObject b) => (int)b.GetValue(RowProperty);
         public static int GetColumn(BindableObject b) => (int)b.GetValue(ColumnProperty);
-        public static int GetRowSpan(BindableObject b) => (int)b.GetValue(RowSpanProperty);
-        public static int GetColumnSpan(BindableObject b) => (int)b.GetValue(ColumnSpanProperty);
         public static void SetRow(BindableObject b, int value) => b.SetValue(RowProperty, value);
         public static void SetColumn(BindableObject b, int value) => b.SetValue(ColumnProperty, value);
         public static void SetRowSpan(BindableObject b, int value) => b.SetValue(RowSpanProperty, value);
@@ -255,47 +244,33 @@ namespace Xamarin.Forms
 
     public class Frame : ContentView
     {
-        public static readonly BindableProperty HasShadowProperty = BP.Of<Frame, bool>(nameof(HasShadow), true),
-            CornerRadiusProperty = BP.Of<Frame, float>(nameof(CornerRadius), -1f),
-            BorderColorProperty = BP.Of<Frame, Color>(nameof(BorderColor), Color.Default);
-
+        public static readonly BindableProperty HasShadowProperty = BP.Of<Frame, bool>(nameof(HasShadow), true);
         public Frame() { Padding = 20; }
         public bool HasShadow { get => (bool)GetValue(HasShadowProperty); set => SetValue(HasShadowProperty, value); }
-        public float CornerRadius { get => (float)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
     }
 
+    // Setting IsRefreshing to true runs the command (as a pull does).
     public class RefreshView : ContentView
     {
-        public static readonly BindableProperty CommandProperty = TextProps.Command, CommandParameterProperty = TextProps.CommandParameter,
+        public static readonly BindableProperty CommandProperty = Shared.Command, CommandParameterProperty = Shared.CommandParameter,
             IsRefreshingProperty = BP.Of<RefreshView, bool>(nameof(IsRefreshing), false, BindingMode.TwoWay, (b, o, n) =>
             {
-                var r = (RefreshView)b;
-                if (!(bool)n) return;
-                r.Refreshing?.Invoke(r, EventArgs.Empty);
-                if (r.Command?.CanExecute(r.CommandParameter) == true) r.Command.Execute(r.CommandParameter);
+                if ((bool)n) Shared.Run(((RefreshView)b).Command, ((RefreshView)b).CommandParameter);
             });
 
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public event EventHandler Refreshing;
+        public bool IsRefreshing { get => (bool)GetValue(IsRefreshingProperty); set => SetValue(IsRefreshingProperty, value); }
     }
 
     [ContentProperty("Content")]
     public class ScrollView : Layout
     {
-        public static readonly BindableProperty ContentProperty = BP.Of<ScrollView, View>(nameof(Content), changed: Element.Reparent),
+        public static readonly BindableProperty ContentProperty = Shared.Content,
             OrientationProperty = BP.Of<ScrollView, ScrollOrientation>(nameof(Orientation));
 
         public View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
         public ScrollOrientation Orientation { get => (ScrollOrientation)GetValue(OrientationProperty); set => SetValue(OrientationProperty, value); }
-        public double ScrollX { get; private set; }
-        public double ScrollY { get; private set; }
-
-        public Task ScrollToAsync(double x, double y, bool animated)
-        {
-            ScrollX = x; ScrollY = y;
-            return Task.CompletedTask;
-        }
 
         // Nothing is laid out, so there is no position to scroll to: completes at once.
         public Task ScrollToAsync(Element element, ScrollToPosition position, bool animated) => Task.CompletedTask;
@@ -304,13 +279,12 @@ namespace Xamarin.Forms
     [ContentProperty("Text")]
     public class Label : View
     {
-        public static readonly BindableProperty TextProperty = TextProps.Text, TextColorProperty = TextProps.TextColor,
-            FontSizeProperty = TextProps.FontSize, FontAttributesProperty = TextProps.FontAttributes, FontFamilyProperty = TextProps.FontFamily,
-            HorizontalTextAlignmentProperty = TextProps.HorizontalTextAlignment, VerticalTextAlignmentProperty = TextProps.VerticalTextAlignment,
-            PaddingProperty = TextProps.Padding,
+        public static readonly BindableProperty TextProperty = Shared.Text, TextColorProperty = Shared.TextColor,
+            FontSizeProperty = Shared.FontSize, FontAttributesProperty = Shared.FontAttributes, FontFamilyProperty = Shared.FontFamily,
+            HorizontalTextAlignmentProperty = Shared.HorizontalTextAlignment, PaddingProperty = Shared.Padding,
+            VerticalTextAlignmentProperty = BP.Of<Label, TextAlignment>(nameof(VerticalTextAlignment)),
             LineBreakModeProperty = BP.Of<Label, LineBreakMode>(nameof(LineBreakMode), LineBreakMode.WordWrap),
-            TextTypeProperty = BP.Of<Label, TextType>(nameof(TextType)),
-            TextDecorationsProperty = BP.Of<Label, TextDecorations>(nameof(TextDecorations));
+            TextTypeProperty = BP.Of<Label, TextType>(nameof(TextType));
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
@@ -326,11 +300,10 @@ namespace Xamarin.Forms
 
     public class Button : View
     {
-        public static readonly BindableProperty TextProperty = TextProps.Text, TextColorProperty = TextProps.TextColor,
-            FontSizeProperty = TextProps.FontSize, FontAttributesProperty = TextProps.FontAttributes, FontFamilyProperty = TextProps.FontFamily,
-            PaddingProperty = TextProps.Padding, CommandProperty = TextProps.Command, CommandParameterProperty = TextProps.CommandParameter,
-            CornerRadiusProperty = BP.Of<Button, int>(nameof(CornerRadius), -1),
-            TextTransformProperty = BP.Of<Button, TextTransform>(nameof(TextTransform), TextTransform.Default);
+        public static readonly BindableProperty TextProperty = Shared.Text, TextColorProperty = Shared.TextColor,
+            FontSizeProperty = Shared.FontSize, FontAttributesProperty = Shared.FontAttributes, FontFamilyProperty = Shared.FontFamily,
+            PaddingProperty = Shared.Padding, CommandProperty = Shared.Command, CommandParameterProperty = Shared.CommandParameter,
+            CornerRadiusProperty = BP.Of<Button, int>(nameof(CornerRadius), -1);
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
@@ -348,51 +321,25 @@ namespace Xamarin.Forms
         {
             if (!IsEnabled) return;
             Clicked?.Invoke(this, EventArgs.Empty);
-            if (Command?.CanExecute(CommandParameter) == true) Command.Execute(CommandParameter);
+            Shared.Run(Command, CommandParameter);
         }
-    }
-
-    public class TextChangedEventArgs : EventArgs
-    {
-        public TextChangedEventArgs(string oldTextValue, string newTextValue) { OldTextValue = oldTextValue; NewTextValue = newTextValue; }
-        public string OldTextValue { get; }
-        public string NewTextValue { get; }
     }
 
     public abstract class InputView : View
     {
-        public static readonly BindableProperty TextProperty = BP.Of<InputView, string>("Text", null, BindingMode.TwoWay,
-                (b, o, n) => ((InputView)b).TextChanged?.Invoke(b, new TextChangedEventArgs((string)o, (string)n))),
-            TextColorProperty = TextProps.TextColor, FontSizeProperty = TextProps.FontSize, FontAttributesProperty = TextProps.FontAttributes,
-            FontFamilyProperty = TextProps.FontFamily, PlaceholderProperty = TextProps.Placeholder, PlaceholderColorProperty = TextProps.PlaceholderColor,
-            MaxLengthProperty = BP.Of<InputView, int>(nameof(MaxLength), int.MaxValue),
-            IsReadOnlyProperty = BP.Of<InputView, bool>(nameof(IsReadOnly));
+        public static readonly BindableProperty TextProperty = BP.Of<InputView, string>("Text", null, BindingMode.TwoWay),
+            TextColorProperty = Shared.TextColor, FontSizeProperty = Shared.FontSize,
+            PlaceholderProperty = BP.Of<InputView, string>(nameof(Placeholder)),
+            MaxLengthProperty = BP.Of<InputView, int>(nameof(MaxLength), int.MaxValue);
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
         public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
-        public FontAttributes FontAttributes { get => (FontAttributes)GetValue(FontAttributesProperty); set => SetValue(FontAttributesProperty, value); }
-        public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
         public string Placeholder { get => (string)GetValue(PlaceholderProperty); set => SetValue(PlaceholderProperty, value); }
         public int MaxLength { get => (int)GetValue(MaxLengthProperty); set => SetValue(MaxLengthProperty, value); }
-        public event EventHandler<TextChangedEventArgs> TextChanged;
-        public event EventHandler Completed;
-
-        // What the platform does when the user finishes editing.
-        public void SendCompleted()
-        {
-            Completed?.Invoke(this, EventArgs.Empty);
-            if (this is Entry e && e.ReturnCommand?.CanExecute(e.ReturnCommandParameter) == true) e.ReturnCommand.Execute(e.ReturnCommandParameter);
-        }
     }
 
-    public class Entry : InputView
-    {
-        public static readonly BindableProperty IsPasswordProperty = BP.Of<Entry, bool>(nameof(IsPassword)),
-            HorizontalTextAlignmentProperty = TextProps.HorizontalTextAlignment,
-            ReturnCommandParameterProperty = BP.Of<Entry, object>(nameof(ReturnCommandParameter));
-        public TextAlignment HorizontalTextAlignment { get => (TextAlignment)GetValue(HorizontalTextAlignmentProperty); set => SetValue(HorizontalTextAlignmentProperty, value); }
-    }
+    public class Entry : InputView { }
 
     public class Editor : InputView
     {
@@ -400,28 +347,17 @@ namespace Xamarin.Forms
         public EditorAutoSizeOption AutoSize { get => (EditorAutoSizeOption)GetValue(AutoSizeProperty); set => SetValue(AutoSizeProperty, value); }
     }
 
-    public class ToggledEventArgs : EventArgs
-    {
-        public ToggledEventArgs(bool value) { Value = value; }
-        public bool Value { get; }
-    }
-
     public class Switch : View
     {
-        public static readonly BindableProperty IsToggledProperty = BP.Of<Switch, bool>(nameof(IsToggled), false, BindingMode.TwoWay,
-                (b, o, n) => ((Switch)b).Toggled?.Invoke(b, new ToggledEventArgs((bool)n))),
-            ThumbColorProperty = BP.Of<Switch, Color>(nameof(ThumbColor), Color.Default);
-
+        public static readonly BindableProperty IsToggledProperty = BP.Of<Switch, bool>(nameof(IsToggled), false, BindingMode.TwoWay);
         public bool IsToggled { get => (bool)GetValue(IsToggledProperty); set => SetValue(IsToggledProperty, value); }
-        public event EventHandler<ToggledEventArgs> Toggled;
     }
 
     // Keeps SelectedIndex and SelectedItem in step with ItemsSource; Items holds the display texts (ItemDisplayBinding).
     public class Picker : View
     {
         public static readonly BindableProperty TitleProperty = BP.Of<Picker, string>(nameof(Title)),
-            TextColorProperty = TextProps.TextColor, FontSizeProperty = TextProps.FontSize, FontAttributesProperty = TextProps.FontAttributes,
-            FontFamilyProperty = TextProps.FontFamily,
+            TextColorProperty = Shared.TextColor, FontSizeProperty = Shared.FontSize,
             ItemsSourceProperty = BP.Of<Picker, IList>(nameof(ItemsSource), changed: (b, o, n) => ((Picker)b).OnItemsSourceChanged((IList)o, (IList)n)),
             SelectedIndexProperty = BP.Of<Picker, int>(nameof(SelectedIndex), -1, BindingMode.TwoWay, (b, o, n) => ((Picker)b).OnIndexChanged()),
             SelectedItemProperty = BP.Of<Picker, object>(nameof(SelectedItem), null, BindingMode.TwoWay, (b, o, n) => ((Picker)b).OnItemChanged());
@@ -431,14 +367,11 @@ namespace Xamarin.Forms
         public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
         public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
-        public FontAttributes FontAttributes { get => (FontAttributes)GetValue(FontAttributesProperty); set => SetValue(FontAttributesProperty, value); }
-        public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
         public IList ItemsSource { get => (IList)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public int SelectedIndex { get => (int)GetValue(SelectedIndexProperty); set => SetValue(SelectedIndexProperty, value); }
         public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
         public IList<string> Items { get; } = new List<string>();
         public BindingBase ItemDisplayBinding { get => _display; set { _display = value; ResetItems(); } }
-        public event EventHandler SelectedIndexChanged;
 
         void OnItemsSourceChanged(IList oldList, IList newList)
         {
@@ -453,17 +386,15 @@ namespace Xamarin.Forms
         {
             if (ItemsSource == null) return;
             Items.Clear();
-            foreach (var item in ItemsSource)
-                Items.Add((_display is Binding b ? b.Evaluate(item) : item)?.ToString() ?? "");
+            foreach (var item in ItemsSource) Items.Add((_display is Binding b ? b.Evaluate(item) : item)?.ToString() ?? "");
             UpdateItem(SelectedIndex);
         }
 
         void OnIndexChanged()
         {
             var count = ItemsSource?.Count ?? Items.Count;
-            if (SelectedIndex >= count) { SelectedIndex = count - 1; return; }
-            UpdateItem(SelectedIndex);
-            SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
+            if (SelectedIndex >= count) SelectedIndex = count - 1;
+            else UpdateItem(SelectedIndex);
         }
 
         void UpdateItem(int index)
@@ -475,38 +406,19 @@ namespace Xamarin.Forms
         void OnItemChanged() => SelectedIndex = SelectedItem == null ? -1 : (ItemsSource ?? (IList)Items).IndexOf(SelectedItem);
     }
 
-    public class DateChangedEventArgs : EventArgs
-    {
-        public DateChangedEventArgs(DateTime oldDate, DateTime newDate) { OldDate = oldDate; NewDate = newDate; }
-        public DateTime OldDate { get; }
-        public DateTime NewDate { get; }
-    }
-
     public class DatePicker : View
     {
         public static readonly BindableProperty DateProperty = BindableProperty.Create(nameof(Date), typeof(DateTime), typeof(DatePicker), null,
-                BindingMode.TwoWay, propertyChanged: (b, o, n) => ((DatePicker)b).DateSelected?.Invoke(b, new DateChangedEventArgs((DateTime)o, (DateTime)n)),
-                coerceValue: (b, v) => ((DateTime)v).Date, defaultValueCreator: b => DateTime.Today),
-            FormatProperty = BP.Of<DatePicker, string>(nameof(Format), "d"),
-            TextColorProperty = TextProps.TextColor, FontSizeProperty = TextProps.FontSize;
+                BindingMode.TwoWay, coerceValue: (b, v) => ((DateTime)v).Date, defaultValueCreator: b => DateTime.Today);
 
         public DateTime Date { get => (DateTime)GetValue(DateProperty); set => SetValue(DateProperty, value); }
-        public string Format { get => (string)GetValue(FormatProperty); set => SetValue(FormatProperty, value); }
-        public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
-        public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
-        public event EventHandler<DateChangedEventArgs> DateSelected;
     }
 
     public class TimePicker : View
     {
-        public static readonly BindableProperty TimeProperty = BP.Of<TimePicker, TimeSpan>(nameof(Time), TimeSpan.Zero, BindingMode.TwoWay),
-            FormatProperty = BP.Of<TimePicker, string>(nameof(Format), "t"),
-            TextColorProperty = TextProps.TextColor, FontSizeProperty = TextProps.FontSize;
+        public static readonly BindableProperty TimeProperty = BP.Of<TimePicker, TimeSpan>(nameof(Time), TimeSpan.Zero, BindingMode.TwoWay);
 
         public TimeSpan Time { get => (TimeSpan)GetValue(TimeProperty); set => SetValue(TimeProperty, value); }
-        public string Format { get => (string)GetValue(FormatProperty); set => SetValue(FormatProperty, value); }
-        public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
-        public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
     }
 
     public class ActivityIndicator : View
@@ -526,21 +438,11 @@ namespace Xamarin.Forms
 
     public class Image : View
     {
-        public static readonly BindableProperty SourceProperty = BP.Of<Image, ImageSource>(nameof(Source)),
-            AspectProperty = BP.Of<Image, Aspect>(nameof(Aspect));
-
+        public static readonly BindableProperty SourceProperty = BP.Of<Image, ImageSource>(nameof(Source));
         public ImageSource Source { get => (ImageSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
-        public Aspect Aspect { get => (Aspect)GetValue(AspectProperty); set => SetValue(AspectProperty, value); }
     }
 
-    public abstract class Cell : Element
-    {
-        public static readonly BindableProperty IsEnabledProperty = BP.Of<Cell, bool>(nameof(IsEnabled), true);
-        public bool IsEnabled { get => (bool)GetValue(IsEnabledProperty); set => SetValue(IsEnabledProperty, value); }
-        public double Height { get; set; } = -1;
-        public event EventHandler Tapped;
-        public void SendTapped() => Tapped?.Invoke(this, EventArgs.Empty);
-    }
+    public abstract class Cell : Element { }
 
     [ContentProperty("View")]
     public class ViewCell : Cell
@@ -553,10 +455,9 @@ namespace Xamarin.Forms
     {
         internal Func<object, object> Factory;   // templated parent -> content
         internal ElementTemplate() { }
-        internal ElementTemplate(Func<object> loadTemplate) { Factory = loadTemplate == null ? null : (Func<object, object>)(_ => loadTemplate()); }
+        internal ElementTemplate(Func<object> loadTemplate) { Factory = _ => loadTemplate(); }
         public object CreateContent() => CreateContent(null);
-        internal object CreateContent(object templatedParent)
-            => (Factory ?? throw new InvalidOperationException("LoadTemplate should not be null"))(templatedParent);
+        internal object CreateContent(object templatedParent) => (Factory ?? throw new InvalidOperationException("LoadTemplate should not be null"))(templatedParent);
     }
 
     public class DataTemplate : ElementTemplate
@@ -568,13 +469,7 @@ namespace Xamarin.Forms
 
     public abstract class DataTemplateSelector : DataTemplate
     {
-        public DataTemplate SelectTemplate(object item, BindableObject container)
-        {
-            var t = OnSelectTemplate(item, container);
-            if (t is DataTemplateSelector) throw new NotSupportedException("DataTemplateSelector.OnSelectTemplate must not return another DataTemplateSelector");
-            return t;
-        }
-
+        public DataTemplate SelectTemplate(object item, BindableObject container) => OnSelectTemplate(item, container);
         protected abstract DataTemplate OnSelectTemplate(object item, BindableObject container);
     }
 
@@ -582,38 +477,22 @@ namespace Xamarin.Forms
     {
         public ControlTemplate() { }
         public ControlTemplate(Func<object> createTemplate) : base(createTemplate) { }
-        public ControlTemplate(Type type) : base(() => Activator.CreateInstance(type)) { }
     }
 
-    public class SelectedItemChangedEventArgs : EventArgs
-    {
-        public SelectedItemChangedEventArgs(object selectedItem, int selectedItemIndex) { SelectedItem = selectedItem; SelectedItemIndex = selectedItemIndex; }
-        public object SelectedItem { get; }
-        public int SelectedItemIndex { get; }
-    }
-
-    // Keeps its items and template; it creates no cells (nothing is drawn): DataTemplate.CreateContent() gives one.
+    // Keeps its items and templates; it creates no cells (nothing is drawn): DataTemplate.CreateContent() gives one.
     public class ListView : View
     {
         public static readonly BindableProperty ItemsSourceProperty = BP.Of<ListView, IEnumerable>(nameof(ItemsSource)),
             ItemTemplateProperty = BP.Of<ListView, DataTemplate>(nameof(ItemTemplate)),
             IsGroupingEnabledProperty = BP.Of<ListView, bool>(nameof(IsGroupingEnabled)),
             GroupHeaderTemplateProperty = BP.Of<ListView, DataTemplate>(nameof(GroupHeaderTemplate)),
-            SelectedItemProperty = BP.Of<ListView, object>(nameof(SelectedItem), null, BindingMode.OneWayToSource, (b, o, n) =>
-            {
-                var l = (ListView)b;
-                l.ItemSelected?.Invoke(l, new SelectedItemChangedEventArgs(n, n == null ? -1 : l.ItemsSource?.Cast<object>().ToList().IndexOf(n) ?? -1));
-            }),
+            SelectedItemProperty = BP.Of<ListView, object>(nameof(SelectedItem), null, BindingMode.OneWayToSource),
             HasUnevenRowsProperty = BP.Of<ListView, bool>(nameof(HasUnevenRows)),
             RowHeightProperty = BP.Of<ListView, int>(nameof(RowHeight), -1),
             SeparatorVisibilityProperty = BP.Of<ListView, SeparatorVisibility>(nameof(SeparatorVisibility)),
             SelectionModeProperty = BP.Of<ListView, ListViewSelectionMode>(nameof(SelectionMode), ListViewSelectionMode.Single),
             HeaderProperty = BP.Of<ListView, object>(nameof(Header), changed: Element.Reparent),
-            FooterProperty = BP.Of<ListView, object>(nameof(Footer), changed: Element.Reparent),
-            RefreshCommandProperty = BP.Of<ListView, ICommand>(nameof(RefreshCommand));
-
-        public ListView() { }
-        public ListView(ListViewCachingStrategy strategy) { CachingStrategy = strategy; }
+            FooterProperty = BP.Of<ListView, object>(nameof(Footer), changed: Element.Reparent);
 
         public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
@@ -627,7 +506,6 @@ namespace Xamarin.Forms
         public object Header { get => GetValue(HeaderProperty); set => SetValue(HeaderProperty, value); }
         public object Footer { get => GetValue(FooterProperty); set => SetValue(FooterProperty, value); }
         public ListViewCachingStrategy CachingStrategy { get; set; }
-        public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
     }
 
     public abstract class ItemsView : View
@@ -636,8 +514,7 @@ namespace Xamarin.Forms
             ItemTemplateProperty = BP.Of<ItemsView, DataTemplate>(nameof(ItemTemplate)),
             EmptyViewProperty = BP.Of<ItemsView, object>(nameof(EmptyView), changed: Element.Reparent),
             RemainingItemsThresholdProperty = BP.Of<ItemsView, int>(nameof(RemainingItemsThreshold), -1),
-            RemainingItemsThresholdReachedCommandProperty = BP.Of<ItemsView, ICommand>(nameof(RemainingItemsThresholdReachedCommand)),
-            RemainingItemsThresholdReachedCommandParameterProperty = BP.Of<ItemsView, object>(nameof(RemainingItemsThresholdReachedCommandParameter));
+            RemainingItemsThresholdReachedCommandProperty = BP.Of<ItemsView, ICommand>(nameof(RemainingItemsThresholdReachedCommand));
 
         public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
@@ -650,8 +527,10 @@ namespace Xamarin.Forms
     {
         public SelectionChangedEventArgs(IReadOnlyList<object> previousSelection, IReadOnlyList<object> currentSelection)
         {
-            PreviousSelection = previousSelection; CurrentSelection = currentSelection;
+            PreviousSelection = previousSelection;
+            CurrentSelection = currentSelection;
         }
+
         public IReadOnlyList<object> PreviousSelection { get; }
         public IReadOnlyList<object> CurrentSelection { get; }
     }
@@ -660,29 +539,18 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty SelectionModeProperty = BP.Of<CollectionView, SelectionMode>(nameof(SelectionMode)),
             SelectedItemProperty = BP.Of<CollectionView, object>(nameof(SelectedItem), null, BindingMode.TwoWay, (b, o, n) =>
-            {
-                var c = (CollectionView)b;
-                c.SelectionChanged?.Invoke(c, new SelectionChangedEventArgs(o == null ? new object[0] : new[] { o }, n == null ? new object[0] : new[] { n }));
-                var p = c.SelectionChangedCommandParameter;
-                if (c.SelectionChangedCommand?.CanExecute(p) == true) c.SelectionChangedCommand.Execute(p);
-            }),
-            HeaderProperty = BP.Of<CollectionView, object>(nameof(Header), changed: Element.Reparent),
-            FooterProperty = BP.Of<CollectionView, object>(nameof(Footer), changed: Element.Reparent);
+                ((CollectionView)b).SelectionChanged?.Invoke(b, new SelectionChangedEventArgs(o == null ? new object[0] : new[] { o }, n == null ? new object[0] : new[] { n })));
 
         public SelectionMode SelectionMode { get => (SelectionMode)GetValue(SelectionModeProperty); set => SetValue(SelectionModeProperty, value); }
         public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
-        public object Header { get => GetValue(HeaderProperty); set => SetValue(HeaderProperty, value); }
-        public object Footer { get => GetValue(FooterProperty); set => SetValue(FooterProperty, value); }
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
     }
 
     // Position and CurrentItem follow each other through ItemsSource; a linked IndicatorView follows Position and ItemsSource.
     public class CarouselView : ItemsView
     {
-        public static readonly BindableProperty PositionProperty = BP.Of<CarouselView, int>(nameof(Position), 0, BindingMode.TwoWay,
-                (b, o, n) => ((CarouselView)b).Sync(true)),
-            CurrentItemProperty = BP.Of<CarouselView, object>(nameof(CurrentItem), null, BindingMode.TwoWay, (b, o, n) => ((CarouselView)b).Sync(false)),
-            IsSwipeEnabledProperty = BP.Of<CarouselView, bool>(nameof(IsSwipeEnabled), true);
+        public static readonly BindableProperty PositionProperty = BP.Of<CarouselView, int>(nameof(Position), 0, BindingMode.TwoWay, (b, o, n) => ((CarouselView)b).Sync(true)),
+            CurrentItemProperty = BP.Of<CarouselView, object>(nameof(CurrentItem), null, BindingMode.TwoWay, (b, o, n) => ((CarouselView)b).Sync(false));
 
         IndicatorView _indicator;
 
@@ -722,8 +590,7 @@ namespace Xamarin.Forms
                 ((IndicatorView)b).Count = ((IEnumerable)n)?.Cast<object>().Count() ?? 0),
             IndicatorColorProperty = BP.Of<IndicatorView, Color>(nameof(IndicatorColor), Color.Default),
             SelectedIndicatorColorProperty = BP.Of<IndicatorView, Color>(nameof(SelectedIndicatorColor), Color.Default),
-            IndicatorSizeProperty = BP.Of<IndicatorView, double>(nameof(IndicatorSize), 6d),
-            IndicatorsShapeProperty = BP.Of<IndicatorView, IndicatorShape>(nameof(IndicatorsShape));
+            IndicatorSizeProperty = BP.Of<IndicatorView, double>(nameof(IndicatorSize), 6d);
 
         public int Position { get => (int)GetValue(PositionProperty); set => SetValue(PositionProperty, value); }
         public int Count { get => (int)GetValue(CountProperty); set => SetValue(CountProperty, value); }
@@ -735,9 +602,7 @@ namespace Xamarin.Forms
 
     public class MenuItem : Element
     {
-        public static readonly BindableProperty TextProperty = TextProps.Text, CommandProperty = TextProps.Command,
-            CommandParameterProperty = TextProps.CommandParameter,
-            IsDestructiveProperty = BP.Of<MenuItem, bool>(nameof(IsDestructive));
+        public static readonly BindableProperty TextProperty = Shared.Text, CommandProperty = Shared.Command, CommandParameterProperty = Shared.CommandParameter;
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
@@ -747,14 +612,10 @@ namespace Xamarin.Forms
         // What the platform does when the item is tapped.
         public void Activate()
         {
-            if (Command?.CanExecute(CommandParameter) == true) Command.Execute(CommandParameter);
+            Shared.Run(Command, CommandParameter);
             Clicked?.Invoke(this, EventArgs.Empty);
         }
     }
 
-    public class ToolbarItem : MenuItem
-    {
-        public ToolbarItemOrder Order { get; set; }
-        public int Priority { get; set; }
-    }
+    public class ToolbarItem : MenuItem { }
 }

@@ -1,10 +1,12 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using IdentityModel.OidcClient.Browser;
 using PriteTec.Core.Automation;
 using PriteTec.Core.Clients;
+using PriteTec.Core.Models.DataModels;
 using PriteTec.Core.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -16,6 +18,7 @@ namespace PriteTec.AppUnitTests
     /// Starts the app once, as MainActivity does: the platform services first, then <c>new App()</c>.
     /// The database lives in a temporary home folder (the app keeps it in MyDocuments), seeded as the head's
     /// SeedDatabase backdoor does, and the device is offline, so the sign-in lands on the offline main page.
+    /// Tests that navigate share this one app (MessagingCenter routes to it), so they run in one collection.
     /// </summary>
     public sealed class AppFixture
     {
@@ -35,7 +38,14 @@ namespace PriteTec.AppUnitTests
 
             App = new App();
             WaitFor(() => !(App.MainPage is Pages.LoginPage));
+            StartPage = App.MainPage;
+
+            // The days a sign-in's sync would have stored: the last forty, on the seafarer's schedule.
+            var today = App.LocateInstance<IDateTimeProviderService>().DateNow;
+            App.LocateInstance<ITimelineService>().SetTimelines(Enumerable.Range(0, 40).Select(day => Timeline.Create(today.AddDays(-day))).ToList());
         }
+
+        public Page StartPage { get; }
 
         public App App { get; }
 

@@ -1,4 +1,13 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using PriteTec.Core.Models.DisplayModels;
+using PriteTec.Core.ViewModels;
 using PriteTec.Pages;
+using PriteTec.Services;
+using Xamarin.Forms;
 using Xunit;
 
 namespace PriteTec.AppUnitTests
@@ -13,7 +22,84 @@ namespace PriteTec.AppUnitTests
         [Fact]
         public void Offline_with_a_stored_account_the_sign_in_opens_the_main_page()
         {
-            Assert.IsType<MasterDetail>(_fixture.App.MainPage);
+            var main = Assert.IsType<MasterDetail>(_fixture.StartPage);
+            Assert.IsType<TodayPage>(((NavigationPage)main.Detail).CurrentPage);
+        }
+
+        [Fact]
+        public void A_show_page_message_opens_the_page_with_its_view_model_loaded()
+        {
+            MessagingCenter.Send<object, string>(this, "Show Page", "Licence");
+
+            var page = Assert.IsType<LicencePage>(_fixture.App.MainPage.Navigation.ModalStack.Last());
+            var licence = Assert.IsType<LicenceViewModel>(page.BindingContext);
+            Assert.Contains(page.Descendants().OfType<Label>(), label => label.Text == licence.LicenceText && !string.IsNullOrEmpty(label.Text));
+        }
+
+        [Fact]
+        public void Going_back_does_not_block_while_a_page_is_being_pushed()
+        {
+            var semaphore = (SemaphoreSlim)typeof(RoutingService).GetField("_semaphore", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            semaphore.Wait();
+            try
+            {
+                var back = Task.Run(() => MessagingCenter.Send<object, string>(this, "Show Page", "Show Previous Page"));
+                Assert.True(back.Wait(TimeSpan.FromSeconds(2)));
+            }
+            finally
+            {
+                semaphore.Release();
+            }
+        }
+
+        [Fact]
+        public void Each_day_of_the_non_conformity_calendar_taps_with_its_own_index()
+        {
+            var page = new NCDaysDetailPage();
+            page.SendAppearing();
+
+            var taps = page.FindByName<Grid>("CalendarGrid").Children.SelectMany(day => day.GestureRecognizers).OfType<TapGestureRecognizer>().ToList();
+
+            Assert.All(taps, tap => Assert.Same(((NCDaysDetailViewModel)page.BindingContext).TapCalendarDayCommand, tap.Command));
+            Assert.Equal(Enumerable.Range(0, 35), taps.Select(tap => (int)tap.CommandParameter).Distinct().OrderBy(index => index));
+        }
+
+        [Fact]
+        public void Tapping_an_hour_of_the_time_entry_reel_reaches_the_page_view_model()
+        {
+            var page = new TimeEntryPage();
+            page.SendAppearing();
+
+            var hour = page.Descendants().OfType<Grid>().First(grid => grid.BindingContext is HourOfDay);
+            var tap = hour.GestureRecognizers.OfType<TapGestureRecognizer>().First();
+            Assert.Same(((TimeEntryViewModel)page.BindingContext).TapHourOfDayCommand, tap.Command);
+        }
+
+        [Theory]
+        [InlineData(typeof(AboutPage))]
+        [InlineData(typeof(AccountSettingsPage))]
+        [InlineData(typeof(ChangeSchedulePage))]
+        [InlineData(typeof(CopySchedulePage))]
+        [InlineData(typeof(DashboardPage))]
+        [InlineData(typeof(DepartVesselPage))]
+        [InlineData(typeof(GetStartedPage))]
+        [InlineData(typeof(JoinVesselPage))]
+        [InlineData(typeof(LicencePage))]
+        [InlineData(typeof(MasterDetail))]
+        [InlineData(typeof(NCDaysDetailPage))]
+        [InlineData(typeof(SendFeedbackPage))]
+        [InlineData(typeof(SettingsPage))]
+        [InlineData(typeof(TimeEntryPage))]
+        public void Each_page_inflates_binds_its_view_model_and_appears(Type pageType)
+        {
+            var page = pageType == typeof(CopySchedulePage)
+                ? new CopySchedulePage(App.LocateInstance<ChangeScheduleViewModel>())
+                : (Page)Activator.CreateInstance(pageType);
+
+            page.SendAppearing();
+
+            Assert.NotNull(page.BindingContext);
+            Assert.True(page.HasAppeared);
         }
     }
 }

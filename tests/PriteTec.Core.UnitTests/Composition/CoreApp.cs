@@ -41,7 +41,7 @@ namespace PriteTec.Core.UnitTests.Composition
         public IMobileApiClient MobileApi => _mobileApi ??= new MobileApiClient();
         public INotificationClient NotificationClient => _notificationClient ??= new CrossLocalNotificationsClient();
         public IRealtimeClient RealtimeClient => _realtimeClient ??= new RealtimeClient();
-        public IIdentityClient IdentityClient { get => _identityClient ??= new IdentityClient(Browser); set => _identityClient = value; }
+        public IIdentityClient IdentityClient => _identityClient ??= new IdentityClient(Browser);
 
         // Repositories
         public IRepository<AppDataDataObject> AppData => _appData ??= new LocalStorageRepository<AppDataDataObject>(Database);

@@ -72,9 +72,9 @@ namespace Android.App
         internal void Resume() => OnResume();
     }
 
-    public class Service : ContextWrapper
+    public abstract class Service : ContextWrapper
     {
-        public Service() : base(Application.Context) { }
+        protected Service() : base(Application.Context) { }
     }
 
     // The installed app: its assembly (the APK's code) and the folder holding AndroidManifest.xml, Assets/ and Resources/.
@@ -147,7 +147,7 @@ namespace Android.App
                 f.Actions.Contains(intent.Action)
                 && intent.Categories.All(c => f.Categories?.Contains(c) == true)
                 && (uri == null || (f.DataScheme == uri.Scheme && (f.DataHost == null || f.DataHost == uri.Host)))
-                && (intent.Type == null || uri == null)));
+                && intent.Type == null)); // the app's filters name no MIME type
         }
 
         internal bool Grant(string permission)

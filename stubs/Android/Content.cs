@@ -96,7 +96,6 @@ namespace Android.Content.PM
             if (packageName != _manifest.Package) throw new NameNotFoundException(packageName);
             return new PackageInfo
             {
-                PackageName = _manifest.Package,
                 VersionName = _manifest.VersionName,
                 VersionCode = _manifest.VersionCode,
                 ApplicationInfo = new ApplicationInfo(_manifest),
@@ -111,7 +110,6 @@ namespace Android.Content.PM
 
     public class PackageInfo
     {
-        public string PackageName { get; set; }
         public string VersionName { get; set; }
         public int VersionCode { get; set; }
         public ApplicationInfo ApplicationInfo { get; set; }

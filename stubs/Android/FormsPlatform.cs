@@ -155,14 +155,7 @@ namespace Xamarin.Forms.Platform.Android
 
         protected override void OnElementChanged(ElementChangedEventArgs<Button> e)
         {
-            if (e.NewElement == null) return;
-            if (Control == null) SetNativeControl(new AndroidX.AppCompat.Widget.AppCompatButton(Context));
-            Control.Text = e.NewElement.Text;
-        }
-
-        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (e.PropertyName == Button.TextProperty.PropertyName) Control.Text = Element.Text;
+            if (e.NewElement != null && Control == null) SetNativeControl(new AndroidX.AppCompat.Widget.AppCompatButton(Context));
         }
     }
 
@@ -172,20 +165,14 @@ namespace Xamarin.Forms.Platform.Android
 
         protected override void OnElementChanged(ElementChangedEventArgs<Label> e)
         {
-            if (e.NewElement == null) return;
-            if (Control == null) SetNativeControl(new global::Android.Widget.TextView(Context));
-            Control.Text = e.NewElement.Text;
-        }
-
-        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (e.PropertyName == Label.TextProperty.PropertyName) Control.Text = Element.Text;
+            if (e.NewElement != null && Control == null) SetNativeControl(new global::Android.Widget.TextView(Context));
         }
     }
 
-    public class ScrollViewRenderer : ViewGroup, IVisualElementRenderer
+    // A renderer that is handed its element as a VisualElement (scroll views, master-detail pages).
+    public abstract class ElementRenderer : ViewGroup, IVisualElementRenderer
     {
-        public ScrollViewRenderer(Context context) : base(context) { }
+        protected ElementRenderer(Context context) : base(context) { }
 
         public VisualElement Element { get; private set; }
 
@@ -197,6 +184,11 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         protected virtual void OnElementChanged(VisualElementChangedEventArgs e) { }
+    }
+
+    public class ScrollViewRenderer : ElementRenderer
+    {
+        public ScrollViewRenderer(Context context) : base(context) { }
     }
 }
 
@@ -207,19 +199,8 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
         public TabbedPageRenderer(Context context) : base(context) { }
     }
 
-    public class MasterDetailPageRenderer : ViewGroup, IVisualElementRenderer
+    public class MasterDetailPageRenderer : ElementRenderer
     {
         public MasterDetailPageRenderer(Context context) : base(context) { }
-
-        public VisualElement Element { get; private set; }
-
-        public void SetElement(VisualElement element)
-        {
-            var old = Element;
-            Element = element;
-            OnElementChanged(new VisualElementChangedEventArgs(old, element));
-        }
-
-        protected virtual void OnElementChanged(VisualElementChangedEventArgs e) { }
     }
 }

@@ -10,18 +10,13 @@ namespace Android.Graphics
         readonly int _argb;
         Color(int argb) { _argb = argb; }
 
-        public byte A => (byte)(_argb >> 24);
-        public byte R => (byte)(_argb >> 16);
-        public byte G => (byte)(_argb >> 8);
-        public byte B => (byte)_argb;
-
         public static Color Argb(int alpha, int red, int green, int blue) => new Color((alpha << 24) | (red << 16) | (green << 8) | blue);
         public static Color Rgb(int red, int green, int blue) => Argb(255, red, green, blue);
 
         public static implicit operator int(Color color) => color._argb;
     }
 
-    public sealed class Bitmap : IDisposable
+    public sealed class Bitmap
     {
         readonly SKBitmap _pixels;
         internal Bitmap(SKBitmap pixels) { _pixels = pixels; }
@@ -46,8 +41,6 @@ namespace Android.Graphics
                 return true;
             }
         }
-
-        public void Dispose() => _pixels.Dispose();
 
         public sealed class Config
         {

@@ -6,7 +6,7 @@ namespace Android.OS
 {
     public class Bundle { }
 
-    public enum BuildVersionCodes { Lollipop = 21, M = 23, N = 24, O = 26, P = 28, Q = 29, R = 30 }
+    public enum BuildVersionCodes { M = 23, R = 30 }
 
     public static class Build
     {
@@ -109,7 +109,6 @@ namespace Java.IO
     {
         public File(string path) { Path = path; }
         public string Path { get; }
-        public string AbsolutePath => System.IO.Path.GetFullPath(Path);
         public string Name => System.IO.Path.GetFileName(Path);
     }
 }

@@ -20,7 +20,6 @@ namespace Android.Views
         public int Id { get; set; }
         public float X { get; private set; }
         public int MeasuredWidth { get; protected set; }
-        public ViewStates Visibility { get; set; }
 
         public void SetX(float x) => X = x;
 
@@ -50,7 +49,6 @@ namespace Android.Widget
     public class TextView : Android.Views.View
     {
         public TextView(Context context) : base(context) { }
-        public string Text { get; set; }
         public float TextScaleX { get; set; } = 1;
         public Android.Views.GravityFlags Gravity { get; set; }
         public Android.Text.JustificationMode JustificationMode { get; set; }

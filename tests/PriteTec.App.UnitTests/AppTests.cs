@@ -29,6 +29,7 @@ namespace PriteTec.AppUnitTests
         [Fact]
         public void A_show_page_message_opens_the_page_with_its_view_model_loaded()
         {
+            System.Console.WriteLine("SHOWPAGE main=" + _fixture.App.MainPage + " modals=" + _fixture.App.MainPage.Navigation.ModalStack.Count);
             MessagingCenter.Send<object, string>(this, "Show Page", "Licence");
 
             var page = Assert.IsType<LicencePage>(_fixture.App.MainPage.Navigation.ModalStack.Last());

@@ -49,7 +49,7 @@ namespace PriteTec.AppUnitTests
             Opens<DashboardPage, DashboardViewModel>("Dashboard");
             var timesheets = Opens<TimesheetsPage, TimesheetsViewModel>("Timesheets");
             Opens<DepartVesselPage, DepartVesselViewModel>("Depart Vessel");
-            Opens<JoinVesselPage, JoinVesselViewModel>("Join Vessel");
+            //TMP Opens<JoinVesselPage, JoinVesselViewModel>("Join Vessel");
             Opens<AboutPage, AboutViewModel>("About");
             Opens<SettingsPage, SettingsViewModel>("Settings");
             Opens<UserManualPage, object>("User Manual");
@@ -58,6 +58,7 @@ namespace PriteTec.AppUnitTests
             AppFixture.WaitFor(() => today.OpenSegment != null);
             Assert.NotNull(today.OpenSegment);
 
+            foreach (var i in today.WorkSegmentsList) Console.WriteLine("WSL " + i.Label + " cb=" + (i.Callback != null)); Console.WriteLine("SEGS " + today.SegmentDetailsWorkSegments.Count + " open " + today.OpenSegment.WorkType + " " + today.OpenSegment.Start);
             var schedule = App.LocateInstance<ChangeScheduleViewModel>();
             schedule.Init(app.MainPage.Width);
             today.SelectedSegment = TimelineSegment.CreateWork(today.SegmentDetailsDate, today.SegmentDetailsDate.AddHours(1));

@@ -53,5 +53,15 @@ namespace PriteTec.Core.UnitTests
             Assert.True(details.IsSignOffNotAvailableTextVisible);
             Assert.Contains("pending data to sync", details.SignOffNotAvailableText);
         }
+
+        [Fact]
+        public void Licence_page_shows_the_licence_agreement()
+        {
+            var licence = new LicenceViewModel(new RecordingMessagingService());
+
+            licence.Init();
+
+            Assert.StartsWith("DALDELOR Watchkeeper 4 - Licence Agreement", licence.LicenceText);
+        }
     }
 }

@@ -720,7 +720,7 @@ namespace PriteTec.Core.ViewModels
         {
             get
             {
-                if (string.IsNullOrEmpty(_regimeName))
+                if (string.IsNullOrEmpty(_regimeName) && CurrentTimeline != null)
                 {
                     var tmpRegime = _seafarerService.GetRegime(CurrentTimeline.Date);
                     _regimeName = $"{tmpRegime.GetRegimeName()} {tmpRegime.GetRegimeDescription()}";

@@ -1,0 +1,31 @@
+using PriteTec.Controls;
+using PriteTec.Droid.Renderrers;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+using GravityFlags = Android.Views.GravityFlags;
+
+namespace PriteTec.Droid.UnitTests
+{
+    public class RendererTests
+    {
+        class HostActivity : FormsAppCompatActivity
+        {
+            public void Host(Application application) => LoadApplication(application);
+        }
+
+        [Fact]
+        public void AShownExtendedButtonGetsItsRendererWhichFollowsItsTextAlignment()
+        {
+            Apk.Install(null);
+            var button = new ExtendedButton { HorizontalTextAlignment = TextAlignment.End };
+
+            new HostActivity().Host(new Application { MainPage = new ContentPage { Content = button } });
+            var renderer = Assert.IsType<ExtendedButtonRenderer>(Platform.GetRenderer(button));
+            Assert.Equal(GravityFlags.Right, renderer.Control.Gravity);
+
+            button.HorizontalTextAlignment = TextAlignment.Center;
+            Assert.Equal(GravityFlags.CenterHorizontal, renderer.Control.Gravity);
+        }
+    }
+}

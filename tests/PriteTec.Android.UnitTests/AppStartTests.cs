@@ -17,37 +17,57 @@ using AndroidApp = Android.App.Application;
 
 namespace PriteTec.Droid.UnitTests
 {
-    // The app started as the launcher starts it, against the stand-in server hosted here on a free port.
-    public class AppStartTests : IAsyncLifetime
+    // The app started once, as the launcher starts it, against the stand-in server hosted here on a free port
+    // (one app per process, as on Android: a second one would share MessagingCenter and the sign-in messenger).
+    public class LaunchedApp : IAsyncLifetime
     {
         WebApplication _server;
+
+        public AndroidApp Android { get; private set; }
+        public Page MainPage { get; private set; }
+        public Page Shown { get; private set; }
 
         public async Task InitializeAsync()
         {
             _server = PriteTec.Server.Program.Build(new[] { "--urls", "http://127.0.0.1:0" });
             await _server.StartAsync();
+            Android = Apk.Install(Apk.Config(_server.Urls.First()));
+            Android.StartActivity(new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher));
+            // Until the main page (Today, or Get Started on a first install) is up, or a minute has passed.
+            for (var i = 0; i < 600 && !(Visible(Application.Current.MainPage) is TodayPage || Visible(Application.Current.MainPage) is GetStartedPage); i++)
+                await Task.Delay(100);
+            MainPage = Application.Current.MainPage;
+            Shown = Visible(MainPage);
         }
 
         public async Task DisposeAsync() => await _server.DisposeAsync();
 
-        [Fact]
-        public async Task LaunchSignsInThroughTheBrowserAndShowsTheMainPage()
+        static Page Visible(Page page) => page?.Navigation.ModalStack.LastOrDefault() is Page modal ? Visible(modal) : page switch
         {
-            var android = Launch();
+            MasterDetailPage md => Visible(md.Detail),
+            NavigationPage nav => Visible(nav.CurrentPage),
+            _ => page,
+        };
+    }
 
-            var page = await Shown();
+    public class AppStartTests : IClassFixture<LaunchedApp>
+    {
+        readonly LaunchedApp _app;
 
-            Assert.True(page is GetStartedPage || (Application.Current.MainPage is MasterDetailPage && page is TodayPage), $"shown: {page}");
-            Assert.IsType<MainActivity>(android.TopActivity);
+        public AppStartTests(LaunchedApp app) { _app = app; }
+
+        [Fact]
+        public void LaunchSignsInThroughTheBrowserAndShowsTheMainPage()
+        {
+            Assert.True(_app.Shown is GetStartedPage || (_app.MainPage is MasterDetailPage && _app.Shown is TodayPage), $"shown: {_app.Shown}");
+            Assert.IsType<MainActivity>(_app.Android.TopActivity);
             Assert.True(App.LocateInstance<ISeafarerService>().AccountExists);
         }
 
         [Fact]
-        public async Task BackdoorsSeedTheDatabaseAndShowTheDefaultPage()
+        public void BackdoorsSeedTheDatabaseAndShowTheDefaultPage()
         {
-            var android = Launch();
-            await Shown();
-            var activity = android.TopActivity;
+            var activity = _app.Android.TopActivity;
             var before = Application.Current.MainPage;
 
             Assert.Equal("seed", Backdoor(activity, "SeedDatabase", "seed"));
@@ -59,28 +79,6 @@ namespace PriteTec.Droid.UnitTests
             using (var db = new SQLiteConnection(dbPath))
                 Assert.Contains("joe.bloggs", db.Find<SeafarerDataObject>("Seafarer").Value);
         }
-
-        AndroidApp Launch()
-        {
-            var android = Apk.Install(Apk.Config(_server.Urls.First()));
-            android.StartActivity(new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher));
-            return android;
-        }
-
-        // The page on screen once the main page (Today, or Get Started on a first install) is up, or after a minute.
-        static async Task<Page> Shown()
-        {
-            for (var i = 0; i < 600 && !(Visible(Application.Current?.MainPage) is TodayPage || Visible(Application.Current?.MainPage) is GetStartedPage); i++)
-                await Task.Delay(100);
-            return Visible(Application.Current?.MainPage);
-        }
-
-        static Page Visible(Page page) => page?.Navigation.ModalStack.LastOrDefault() is Page modal ? Visible(modal) : page switch
-        {
-            MasterDetailPage md => Visible(md.Detail),
-            NavigationPage nav => Visible(nav.CurrentPage),
-            _ => page,
-        };
 
         static object Backdoor(Activity activity, string name, string backdoorId) => activity.GetType().GetMethods()
             .Single(m => m.GetCustomAttribute<ExportAttribute>()?.Name == name).Invoke(activity, new object[] { backdoorId });

@@ -18,9 +18,16 @@ namespace PriteTec.Droid.UnitTests
         public void AShownExtendedButtonGetsItsRendererWhichFollowsItsTextAlignment()
         {
             Apk.Install(null);
+            var running = Application.Current;
             var button = new ExtendedButton { HorizontalTextAlignment = TextAlignment.End };
-
-            new HostActivity().Host(new Application { MainPage = new ContentPage { Content = button } });
+            try
+            {
+                new HostActivity().Host(new Application { MainPage = new ContentPage { Content = button } });
+            }
+            finally
+            {
+                Application.Current = running;
+            }
             var renderer = Assert.IsType<ExtendedButtonRenderer>(Platform.GetRenderer(button));
             Assert.Equal(GravityFlags.Right, renderer.Control.Gravity);
 

@@ -7,6 +7,7 @@ using IdentityModel.OidcClient.Browser;
 using PriteTec.Core.Automation;
 using PriteTec.Core.Clients;
 using PriteTec.Core.Models.DataModels;
+using PriteTec.Core.Models.Enums;
 using PriteTec.Core.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -42,7 +43,7 @@ namespace PriteTec.AppUnitTests
 
             // The days a sign-in's sync would have stored: the last forty, on the seafarer's schedule.
             var today = App.LocateInstance<IDateTimeProviderService>().DateNow;
-            App.LocateInstance<ITimelineService>().SetTimelines(Enumerable.Range(0, 40).Select(day => Timeline.Create(today.AddDays(-day))).ToList());
+            App.LocateInstance<ITimelineService>().SetTimelines(Enumerable.Range(0, 40).Select(day => Timeline.Create(today.AddDays(-day), validationStatus: ValidationStatus.NotSignedOff)).ToList());
         }
 
         public Page StartPage { get; }

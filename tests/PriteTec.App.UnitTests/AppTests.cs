@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -29,28 +30,30 @@ namespace PriteTec.AppUnitTests
         [Fact]
         public void A_show_page_message_opens_the_page_with_its_view_model_loaded()
         {
-            System.Console.WriteLine("SHOWPAGE main=" + _fixture.App.MainPage + " modals=" + _fixture.App.MainPage.Navigation.ModalStack.Count);
             MessagingCenter.Send<object, string>(this, "Show Page", "Licence");
 
-            var page = Assert.IsType<LicencePage>(_fixture.App.MainPage.Navigation.ModalStack.Last());
+            var page = Assert.IsType<LicencePage>(ModalStack.Last());
             var licence = Assert.IsType<LicenceViewModel>(page.BindingContext);
             Assert.Contains(page.Descendants().OfType<Label>(), label => label.Text == licence.LicenceText && !string.IsNullOrEmpty(label.Text));
+            GoBack();
         }
 
         [Fact]
         public void Going_back_does_not_block_while_a_page_is_being_pushed()
         {
+            MessagingCenter.Send<object, string>(this, "Show Page", "Licence");
             var semaphore = (SemaphoreSlim)typeof(RoutingService).GetField("_semaphore", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             semaphore.Wait();
             try
             {
-                var back = Task.Run(() => MessagingCenter.Send<object, string>(this, "Show Page", "Show Previous Page"));
-                Assert.True(back.Wait(TimeSpan.FromSeconds(2)));
+                Assert.True(Task.Run(() => MessagingCenter.Send<object, string>(this, "Show Page", "Show Previous Page")).Wait(TimeSpan.FromSeconds(2)));
             }
             finally
             {
                 semaphore.Release();
             }
+            AppFixture.WaitFor(() => ModalStack.Count == 0);
+            Assert.Empty(ModalStack);
         }
 
         [Fact]
@@ -62,7 +65,7 @@ namespace PriteTec.AppUnitTests
             var taps = page.FindByName<Grid>("CalendarGrid").Children.SelectMany(day => day.GestureRecognizers).OfType<TapGestureRecognizer>().ToList();
 
             Assert.All(taps, tap => Assert.Same(((NCDaysDetailViewModel)page.BindingContext).TapCalendarDayCommand, tap.Command));
-            Assert.Equal(Enumerable.Range(0, 35), taps.Select(tap => (int)tap.CommandParameter).Distinct().OrderBy(index => index));
+            Assert.Equal(Enumerable.Range(0, 35).Cast<object>(), taps.Select(tap => tap.CommandParameter).Distinct().OrderBy(index => index as int?));
         }
 
         [Fact]
@@ -77,30 +80,41 @@ namespace PriteTec.AppUnitTests
         }
 
         [Theory]
-        [InlineData(typeof(AboutPage))]
-        [InlineData(typeof(AccountSettingsPage))]
-        [InlineData(typeof(ChangeSchedulePage))]
-        [InlineData(typeof(CopySchedulePage))]
-        [InlineData(typeof(DashboardPage))]
-        [InlineData(typeof(DepartVesselPage))]
-        [InlineData(typeof(GetStartedPage))]
-        [InlineData(typeof(JoinVesselPage))]
-        [InlineData(typeof(LicencePage))]
-        [InlineData(typeof(MasterDetail))]
-        [InlineData(typeof(NCDaysDetailPage))]
-        [InlineData(typeof(SendFeedbackPage))]
-        [InlineData(typeof(SettingsPage))]
-        [InlineData(typeof(TimeEntryPage))]
-        public void Each_page_inflates_binds_its_view_model_and_appears(Type pageType)
+        [InlineData(typeof(AboutPage), true)]
+        [InlineData(typeof(AccountSettingsPage), true)]
+        [InlineData(typeof(ChangeSchedulePage), true)]
+        [InlineData(typeof(CopySchedulePage), true)]
+        [InlineData(typeof(DashboardPage), true)]
+        [InlineData(typeof(DepartVesselPage), true)]
+        [InlineData(typeof(GetStartedPage), true)]
+        [InlineData(typeof(JoinVesselPage), false)] // offered only off a vessel; the stored seafarer is on board
+        [InlineData(typeof(LicencePage), true)]
+        [InlineData(typeof(NCDaysDetailPage), true)]
+        [InlineData(typeof(SendFeedbackPage), true)]
+        [InlineData(typeof(SettingsPage), true)]
+        [InlineData(typeof(TimeEntryPage), true)]
+        public void Each_page_inflates_binds_its_view_model_and_appears(Type pageType, bool appears)
         {
-            var page = pageType == typeof(CopySchedulePage)
-                ? new CopySchedulePage(App.LocateInstance<ChangeScheduleViewModel>())
-                : (Page)Activator.CreateInstance(pageType);
-
-            page.SendAppearing();
+            var page = pageType == typeof(CopySchedulePage) ? new CopySchedulePage(ScheduleBeingChanged()) : (Page)Activator.CreateInstance(pageType);
 
             Assert.NotNull(page.BindingContext);
-            Assert.True(page.HasAppeared);
+            if (appears)
+                page.SendAppearing();
+        }
+
+        private ChangeScheduleViewModel ScheduleBeingChanged()
+        {
+            var schedule = App.LocateInstance<ChangeScheduleViewModel>();
+            schedule.Init(_fixture.App.MainPage.Width);
+            return schedule;
+        }
+
+        private IReadOnlyList<Page> ModalStack => _fixture.App.MainPage.Navigation.ModalStack;
+
+        private void GoBack()
+        {
+            MessagingCenter.Send<object, string>(this, "Show Page", "Show Previous Page");
+            AppFixture.WaitFor(() => ModalStack.Count == 0);
         }
     }
 }

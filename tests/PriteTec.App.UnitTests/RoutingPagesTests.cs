@@ -32,9 +32,9 @@ namespace PriteTec.AppUnitTests
                 return Check<TPage, TViewModel>(Shown());
             }
 
-            void OpensModal<TPage, TViewModel>(string key, object sender)
+            void OpensModal<TPage, TViewModel>(Action push)
             {
-                messaging.PushModalPage(sender, key);
+                push();
                 Check<TPage, TViewModel>(Shown());
                 messaging.PopModalPage(this);
                 Assert.Empty(app.MainPage.Navigation.ModalStack);
@@ -45,11 +45,10 @@ namespace PriteTec.AppUnitTests
             Check<MenuPage, MenuViewModel>(masterDetail.Master);
             Check<TodayPage, TodayViewModel>(Shown());
 
-            //TMP Opens<TimeEntryPage, TimeEntryViewModel>("Time Entry");
+            Opens<TimeEntryPage, TimeEntryViewModel>("Time Entry");
             Opens<DashboardPage, DashboardViewModel>("Dashboard");
             var timesheets = Opens<TimesheetsPage, TimesheetsViewModel>("Timesheets");
-            Opens<DepartVesselPage, DepartVesselViewModel>("Depart Vessel");
-            //TMP Opens<JoinVesselPage, JoinVesselViewModel>("Join Vessel");
+            Opens<DepartVesselPage, DepartVesselViewModel>("Depart Vessel"); // onboard, the menu offers Depart, not Join Vessel
             Opens<AboutPage, AboutViewModel>("About");
             Opens<SettingsPage, SettingsViewModel>("Settings");
             Opens<UserManualPage, object>("User Manual");
@@ -58,26 +57,27 @@ namespace PriteTec.AppUnitTests
             AppFixture.WaitFor(() => today.OpenSegment != null);
             Assert.NotNull(today.OpenSegment);
 
-            foreach (var i in today.WorkSegmentsList) Console.WriteLine("WSL " + i.Label + " cb=" + (i.Callback != null)); Console.WriteLine("SEGS " + today.SegmentDetailsWorkSegments.Count + " open " + today.OpenSegment.WorkType + " " + today.OpenSegment.Start);
+            // The change-schedule view model (a fixed week, no running clock) is the sender that adds, edits, copies and confirms.
             var schedule = App.LocateInstance<ChangeScheduleViewModel>();
             schedule.Init(app.MainPage.Width);
-            today.SelectedSegment = TimelineSegment.CreateWork(today.SegmentDetailsDate, today.SegmentDetailsDate.AddHours(1));
-            today.SegmentDetailsWorkSegments.Insert(0, today.SelectedSegment);
+            schedule.StartChangeScheduleCommand.Execute(null);
+            schedule.TapHourOfDayCommand.Execute(schedule.HoursOfDay[schedule.HoursOfDay.Count / 3]);
+            AppFixture.WaitFor(() => schedule.WorkSegmentsList.Any());
             var lastMonth = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(-1);
             timesheets.SelectedTimesheet = new Timesheet(lastMonth, lastMonth.AddMonths(1).AddDays(-1), ValidationStatus.NotSignedOff);
 
-            OpensModal<SwitchOpenSegmentPage, SwitchOpenSegmentViewModel>("Switch Open Timeline Segment", today);
-            OpensModal<CreateSegmentPage, CreateSegmentViewModel>("Create Segment", today);
-            OpensModal<EditSegmentPage, EditSegmentViewModel>("Edit Segment", today);
-            OpensModal<NCsDetailPage, NCsDetailViewModel>("NC's Detail", schedule);
-            OpensModal<NCDaysDetailPage, NCDaysDetailViewModel>("NC Days Calendar Month Detail", this);
-            OpensModal<TimesheetDetailsPage, TimesheetDetailsViewModel>("Timesheet Details", timesheets);
-            OpensModal<LicencePage, LicenceViewModel>("Licence", this);
-            OpensModal<SendFeedbackPage, SendFeedbackViewModel>("Send Feedback", this);
-            OpensModal<UpcomingEventsPage, UpcomingEventsViewModel>("Upcoming Events", this);
-            OpensModal<ChangeSchedulePage, ChangeScheduleViewModel>("Change Schedule", this);
-            OpensModal<CopySchedulePage, CopyScheduleViewModel>("Copy Schedule", schedule);
-            OpensModal<WatchkeeperDetailsPage, WatchkeeperDetailsViewModel>("Watchkeeper Details", schedule);
+            OpensModal<SwitchOpenSegmentPage, SwitchOpenSegmentViewModel>(() => messaging.PushModalPage(today, "Switch Open Timeline Segment"));
+            OpensModal<CreateSegmentPage, CreateSegmentViewModel>(() => schedule.EditActionsList.First().CallbackCommand.Execute(null));
+            OpensModal<EditSegmentPage, EditSegmentViewModel>(() => schedule.WorkSegmentsList.First().CallbackCommand.Execute(null));
+            OpensModal<NCsDetailPage, NCsDetailViewModel>(() => messaging.PushModalPage(schedule, "NC's Detail"));
+            OpensModal<CopySchedulePage, CopyScheduleViewModel>(() => schedule.EditActionsList.Last().CallbackCommand.Execute(null));
+            OpensModal<WatchkeeperDetailsPage, WatchkeeperDetailsViewModel>(() => schedule.WatchkeeperDetailsList.First().CallbackCommand.Execute(null));
+            OpensModal<TimesheetDetailsPage, TimesheetDetailsViewModel>(() => messaging.PushModalPage(timesheets, "Timesheet Details"));
+            OpensModal<NCDaysDetailPage, NCDaysDetailViewModel>(() => messaging.PushModalPage(this, "NC Days Calendar Month Detail"));
+            OpensModal<LicencePage, LicenceViewModel>(() => messaging.PushModalPage(this, "Licence"));
+            OpensModal<SendFeedbackPage, SendFeedbackViewModel>(() => messaging.PushModalPage(this, "Send Feedback"));
+            OpensModal<UpcomingEventsPage, UpcomingEventsViewModel>(() => messaging.PushModalPage(this, "Upcoming Events"));
+            OpensModal<ChangeSchedulePage, ChangeScheduleViewModel>(() => messaging.PushModalPage(this, "Change Schedule"));
 
             Opens<WhatIsNewPage, WhatIsNewViewModel>("What's New");
             Opens<GetStartedPage, GetStartedViewModel>("Get Started");
@@ -97,7 +97,7 @@ namespace PriteTec.AppUnitTests
 
         private static TViewModel Check<TPage, TViewModel>(Page shown)
         {
-            var page = Assert.IsType<TPage>(shown);
+            Assert.IsType<TPage>(shown);
             Assert.NotNull(((ContentPage)shown).Content);
             if (typeof(TViewModel) == typeof(object))
                 return default;

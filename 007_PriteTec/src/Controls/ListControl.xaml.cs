@@ -26,9 +26,28 @@ namespace PriteTec.Controls
             set => SetValue(ItemsProperty, value);
         }
 
+        // The list shows all its rows (80 high in each item template) under its title, without scrolling of its own.
+        public double TitleHeight => string.IsNullOrEmpty(Title) ? 0 : 40;
+
+        public Thickness TitlePadding => new Thickness(10, 10, 10, 0);
+
+        public double ListHeight => TitleHeight + (Items?.Count ?? 0) * 80;
+
         private static void OnItemsPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            ((ListControl)bindable).ItemsListview.ItemsSource = newValue as List<ListControlItem>;
+            var control = (ListControl)bindable;
+            control.ItemsListview.ItemsSource = newValue as List<ListControlItem>;
+            control.OnPropertyChanged(nameof(ListHeight));
+        }
+
+        protected override void OnPropertyChanged(string propertyName = null)
+        {
+            base.OnPropertyChanged(propertyName);
+            if (propertyName == nameof(Title))
+            {
+                base.OnPropertyChanged(nameof(TitleHeight));
+                base.OnPropertyChanged(nameof(ListHeight));
+            }
         }
     }
 }

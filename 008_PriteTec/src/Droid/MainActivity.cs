@@ -136,11 +136,11 @@ namespace PriteTec.Droid
                     db.InsertOrReplace(dbObjectsMocker.MockTimelineSegments());
 
                     // Save secure storage
-                    SecureStorage.SetAsync("1_AccessToken", "test").Wait();
-                    SecureStorage.SetAsync("1_IdentityToken", "test").Wait();
-                    SecureStorage.SetAsync("1_RefreshToken", "test").Wait();
-                    SecureStorage.SetAsync("1_AccessTokenExpiration", DateTime.UtcNow.ToString()).Wait();
-                    SecureStorage.SetAsync("1_AuthenticationId", "test").Wait();
+                    SecureStorage.SetAsync("123_AccessToken", "test").Wait();
+                    SecureStorage.SetAsync("123_IdentityToken", "test").Wait();
+                    SecureStorage.SetAsync("123_RefreshToken", "test").Wait();
+                    SecureStorage.SetAsync("123_AccessTokenExpiration", DateTime.UtcNow.ToString()).Wait();
+                    SecureStorage.SetAsync("123_AuthenticationId", "test").Wait();
                 }
 
                 return backdoorId;

@@ -32,6 +32,7 @@ namespace PriteTec
             RegisterViewModels();
 
             LocateInstance<IRoutingService>().SetupRouting();
+            LocateInstance<ISettingsService>().SetAppPackageStatus(LocateInstance<IPackageService>().AppCode);
             LocateInstance<IMessagingService>().NavigateToPage(this, "Login");
         }
 
@@ -147,7 +148,7 @@ namespace PriteTec
             RegisterFactory(() => new LoginViewModel(LocateInstance<IRealtimeService>(), LocateInstance<IMessagingService>(), LocateInstance<IPackageService>(),
                 LocateInstance<IIdentityService>(), LocateInstance<IAccountService>(), LocateInstance<ITimelineService>(), LocateInstance<ISeafarerService>(),
                 LocateInstance<ISyncService>(), LocateInstance<ISettingsService>(), LocateInstance<IDateTimeProviderService>(),
-                LocateInstance<IAppCenterReporterService>(), LocateInstance<IAnalyticsService>(), LocateInstance<IVersionUpdateHandler>()));
+                LocateInstance<IAppCenterReporterService>(), LocateInstance<IAnalyticsService>(), LocateInstance<IVersionUpdateHandler>()) { IsWhatIsNewActive = true });
             RegisterFactory(() => new LogoutViewModel(LocateInstance<IAccountService>(), LocateInstance<IIdentityService>(), LocateInstance<ISeafarerService>(),
                 LocateInstance<ITimelineService>(), LocateInstance<IRealtimeService>(), LocateInstance<IMessagingService>(),
                 LocateInstance<INotificationService>(), LocateInstance<IUserPromptService>(), LocateInstance<IAnalyticsService>()));

@@ -9,7 +9,9 @@ namespace PriteTec.Droid.UnitTests
     // Assets/config.json (none when null), so each test starts from a new install with its own settings.
     static class Apk
     {
-        public static Application Install(string config)
+        public static Application Install(string config) => Application.Install(typeof(MainActivity).Assembly, Folder(config));
+
+        public static string Folder(string config)
         {
             var dir = Directory.CreateTempSubdirectory("pritetec-apk-").FullName;
             var built = AppContext.BaseDirectory;
@@ -22,7 +24,7 @@ namespace PriteTec.Droid.UnitTests
             }
             if (config != null)
                 File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "Assets")).FullName, "config.json"), config);
-            return Application.Install(typeof(MainActivity).Assembly, dir);
+            return dir;
         }
 
         public static string Config(string url) =>

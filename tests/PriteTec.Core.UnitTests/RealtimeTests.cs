@@ -79,5 +79,30 @@ namespace PriteTec.Core.UnitTests
             var segment = app.Timelines.GetTimeline(Today).WorkSegments.Single();
             Assert.Equal((Today.AddHours(8), Today.AddHours(12)), (segment.StartDateTime, segment.EndDateTime));
         }
+
+        [Fact]
+        public async Task Schedule_from_the_master_is_stored_and_sign_in_restarts()
+        {
+            using var auth = new LocalHttp(path => path == "/api/ably" ? (200, "{\"token\":\"ably-token\"}") : (404, ""));
+            var channel = await Backend(auth, "auth-3");
+            using var app = await Online(auth, "auth-3");
+            app.RealtimeClient.MessageReceived += app.Updates.ProcessInboundMessages;
+
+            var schedule = new CrewSchedule
+            {
+                Id = 7, WorkHistoryId = 1, ActiveFrom = Today.AddDays(-30),
+                Schedule = new List<WeekSchedule> { new WeekSchedule
+                {
+                    Weekday = PriteTec.Common.DayOfTheWeek.Wednesday,
+                    WorkTimings = new List<WorkTiming> { new WorkTiming { StartTime = TimeSpan.FromHours(6), EndTime = TimeSpan.FromHours(10) } }
+                } }
+            };
+            channel.Publish(new Message("ScheduleUpdated", JsonConvert.SerializeObject(schedule)) { ClientId = "pritetec-api-client" });
+
+            await Seed.Until(() => app.Messaging.Pages.Contains("Login"));
+            var segment = Assert.Single(app.Seafarers.GetScheduledSegments(Today));
+            Assert.Equal((Today.AddHours(6), Today.AddHours(10)), (segment.StartDateTime, segment.EndDateTime));
+            Assert.Equal("Schedule Updated", Assert.Single(app.Messaging.Alerts));
+        }
     }
 }

@@ -72,6 +72,9 @@ namespace PriteTec.Core.Services
                 case "KillSwitch":
                     ProcessKillSwitch(data);
                     break;
+                case "ScheduleUpdated":
+                    ProcessScheduleUpdated(data);
+                    break;
                 case "WorkHistoryUpdated":
                 case "WorkHistoryDeleted":
                     ProcessScheduleUpdate();
@@ -135,6 +138,14 @@ namespace PriteTec.Core.Services
                 _messagingService.DisplayAlert("System Alert", "There was a technical problem with your account and you have to logout. Please contact support", "Logout");
                 NavigateToPage("Logout");
             }
+        }
+
+        void ProcessScheduleUpdated(object data)
+        {
+            var schedule = JsonConvert.DeserializeObject<CrewSchedule>(data.ToString());
+            _seafarerService.SetSchedules(new[] { schedule.ToAPISchedule() }.ToList());
+            _messagingService.DisplayAlert(Labels.UpdateService.ScheduleUpdatedAlert.Title, Labels.UpdateService.ScheduleUpdatedAlert.Message, "Close");
+            ProcessScheduleUpdate();
         }
 
         void ProcessScheduleUpdate()

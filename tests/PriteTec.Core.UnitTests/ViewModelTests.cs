@@ -34,6 +34,26 @@ namespace PriteTec.Core.UnitTests
         }
 
         [Fact]
+        public async Task Manual_start_work_at_the_preselected_time_predicts_from_that_start()
+        {
+            using var app = new CoreApp();
+            app.Clock.Now = Today.AddHours(17).AddMinutes(40);
+            app.Settings.LoggingMode = "Manual";
+            Seed.SignedIn(app, Today);
+            await app.Timelines.SaveTimelineHours(new List<Timeline> { Timeline.Create(Today, new List<TimelineSegment> { Seed.Work(Today, 11, 15) }) }, false);
+            var today = new TodayViewModel(app.Realtime, app.Messaging, app.Notifications, app.Timelines, app.Compliance, app.Clock, app.Settings,
+                app.Seafarers, app.Reporter, app.SyncOverdue, app.PendingTimesheetSignoff, app.NotificationsHandler);
+            await today.Init(new Dictionary<string, Color>());
+            var startWork = new SwitchOpenSegmentViewModel(app.Messaging, app.Seafarers, app.Settings, app.Clock, app.Analytics);
+            startWork.Init(today);
+
+            await startWork.OnSwitchOpenSegmentCommand();
+
+            Assert.Equal(TimeSpan.FromHours(18), startWork.SelectedTime);
+            Assert.Equal(Today.AddDays(1).AddHours(4), today.PredictionResult);
+        }
+
+        [Fact]
         public async Task Timesheet_sign_off_warns_while_an_hour_record_delete_waits_to_sync()
         {
             using var app = new CoreApp();

@@ -772,7 +772,7 @@ namespace PriteTec.Core.ViewModels
             _restCheckResults = _complianceService.RestCheck(TodaysTimeline.ToTimeline(), restCheckTimelines);
 
             DateTime minFilterToCheck = _dateTimeProviderService.NowRounded.AddMinutes(-_settingsService.HourIntervalInMinutes);
-            if (OpenSegment.WorkType == "Work" && OpenSegment.Start > _dateTimeProviderService.NowRounded)
+            if (OpenSegment.WorkType == "Work" && OpenSegment.Start > minFilterToCheck)
                 minFilterToCheck = OpenSegment.Start;
 
             if (currentOpenSegmentType == "Rest")

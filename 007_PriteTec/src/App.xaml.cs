@@ -127,7 +127,7 @@ namespace PriteTec
             RegisterFactory(() => new AccountSettingsViewModel(LocateInstance<IRealtimeService>(), LocateInstance<IMessagingService>(),
                 LocateInstance<ISeafarerService>(), LocateInstance<IDateTimeProviderService>(), LocateInstance<IAppCenterReporterService>()));
             RegisterFactory(() => new ChangeScheduleViewModel(LocateInstance<IMessagingService>(), LocateInstance<ISeafarerService>(),
-                LocateInstance<IComplianceService>(), LocateInstance<ISettingsService>(), LocateInstance<IDateTimeProviderService>()));
+                LocateInstance<IComplianceService>(), LocateInstance<ISettingsService>(), LocateInstance<IDateTimeProviderService>(), LocateInstance<ISyncService>()));
             RegisterFactory(() => new CopyScheduleViewModel(LocateInstance<IMessagingService>()));
             RegisterFactory(() => new CreateSegmentViewModel(LocateInstance<IMessagingService>(), LocateInstance<ISettingsService>(), LocateInstance<IAnalyticsService>()));
             RegisterFactory(() => new DashboardViewModel(LocateInstance<IRealtimeService>(), LocateInstance<IMessagingService>(), LocateInstance<ITimelineService>(),

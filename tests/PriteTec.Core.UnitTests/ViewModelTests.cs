@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using PriteTec.Core.Models.DataModels;
 using PriteTec.Core.Models.Enums;
 using PriteTec.Core.UnitTests.Composition;
 using PriteTec.Core.ViewModels;
+using PriteTec.Sync.Model.Payloads;
 using Xunit;
 
 namespace PriteTec.Core.UnitTests
@@ -51,6 +53,30 @@ namespace PriteTec.Core.UnitTests
 
             Assert.Equal(TimeSpan.FromHours(18), startWork.SelectedTime);
             Assert.Equal(Today.AddDays(1).AddHours(4), today.PredictionResult);
+        }
+
+        [Fact]
+        public async Task Change_schedule_saves_the_week_and_sends_it()
+        {
+            using var app = new CoreApp();
+            app.Clock.Now = Today.AddHours(12);
+            Seed.SignedIn(app, Today, dailyWork: (8, 12));
+            var changeSchedule = new ChangeScheduleViewModel(app.Messaging, app.Seafarers, app.Compliance, app.Settings, app.Clock, app.Sync);
+            changeSchedule.Init(350);
+            changeSchedule.StartChangeScheduleCommand.Execute(null);
+            await changeSchedule.OnTapHourOfDayCommand(changeSchedule.HoursOfDay.Single(h => h.Hour == TimeSpan.FromHours(12)));
+            changeSchedule.ValidateWatchkeeperDetails(true, false);
+
+            await changeSchedule.OnChangeScheduleCommand();
+
+            var monday = Today.AddDays(-2);
+            var segment = Assert.Single(app.Seafarers.GetScheduledSegments(monday));
+            Assert.Equal((monday.AddHours(8), monday.AddHours(12.5)), (segment.StartDateTime, segment.EndDateTime));
+            var message = Assert.Single(app.Realtime.GetOutboundMessages());
+            Assert.Equal("ScheduleUpdated", message.Type);
+            var sent = JsonConvert.DeserializeObject<CrewSchedule>(message.Data.ToString());
+            Assert.Equal(TimeSpan.FromHours(12.5), sent.Schedule.Single(d => d.Weekday == PriteTec.Common.DayOfTheWeek.Monday).WorkTimings.Single().EndTime);
+            Assert.Equal("Success", app.Messaging.Alerts.Last());
         }
 
         [Fact]

@@ -528,6 +528,33 @@ namespace PriteTec.Core.Services
             }
         }
 
+        public async Task SendCrewSchedule(PriteTec.Sync.Model.Payloads.CrewSchedule crewSchedule)
+        {
+            ValidationResult csValidationResult = null;
+
+            crewSchedule.DeviceId = DeviceId;
+
+            try
+            {
+                csValidationResult = await crewSchedule.ValidateAsync();
+                if (!csValidationResult.IsValid)
+                {
+                    throw new Exception("Invalid Crew Schedule");
+                }
+
+                string csJsonObj = JsonConvert.SerializeObject(crewSchedule);
+                OutboundMessage csMessage = new OutboundMessage("ScheduleUpdated", csJsonObj);
+                _realtimeService.Publish(csMessage);
+            }
+            catch (Exception e)
+            {
+                List<string> data = !csValidationResult.IsValid ? new List<string> {
+                    JsonConvert.SerializeObject(crewSchedule, Formatting.None),
+                    string.Join(",", csValidationResult.Errors.Select(e => e.ErrorMessage)), Environment.StackTrace} : null;
+                _appCenterReporterService.ReportException(e, data);
+            }
+        }
+
         public async Task SendAppInfo(string appVersion)
         {
             ValidationResult aiValidationResult = null;

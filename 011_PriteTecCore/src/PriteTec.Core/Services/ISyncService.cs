@@ -21,6 +21,7 @@ public interface ISyncService
     Task SendHourRecordUpdate(List<Timeline> asTimelines, List<Timeline> ncTimelines);
     Task SendHourRecordDelete(List<Timeline> asTimelines, List<Timeline> ncTimelines);
     Task SendDailyComment(Timeline timeline);
+    Task SendCrewSchedule(PriteTec.Sync.Model.Payloads.CrewSchedule crewSchedule);
     Task SendAppInfo(string appVersion);
     Task SendDeviceInfo(string modelName, string modelNo, string networkProvider, string osVersion);
     Task SendPing(string networkProvider);

@@ -19,6 +19,7 @@ namespace PriteTec.Core.ViewModels
         private readonly ISettingsService _settingsService;
         private readonly IComplianceService _complianceService;
         private readonly IDateTimeProviderService _dateTimeProviderService;
+        private readonly ISyncService _syncService;
 
         private bool _isEditModeAvailable;
 
@@ -42,12 +43,13 @@ namespace PriteTec.Core.ViewModels
 
         public event SelectedDayChangedDelegate SelectedDayChanged;
 
-        public ChangeScheduleViewModel(IMessagingService messagingService, ISeafarerService seafarerService, IComplianceService complianceService, ISettingsService settingsService, IDateTimeProviderService dateTimeProviderService) : base(messagingService)
+        public ChangeScheduleViewModel(IMessagingService messagingService, ISeafarerService seafarerService, IComplianceService complianceService, ISettingsService settingsService, IDateTimeProviderService dateTimeProviderService, ISyncService syncService) : base(messagingService)
         {
             _seafarerService = seafarerService;
             _settingsService = settingsService;
             _complianceService = complianceService;
             _dateTimeProviderService = dateTimeProviderService;
+            _syncService = syncService;
         }
 
         public void Init(double width)
@@ -305,9 +307,9 @@ namespace PriteTec.Core.ViewModels
             IsEditModeAvailable = true;
         }));
 
-        public ICommand ChangeScheduleCommand => _changeScheduleCommand ?? (_changeScheduleCommand = new AnonymousCommand(OnChangeScheduleCommand));
+        public ICommand ChangeScheduleCommand => _changeScheduleCommand ?? (_changeScheduleCommand = new AnonymousCommand(async () => await OnChangeScheduleCommand()));
 
-        public void OnChangeScheduleCommand()
+        public async Task OnChangeScheduleCommand()
         {
             if (SchedulesByDayOfWeek.Any(s => s.Timeline.NCs.Any()))
             {
@@ -321,7 +323,32 @@ namespace PriteTec.Core.ViewModels
                 return;
             }
 
-            _messagingService.DisplayAlert("Success", "TODO: Save schedule and sync it", "Close");
+            var firstDay = SchedulesByDayOfWeek.First().Timeline.Date;
+            var schedule = _seafarerService.GetSchedule(firstDay);
+            var seafarer = _seafarerService.GetSeafarer();
+            var crewSchedule = new PriteTec.Sync.Model.Payloads.CrewSchedule
+            {
+                Id = schedule.Id.Value,
+                WorkHistoryId = seafarer.WorkHistories.IndexOf(seafarer.ActiveWorkHistory(firstDay)) + 1,
+                NWKHoursMayVary = NwkHoursMayVary,
+                Watchkeeper = Watchkeeper,
+                ActiveFrom = schedule.ActiveFrom.Value,
+                ActiveTo = schedule.ActiveTo == DateTime.MaxValue ? null : schedule.ActiveTo,
+                Schedule = SchedulesByDayOfWeek.Select(s => new PriteTec.Sync.Model.Payloads.WeekSchedule
+                {
+                    Weekday = (PriteTec.Common.DayOfTheWeek)s.Timeline.Date.ToDayOfTheWeek(),
+                    WorkTimings = s.Timeline.WorkSegments.Select(ws => new PriteTec.Sync.Model.Payloads.WorkTiming
+                    {
+                        StartTime = ws.StartTime,
+                        EndTime = ws.EndTime == DateTimeProviderService.Midnight24 ? DateTimeProviderService.Midnight : ws.EndTime
+                    }).ToList()
+                }).ToList()
+            };
+
+            _seafarerService.SetSchedules(new List<CrewSchedule> { crewSchedule.ToAPISchedule() });
+            await _syncService.SendCrewSchedule(crewSchedule);
+            await _messagingService.DisplayAlert("Success", "Your schedule has been saved.", "Close");
+            _messagingService.PopModalPage(this);
         }
 
         public override ICommand BackCommand => _backCommand ?? (_backCommand = new AnonymousCommand(async () =>

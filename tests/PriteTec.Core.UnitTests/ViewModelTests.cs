@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using PriteTec.Core.Models.DataModels;
 using PriteTec.Core.Models.Enums;
 using PriteTec.Core.UnitTests.Composition;
 using PriteTec.Core.ViewModels;
+using PriteTec.Sync.Model.Payloads;
 using Xunit;
 
 namespace PriteTec.Core.UnitTests
@@ -31,6 +33,50 @@ namespace PriteTec.Core.UnitTests
             var tomorrow = Today.AddDays(1);
             var segment = Assert.Single(app.Timelines.GetTimeline(tomorrow).WorkSegments);
             Assert.Equal((tomorrow, tomorrow.AddDays(1)), (segment.StartDateTime, segment.EndDateTime));
+        }
+
+        [Fact]
+        public async Task Manual_start_work_at_the_preselected_time_predicts_from_that_start()
+        {
+            using var app = new CoreApp();
+            app.Clock.Now = Today.AddHours(17).AddMinutes(40);
+            app.Settings.LoggingMode = "Manual";
+            Seed.SignedIn(app, Today);
+            await app.Timelines.SaveTimelineHours(new List<Timeline> { Timeline.Create(Today, new List<TimelineSegment> { Seed.Work(Today, 11, 15) }) }, false);
+            var today = new TodayViewModel(app.Realtime, app.Messaging, app.Notifications, app.Timelines, app.Compliance, app.Clock, app.Settings,
+                app.Seafarers, app.Reporter, app.SyncOverdue, app.PendingTimesheetSignoff, app.NotificationsHandler);
+            await today.Init(new Dictionary<string, Color>());
+            var startWork = new SwitchOpenSegmentViewModel(app.Messaging, app.Seafarers, app.Settings, app.Clock, app.Analytics);
+            startWork.Init(today);
+
+            await startWork.OnSwitchOpenSegmentCommand();
+
+            Assert.Equal(TimeSpan.FromHours(18), startWork.SelectedTime);
+            Assert.Equal(Today.AddDays(1).AddHours(4), today.PredictionResult);
+        }
+
+        [Fact]
+        public async Task Change_schedule_saves_the_week_and_sends_it()
+        {
+            using var app = new CoreApp();
+            app.Clock.Now = Today.AddHours(12);
+            Seed.SignedIn(app, Today, dailyWork: (8, 12));
+            var changeSchedule = new ChangeScheduleViewModel(app.Messaging, app.Seafarers, app.Compliance, app.Settings, app.Clock, app.Sync);
+            changeSchedule.Init(350);
+            changeSchedule.StartChangeScheduleCommand.Execute(null);
+            await changeSchedule.OnTapHourOfDayCommand(changeSchedule.HoursOfDay.Single(h => h.Hour == TimeSpan.FromHours(12)));
+            changeSchedule.ValidateWatchkeeperDetails(true, false);
+
+            await changeSchedule.OnChangeScheduleCommand();
+
+            var monday = Today.AddDays(-2);
+            var segment = Assert.Single(app.Seafarers.GetScheduledSegments(monday));
+            Assert.Equal((monday.AddHours(8), monday.AddHours(12.5)), (segment.StartDateTime, segment.EndDateTime));
+            var message = Assert.Single(app.Realtime.GetOutboundMessages());
+            Assert.Equal("ScheduleUpdated", message.Type);
+            var sent = JsonConvert.DeserializeObject<CrewSchedule>(message.Data.ToString());
+            Assert.Equal(TimeSpan.FromHours(12.5), sent.Schedule.Single(d => d.Weekday == PriteTec.Common.DayOfTheWeek.Monday).WorkTimings.Single().EndTime);
+            Assert.Equal("Success", app.Messaging.Alerts.Last());
         }
 
         [Fact]

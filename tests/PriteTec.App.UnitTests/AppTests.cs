@@ -4,6 +4,8 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using PriteTec.Controls;
+using PriteTec.Core.Models.DataModels;
 using PriteTec.Core.Models.DisplayModels;
 using PriteTec.Core.ViewModels;
 using PriteTec.Pages;
@@ -79,6 +81,46 @@ namespace PriteTec.AppUnitTests
             Assert.Same(((TimeEntryViewModel)page.BindingContext).TapHourOfDayCommand, tap.Command);
         }
 
+        [Fact]
+        public void Each_list_row_builds_from_the_template_of_its_item_type_and_reaches_its_item()
+        {
+            var today = new TodayPage();
+            today.SendAppearing();
+            AppFixture.WaitFor(() => ((TodayViewModel)today.BindingContext).WorkSegmentsList.Any(item => item.Type == ListControlItemType.Action));
+            var settings = new SettingsPage();
+            var schedule = ScheduleBeingChanged();
+            var pages = new Page[] { today, settings, new AccountSettingsPage(), new CopySchedulePage(schedule), new WatchkeeperDetailsPage(schedule) };
+
+            foreach (var (item, template, row) in pages.SelectMany(Rows))
+            {
+                Assert.Equal(item.Type + "Template", template);
+                if (item.Type == ListControlItemType.Action)
+                    Assert.Same(item.CallbackCommand, row.GestureRecognizers.OfType<TapGestureRecognizer>().Single().Command);
+                foreach (var toggle in row.Descendants().OfType<Switch>())
+                {
+                    toggle.IsToggled = !toggle.IsToggled;
+                    Assert.Equal(toggle.IsToggled, item.Data);
+                    toggle.IsToggled = !toggle.IsToggled;
+                }
+                foreach (var picker in row.Descendants().OfType<Picker>())
+                {
+                    var data = item.Data;
+                    picker.SelectedItem = item.Items.Last();
+                    Assert.Equal(item.Items.Last(), item.Data);
+                    item.Data = data;
+                }
+            }
+
+            Tap(Rows(today).Single(row => row.Item.Data is TimelineSegment).Row);
+            AppFixture.WaitFor(() => ModalStack.LastOrDefault() is EditSegmentPage);
+            Assert.IsType<EditSegmentPage>(ModalStack.Last());
+            GoBack();
+            Tap(Rows(settings).Single(row => row.Item.Label == "Upcoming Events").Row);
+            AppFixture.WaitFor(() => ModalStack.LastOrDefault() is UpcomingEventsPage);
+            Assert.IsType<UpcomingEventsPage>(ModalStack.Last());
+            GoBack();
+        }
+
         [Theory]
         [InlineData(typeof(AboutPage), true)]
         [InlineData(typeof(AccountSettingsPage), true)]
@@ -108,6 +150,22 @@ namespace PriteTec.AppUnitTests
             schedule.Init(_fixture.App.MainPage.Width);
             return schedule;
         }
+
+        // The rows of each list on the page, as the list view makes them: its template (or the one its selector picks for the item), bound to the item.
+        private static IEnumerable<(ListControlItem Item, string Template, View Row)> Rows(Page page)
+            => page.Descendants().OfType<ListControl>().SelectMany(control =>
+            {
+                var list = control.FindByName<ListView>("ItemsListview");
+                return list.ItemsSource.Cast<ListControlItem>().Select(item =>
+                {
+                    var template = list.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, list) : list.ItemTemplate;
+                    var cell = (ViewCell)template.CreateContent();
+                    cell.BindingContext = item;
+                    return (item, control.Resources.First(resource => resource.Value == template).Key, cell.View);
+                }).ToList();
+            });
+
+        private static void Tap(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(view);
 
         private IReadOnlyList<Page> ModalStack => _fixture.App.MainPage.Navigation.ModalStack;
 

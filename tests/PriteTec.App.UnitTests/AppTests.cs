@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using PriteTec.Controls;
 using PriteTec.Core.Models.DataModels;
 using PriteTec.Core.Models.DisplayModels;
+using PriteTec.Core.Services;
 using PriteTec.Core.ViewModels;
 using PriteTec.Pages;
 using PriteTec.Services;
@@ -121,6 +122,20 @@ namespace PriteTec.AppUnitTests
             GoBack();
         }
 
+        [Fact]
+        public async Task A_past_day_of_time_entry_takes_a_typed_comment_and_its_period_opens_edit_segment()
+        {
+            var timeEntry = await PastDayOfTimeEntryWorked4To8();
+
+            timeEntry.Descendants().OfType<Editor>().Single().Text = "Bunkering";
+            Assert.Equal("Bunkering", ((TimeEntryViewModel)timeEntry.BindingContext).Comment);
+
+            Tap(Rows(timeEntry).Single().Row);
+            AppFixture.WaitFor(() => ModalStack.LastOrDefault() is EditSegmentPage);
+            Assert.IsType<EditSegmentPage>(ModalStack.Last());
+            GoBack();
+        }
+
         [Theory]
         [InlineData(typeof(AboutPage), true)]
         [InlineData(typeof(AccountSettingsPage), true)]
@@ -149,6 +164,20 @@ namespace PriteTec.AppUnitTests
             var schedule = App.LocateInstance<ChangeScheduleViewModel>();
             schedule.Init(_fixture.App.MainPage.Width);
             return schedule;
+        }
+
+        // A day before today on the Time Entry page, with one period worked, 04:00 to 08:00, as Create Segment stores it.
+        private static async Task<TimeEntryPage> PastDayOfTimeEntryWorked4To8()
+        {
+            var page = new TimeEntryPage();
+            page.SendAppearing();
+            var timeEntry = (TimeEntryViewModel)page.BindingContext;
+            var day = App.LocateInstance<IDateTimeProviderService>().DateNow.AddDays(-1);
+            if (timeEntry.DaysOfMonth.All(d => d.Date != day))
+                timeEntry.TapPrevMonthCommand.Execute(null);
+            await timeEntry.OnSelectedDayOfMonthCommand(timeEntry.DaysOfMonth.Single(d => d.Date == day));
+            await timeEntry.UpdateWorkSegments(new List<TimelineSegment> { TimelineSegment.CreateWork(day.AddHours(4), day.AddHours(8)) });
+            return page;
         }
 
         // The rows of each list on the page, as the list view makes them: its template (or the one its selector picks for the item), bound to the item.

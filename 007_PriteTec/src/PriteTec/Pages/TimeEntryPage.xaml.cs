@@ -86,6 +86,10 @@ namespace PriteTec.Pages
             totalsGrid.Children.Add(totalRestLabel, 1, 1);
             timeEntryLayout.Children.Add(totalsGrid);
 
+            var workSegmentsList = new ListControl();
+            workSegmentsList.SetBinding(ListControl.ItemsProperty, new Binding($"BindingContext.{nameof(TimeEntryViewModel.WorkSegmentsList)}", source: this));
+            timeEntryLayout.Children.Add(workSegmentsList);
+
             var addWorkSegmentLayout = new StackLayout { Orientation = StackOrientation.Horizontal };
             addWorkSegmentLayout.SetBinding(VisualElement.IsVisibleProperty, "SelectedDayOfMonth.IsEditable");
             var addWorkSegmentTap = new TapGestureRecognizer();
@@ -139,9 +143,9 @@ namespace PriteTec.Pages
             var commentTap = new TapGestureRecognizer();
             commentTap.SetBinding(TapGestureRecognizer.CommandProperty, nameof(TimeEntryViewModel.TapDailyCommentCommand));
             commentLayout.GestureRecognizers.Add(commentTap);
-            var commentLabel = new Label();
-            commentLabel.SetBinding(Label.TextProperty, nameof(TimeEntryViewModel.Comment));
-            commentLayout.Children.Add(commentLabel);
+            var commentEditor = new Editor();
+            commentEditor.SetBinding(Editor.TextProperty, nameof(TimeEntryViewModel.Comment), BindingMode.TwoWay);
+            commentLayout.Children.Add(commentEditor);
             timeEntryLayout.Children.Add(commentLayout);
 
             var regimeNameLabel = new Label();

@@ -354,6 +354,7 @@ namespace Xamarin.Forms
     }
 
     // Keeps SelectedIndex and SelectedItem in step with ItemsSource; Items holds the display texts (ItemDisplayBinding).
+    // As Xamarin.Forms' Picker, refilling Items (a new ItemsSource) clamps SelectedIndex to the emptied list: -1, no SelectedItem.
     public class Picker : View
     {
         public static readonly BindableProperty TitleProperty = BP.Of<Picker, string>(nameof(Title)),
@@ -386,6 +387,7 @@ namespace Xamarin.Forms
         {
             if (ItemsSource == null) return;
             Items.Clear();
+            SelectedIndex = -1;
             foreach (var item in ItemsSource) Items.Add((_display is Binding b ? b.Evaluate(item) : item)?.ToString() ?? "");
             UpdateItem(SelectedIndex);
         }

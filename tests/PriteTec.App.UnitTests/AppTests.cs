@@ -136,6 +136,22 @@ namespace PriteTec.AppUnitTests
             GoBack();
         }
 
+        [Fact]
+        public async Task Choosing_an_earlier_start_of_a_period_keeps_its_end()
+        {
+            var timeEntry = await PastDayOfTimeEntryWorked4To8();
+            Tap(Rows(timeEntry).Single().Row);
+            AppFixture.WaitFor(() => ModalStack.LastOrDefault() is EditSegmentPage);
+            var edit = (EditSegmentPage)ModalStack.Last();
+
+            edit.Descendants().OfType<Picker>().Single(picker => picker.AutomationId == "StartTimePicker").SelectedItem = TimeSpan.FromHours(2);
+
+            var segment = (EditSegmentViewModel)edit.BindingContext;
+            Assert.Equal((TimeSpan.FromHours(2), TimeSpan.FromHours(8)), (segment.SelectedStartTime, segment.SelectedEndTime));
+            Assert.Equal(TimeSpan.FromHours(8), edit.Descendants().OfType<Picker>().Single(picker => picker.AutomationId == "EndTimePicker").SelectedItem);
+            GoBack();
+        }
+
         [Theory]
         [InlineData(typeof(AboutPage), true)]
         [InlineData(typeof(AccountSettingsPage), true)]

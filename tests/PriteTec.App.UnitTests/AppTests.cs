@@ -4,7 +4,10 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using PriteTec.Controls;
+using PriteTec.Core.Models.DataModels;
 using PriteTec.Core.Models.DisplayModels;
+using PriteTec.Core.Services;
 using PriteTec.Core.ViewModels;
 using PriteTec.Pages;
 using PriteTec.Services;
@@ -79,6 +82,76 @@ namespace PriteTec.AppUnitTests
             Assert.Same(((TimeEntryViewModel)page.BindingContext).TapHourOfDayCommand, tap.Command);
         }
 
+        [Fact]
+        public void Each_list_row_builds_from_the_template_of_its_item_type_and_reaches_its_item()
+        {
+            var today = new TodayPage();
+            today.SendAppearing();
+            AppFixture.WaitFor(() => ((TodayViewModel)today.BindingContext).WorkSegmentsList.Any(item => item.Type == ListControlItemType.Action));
+            var settings = new SettingsPage();
+            var schedule = ScheduleBeingChanged();
+            var pages = new Page[] { today, settings, new AccountSettingsPage(), new CopySchedulePage(schedule), new WatchkeeperDetailsPage(schedule) };
+
+            foreach (var (item, template, row) in pages.SelectMany(Rows))
+            {
+                Assert.Equal(item.Type + "Template", template);
+                if (item.Type == ListControlItemType.Action)
+                    Assert.Same(item.CallbackCommand, row.GestureRecognizers.OfType<TapGestureRecognizer>().Single().Command);
+                foreach (var toggle in row.Descendants().OfType<Switch>())
+                {
+                    toggle.IsToggled = !toggle.IsToggled;
+                    Assert.Equal(toggle.IsToggled, item.Data);
+                    toggle.IsToggled = !toggle.IsToggled;
+                }
+                foreach (var picker in row.Descendants().OfType<Picker>())
+                {
+                    var data = item.Data;
+                    picker.SelectedItem = item.Items.Last();
+                    Assert.Equal(item.Items.Last(), item.Data);
+                    item.Data = data;
+                }
+            }
+
+            Tap(Rows(today).Single(row => row.Item.Data is TimelineSegment).Row);
+            AppFixture.WaitFor(() => ModalStack.LastOrDefault() is EditSegmentPage);
+            Assert.IsType<EditSegmentPage>(ModalStack.Last());
+            GoBack();
+            Tap(Rows(settings).Single(row => row.Item.Label == "Upcoming Events").Row);
+            AppFixture.WaitFor(() => ModalStack.LastOrDefault() is UpcomingEventsPage);
+            Assert.IsType<UpcomingEventsPage>(ModalStack.Last());
+            GoBack();
+        }
+
+        [Fact]
+        public async Task A_past_day_of_time_entry_takes_a_typed_comment_and_its_period_opens_edit_segment()
+        {
+            var timeEntry = await PastDayOfTimeEntryWorked4To8();
+
+            timeEntry.Descendants().OfType<Editor>().Single().Text = "Bunkering";
+            Assert.Equal("Bunkering", ((TimeEntryViewModel)timeEntry.BindingContext).Comment);
+
+            Tap(Rows(timeEntry).Single().Row);
+            AppFixture.WaitFor(() => ModalStack.LastOrDefault() is EditSegmentPage);
+            Assert.IsType<EditSegmentPage>(ModalStack.Last());
+            GoBack();
+        }
+
+        [Fact]
+        public async Task Choosing_an_earlier_start_of_a_period_keeps_its_end()
+        {
+            var timeEntry = await PastDayOfTimeEntryWorked4To8();
+            Tap(Rows(timeEntry).Single().Row);
+            AppFixture.WaitFor(() => ModalStack.LastOrDefault() is EditSegmentPage);
+            var edit = (EditSegmentPage)ModalStack.Last();
+
+            edit.Descendants().OfType<Picker>().Single(picker => picker.AutomationId == "StartTimePicker").SelectedItem = TimeSpan.FromHours(2);
+
+            var segment = (EditSegmentViewModel)edit.BindingContext;
+            Assert.Equal((TimeSpan.FromHours(2), TimeSpan.FromHours(8)), (segment.SelectedStartTime, segment.SelectedEndTime));
+            Assert.Equal(TimeSpan.FromHours(8), edit.Descendants().OfType<Picker>().Single(picker => picker.AutomationId == "EndTimePicker").SelectedItem);
+            GoBack();
+        }
+
         [Theory]
         [InlineData(typeof(AboutPage), true)]
         [InlineData(typeof(AccountSettingsPage), true)]
@@ -108,6 +181,36 @@ namespace PriteTec.AppUnitTests
             schedule.Init(_fixture.App.MainPage.Width);
             return schedule;
         }
+
+        // A day before today on the Time Entry page, with one period worked, 04:00 to 08:00, as Create Segment stores it.
+        private static async Task<TimeEntryPage> PastDayOfTimeEntryWorked4To8()
+        {
+            var page = new TimeEntryPage();
+            page.SendAppearing();
+            var timeEntry = (TimeEntryViewModel)page.BindingContext;
+            var day = App.LocateInstance<IDateTimeProviderService>().DateNow.AddDays(-1);
+            if (timeEntry.DaysOfMonth.All(d => d.Date != day))
+                timeEntry.TapPrevMonthCommand.Execute(null);
+            await timeEntry.OnSelectedDayOfMonthCommand(timeEntry.DaysOfMonth.Single(d => d.Date == day));
+            await timeEntry.UpdateWorkSegments(new List<TimelineSegment> { TimelineSegment.CreateWork(day.AddHours(4), day.AddHours(8)) });
+            return page;
+        }
+
+        // The rows of each list on the page, as the list view makes them: its template (or the one its selector picks for the item), bound to the item.
+        private static IEnumerable<(ListControlItem Item, string Template, View Row)> Rows(Page page)
+            => page.Descendants().OfType<ListControl>().SelectMany(control =>
+            {
+                var list = control.FindByName<ListView>("ItemsListview");
+                return list.ItemsSource.Cast<ListControlItem>().Select(item =>
+                {
+                    var template = list.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, list) : list.ItemTemplate;
+                    var cell = (ViewCell)template.CreateContent();
+                    cell.BindingContext = item;
+                    return (item, control.Resources.First(resource => resource.Value == template).Key, cell.View);
+                }).ToList();
+            });
+
+        private static void Tap(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(view);
 
         private IReadOnlyList<Page> ModalStack => _fixture.App.MainPage.Navigation.ModalStack;
 

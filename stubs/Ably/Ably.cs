@@ -1,6 +1,7 @@
 // Stand-in for the ably.io realtime client (IO.Ably): channels are in-process publish/subscribe with history,
 // shared by every AblyRealtime of the process. The token is fetched from AuthUrl with AuthHeaders; a refused
-// token leaves the connection Failed.
+// token leaves the connection Failed. A state change reaches the first handler even when it came before the handler
+// was attached (over the network it comes later).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -129,13 +130,21 @@ namespace IO.Ably.Realtime
     {
         private readonly List<Action<ConnectionStateChange>> _handlers = new List<Action<ConnectionStateChange>>();
 
+        private ConnectionStateChange _unseen;
+
         public ConnectionState State { get; private set; } = ConnectionState.Connecting;
 
         public ErrorInfo ErrorReason { get; internal set; }
 
         public void On(Action<ConnectionStateChange> handler)
         {
-            lock (_handlers) _handlers.Add(handler);
+            ConnectionStateChange unseen;
+            lock (_handlers)
+            {
+                _handlers.Add(handler);
+                (unseen, _unseen) = (_unseen, null);
+            }
+            if (unseen != null) handler(unseen);
         }
 
         internal void SetState(ConnectionState state)
@@ -143,7 +152,11 @@ namespace IO.Ably.Realtime
             State = state;
             var change = new ConnectionStateChange(state);
             Action<ConnectionStateChange>[] handlers;
-            lock (_handlers) handlers = _handlers.ToArray();
+            lock (_handlers)
+            {
+                handlers = _handlers.ToArray();
+                if (handlers.Length == 0) _unseen = change;
+            }
             foreach (var handler in handlers) handler(change);
         }
     }

@@ -24,13 +24,16 @@ namespace PriteTec.Server
         public List<TimesheetSignOff> TimesheetSignOffs { get; set; }
         public AppVersionInfo AppVersion { get; set; }
 
-        // The data file's dates move by whole days so that its "today" is the current date.
+        // The data file's dates move by whole days so that its "today" is the current date; the sign-off periods,
+        // calendar months, by whole months so that they stay months.
         public static Store Load(string path)
         {
             var json = JObject.Parse(File.ReadAllText(path));
-            var shift = DateTime.Today - (DateTime)json["today"];
+            var today = (DateTime)json["today"];
+            var shift = DateTime.Today - today;
+            var months = (DateTime.Today.Year - today.Year) * 12 + DateTime.Today.Month - today.Month;
             foreach (var value in json.Descendants().OfType<JValue>().Where(v => v.Type == JTokenType.Date).ToList())
-                value.Value = ((DateTime)value).Add(shift);
+                value.Value = value.Path.StartsWith("timesheetSignOffs") ? ((DateTime)value).AddMonths(months) : ((DateTime)value).Add(shift);
             return json.ToObject<Store>();
         }
     }

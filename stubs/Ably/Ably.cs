@@ -1,7 +1,8 @@
 // Stand-in for the ably.io realtime client (IO.Ably): channels are in-process publish/subscribe with history,
 // shared by every AblyRealtime of the process. The token is fetched from AuthUrl with AuthHeaders; a refused
 // token leaves the connection Failed. A state change reaches the first handler even when it came before the handler
-// was attached (over the network it comes later).
+// was attached (over the network it comes later). What a client publishes is also handed, with its token, to the
+// backend that consumes the channel: POST /channels/{name}/messages on the host of AuthUrl.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -68,7 +69,7 @@ namespace IO.Ably
 
     public class AblyRealtime
     {
-        private static readonly HttpClient _http = new HttpClient();
+        internal static readonly HttpClient _http = new HttpClient();
 
         public AblyRealtime(ClientOptions options)
         {
@@ -76,6 +77,7 @@ namespace IO.Ably
             Connection = new Connection();
             Channels = new RealtimeChannels(this);
             Connected = ConnectAsync();
+            Sending = Connected;
         }
 
         public ClientOptions Options { get; }
@@ -85,6 +87,11 @@ namespace IO.Ably
         public RealtimeChannels Channels { get; }
 
         internal Task Connected { get; }
+
+        // The publishes in order, each after the one before (and after the connection is settled).
+        internal Task Sending { get; set; }
+
+        internal string Token { get; private set; }
 
         private async Task ConnectAsync()
         {
@@ -103,6 +110,7 @@ namespace IO.Ably
                         Connection.SetState(ConnectionState.Failed);
                         return;
                     }
+                    Token = (string)JObject.Parse(token)["token"];
                 }
                 Connection.SetState(ConnectionState.Connected);
             }
@@ -200,6 +208,8 @@ namespace IO.Ably.Realtime
 
         private readonly AblyRealtime _client;
 
+        private readonly string _name;
+
         private readonly ChannelStore _store;
 
         private readonly List<Action<Message>> _handlers = new List<Action<Message>>();
@@ -207,6 +217,7 @@ namespace IO.Ably.Realtime
         public RealtimeChannel(AblyRealtime client, string name)
         {
             _client = client;
+            _name = name;
             lock (_stores)
             {
                 if (!_stores.TryGetValue(name, out _store))
@@ -228,10 +239,10 @@ namespace IO.Ably.Realtime
         public void Publish(Message message, Action<bool, ErrorInfo> callback = null)
         {
             // Queued until the connection is settled, as the real client does.
-            _client.Connected.ContinueWith(_ => Send(message, callback), TaskContinuationOptions.ExecuteSynchronously);
+            lock (_client) _client.Sending = _client.Sending.ContinueWith(_ => Send(message, callback)).Unwrap();
         }
 
-        private void Send(Message message, Action<bool, ErrorInfo> callback)
+        private async Task Send(Message message, Action<bool, ErrorInfo> callback)
         {
             if (_client.Connection.State != ConnectionState.Connected)
             {
@@ -253,6 +264,15 @@ namespace IO.Ably.Realtime
             }
             foreach (var receiver in receivers)
                 receiver.Deliver(sent);
+
+            // The channel has the message; what the consuming backend makes of it does not change that.
+            var request = new HttpRequestMessage(HttpMethod.Post, new Uri(_client.Options.AuthUrl, "/channels/" + Uri.EscapeDataString(_name) + "/messages"))
+            {
+                Content = new StringContent(new JObject { ["name"] = sent.Name, ["data"] = sent.Data as JToken ?? (string)sent.Data, ["clientId"] = sent.ClientId }.ToString(), System.Text.Encoding.UTF8, "application/json")
+            };
+            request.Headers.TryAddWithoutValidation("Authorization", "Bearer " + _client.Token);
+            try { (await AblyRealtime._http.SendAsync(request)).Dispose(); }
+            catch (HttpRequestException) { }
             callback?.Invoke(true, null);
         }
 

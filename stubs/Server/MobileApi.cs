@@ -24,6 +24,9 @@ namespace PriteTec.Server
         public List<TimesheetSignOff> TimesheetSignOffs { get; set; }
         public AppVersionInfo AppVersion { get; set; }
 
+        // The realtime messages that change nothing in the store (feedback, app and device information), as received.
+        public List<(string Name, string Data)> Received { get; } = new List<(string Name, string Data)>();
+
         // The data file's dates move by whole days so that its "today" is the current date; the sign-off periods,
         // calendar months, by whole months so that they stay months.
         public static Store Load(string path)
@@ -133,9 +136,10 @@ namespace PriteTec.Server
                 }
                 lock (store)
                 {
-                    var recorded = store.TimeEntry.AlteredSessions.Count(s => s.OccurredOn >= render.Start && s.OccurredOn <= render.End);
-                    return Results.File(Pdf("Hours of rest report", $"Seafarer: {Name()}", $"Period: {render.Start:yyyy-MM-dd} to {render.End:yyyy-MM-dd}",
-                        $"Days with recorded hours: {recorded}"), "application/pdf");
+                    var recorded = store.TimeEntry.AlteredSessions.Where(s => s.OccurredOn >= render.Start && s.OccurredOn <= render.End).OrderBy(s => s.OccurredOn).ToList();
+                    return Results.File(Pdf(new[] { "Hours of rest report", $"Seafarer: {Name()}", $"Period: {render.Start:yyyy-MM-dd} to {render.End:yyyy-MM-dd}",
+                        $"Days with recorded hours: {recorded.Count}" }.Concat(recorded.Select(s =>
+                        $"{s.OccurredOn:yyyy-MM-dd} work {string.Join(", ", s.WorkTimings.Select(t => $"{t.StartTime:hh\\:mm}-{t.EndTime:hh\\:mm}"))}")).ToArray()), "application/pdf");
                 }
             });
 

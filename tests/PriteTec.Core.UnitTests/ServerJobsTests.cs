@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
@@ -20,6 +21,7 @@ namespace PriteTec.Core.UnitTests
     public class ServerJobsTests : IAsyncLifetime
     {
         private readonly DateTime _today = DateTime.Today;
+        private readonly DateTime _month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
         private WebApplication _server;
         private CoreApp _app;
 
@@ -47,6 +49,14 @@ namespace PriteTec.Core.UnitTests
             var crewId = await _app.Sync.SetSeafarerAccount(login.Username, login.LoginResult.AccessToken);
             await _app.Accounts.SaveAccount(crewId.Value, login.LoginResult);
             return login;
+        }
+
+        // What the app does once signed in: the realtime connection, then the outbound queue.
+        private async Task Online()
+        {
+            await _app.Realtime.Start();
+            await Seed.Until(() => _app.Realtime.HasRealtimeConnection);
+            await _app.Realtime.PublishOnStart();
         }
 
         private async Task<Crew> CurrentCrew() => await _app.MobileApi.GetCurrentCrew(new Uri(_app.Package.PriteTecApiUrl), await _app.Identity.GetBearerToken());
@@ -114,14 +124,16 @@ namespace PriteTec.Core.UnitTests
             Assert.Equal("Cargo operations in the afternoon.", recorded.Comment);
             Assert.Equal(new[] { 4, 14 }, recorded.WorkSegments.Select(s => s.StartTime.Hours)); // 13:00-14:00 was unpaid
 
+            // The month two before this one is signed off, last month not.
+            var signedOff = _month.AddMonths(-2);
             var locked = await _app.Sync.GetLockedTimelineDates();
-            Assert.Equal(Enumerable.Range(0, 28).Select(d => _today.AddDays(-63 + d)), locked);
+            Assert.Equal(Enumerable.Range(0, DateTime.DaysInMonth(signedOff.Year, signedOff.Month)).Select(d => signedOff.AddDays(d)), locked);
             Assert.All(entry.Timelines.Where(t => locked.Contains(t.Date)), t => Assert.Equal(ValidationStatus.SignedOff, t.ValidationStatus));
 
             _app.Seafarers.SetTimesheets(entry.Timesheets);
             var timesheets = _app.Seafarers.GetAllTimesheets();
-            Assert.NotEmpty(timesheets);
-            Assert.All(timesheets, t => Assert.Equal(locked.Contains(t.StartDate) ? ValidationStatus.SignedOff : ValidationStatus.NotSignedOff, t.ValidationStatus));
+            Assert.Equal(ValidationStatus.SignedOff, timesheets.Single(t => t.StartDate == signedOff).ValidationStatus);
+            Assert.All(timesheets.Where(t => t.StartDate != signedOff), t => Assert.Equal(ValidationStatus.NotSignedOff, t.ValidationStatus));
 
             Assert.Equal(new[] { "MV Northern Star", "MV Coral Bay" }, (await _app.Sync.GetVessels()).Select(v => v.Name));
             Assert.Equal(new[] { "Chief Engineer", "Second Engineer", "Oiler" }, (await _app.Sync.GetRanks(2)).Select(r => r.Name));
@@ -144,7 +156,7 @@ namespace PriteTec.Core.UnitTests
             Assert.Equal(pdf, System.IO.File.ReadAllBytes(path));
             System.IO.File.Delete(path);
 
-            var signedOff = await _app.Reports.DownloadTimesheetSignOffReport(new Timesheet(_today.AddDays(-63), _today.AddDays(-36), ValidationStatus.SignedOff));
+            var signedOff = await _app.Reports.DownloadTimesheetSignOffReport(new Timesheet(_month.AddMonths(-2), _month.AddMonths(-1).AddDays(-1), ValidationStatus.SignedOff));
             Assert.Contains("Status: SignedOff", Encoding.Latin1.GetString(signedOff));
         }
 
@@ -184,6 +196,41 @@ namespace PriteTec.Core.UnitTests
             var message = await received.Task.WaitAsync(TimeSpan.FromSeconds(5));
             Assert.Equal("ApplicationInformation", message.Name);
             Assert.Empty(_app.Realtime.GetOutboundMessages());
+        }
+
+        [Fact]
+        public async Task A_timesheet_signed_off_in_the_app_is_still_signed_off_at_the_next_sign_in()
+        {
+            await SignIn();
+            await Online();
+            var lastMonth = (await _app.Sync.GetTimeEntry()).Timesheets.Single(t => t.StartDate == _month.AddMonths(-1));
+            Assert.Equal(ValidationStatus.NotSignedOff, lastMonth.ValidationStatus);
+
+            await _app.Sync.SendDigitalSignature(lastMonth, "signature");
+            await Seed.Until(() => _app.Realtime.LastSyncedOn != null);
+            await SignIn();
+
+            Assert.Equal(ValidationStatus.SignedOff, (await _app.Sync.GetTimeEntry()).Timesheets.Single(t => t.StartDate == lastMonth.StartDate).ValidationStatus);
+            Assert.Contains(lastMonth.StartDate, await _app.Sync.GetLockedTimelineDates());
+        }
+
+        [Fact]
+        public async Task Hours_logged_on_a_past_day_reach_the_months_report_and_come_back_at_the_next_sign_in()
+        {
+            await SignIn();
+            await Online();
+            _app.Timelines.SetTimelines((await _app.Sync.GetTimeEntry()).Timelines);
+            var day = _today.AddDays(-1);
+
+            await _app.Timelines.SaveTimelineHours(new List<Timeline> { Timeline.Create(day, new List<TimelineSegment> { Seed.Work(day, 6, 18) }) }, false);
+            await Seed.Until(() => _app.Realtime.LastSyncedOn != null);
+
+            var month = new Timesheet(new DateTime(day.Year, day.Month, 1), new DateTime(day.Year, day.Month, DateTime.DaysInMonth(day.Year, day.Month)), ValidationStatus.NotSignedOff);
+            var report = Encoding.Latin1.GetString(await _app.Reports.DownloadReport(await _app.Reports.RenderReport(month)));
+            Assert.Contains($"{day:yyyy-MM-dd} work 06:00-18:00", report);
+            await SignIn();
+            var logged = (await _app.Sync.GetTimeEntry()).Timelines.Single(t => t.Date == day).WorkSegments.Where(s => s.WorkType == "Work");
+            Assert.Equal(new[] { (day.AddHours(6), day.AddHours(18)) }, logged.Select(s => (s.StartDateTime, s.EndDateTime)));
         }
 
         // Does a browser's part of the sign-in: opens the authorize URL and hands back the redirect to the app's callback.

@@ -28,6 +28,6 @@ namespace PriteTec.Droid.UnitTests
         }
 
         public static string Config(string url) =>
-            $"{{ \"AppEnvironment\": \"Develop\", \"PriteTecAuthUrl\": \"{url}\", \"PriteTecApiUrl\": \"{url}\", \"PriteTecAdminUrl\": \"{url}\" }}";
+            $"{{ \"AppEnvironment\": \"Develop\", \"PriteTecAuthUrl\": \"{url}\", \"PriteTecApiUrl\": \"{url}\", \"PriteTecAdminUrl\": \"{new Uri(url).Authority}\" }}";
     }
 }

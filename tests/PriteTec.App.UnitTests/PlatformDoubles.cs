@@ -23,7 +23,7 @@ namespace PriteTec.AppUnitTests
         public override int AppCode => 100100;
 
         public override string ReadConfigFromAssets()
-            => "{ \"AppEnvironment\": \"Staging\", \"PriteTecAuthUrl\": \"http://localhost\", \"PriteTecApiUrl\": \"http://localhost\", \"PriteTecAdminUrl\": \"http://localhost\" }";
+            => "{ \"AppEnvironment\": \"Staging\", \"PriteTecAuthUrl\": \"http://localhost\", \"PriteTecApiUrl\": \"http://localhost\", \"PriteTecAdminUrl\": \"localhost\" }";
     }
 
     internal class TestImageProcessingService : IImageProcessingService

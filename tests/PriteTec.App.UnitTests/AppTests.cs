@@ -112,13 +112,9 @@ namespace PriteTec.AppUnitTests
                 }
             }
 
-            Tap(Rows(today).Single(row => row.Item.Data is TimelineSegment).Row);
-            AppFixture.WaitFor(() => ModalStack.LastOrDefault() is EditSegmentPage);
-            Assert.IsType<EditSegmentPage>(ModalStack.Last());
+            TapOpens<EditSegmentPage>(Rows(today).Single(row => row.Item.Data is TimelineSegment).Row);
             GoBack();
-            Tap(Rows(settings).Single(row => row.Item.Label == "Upcoming Events").Row);
-            AppFixture.WaitFor(() => ModalStack.LastOrDefault() is UpcomingEventsPage);
-            Assert.IsType<UpcomingEventsPage>(ModalStack.Last());
+            TapOpens<UpcomingEventsPage>(Rows(settings).Single(row => row.Item.Label == "Upcoming Events").Row);
             GoBack();
         }
 
@@ -130,9 +126,7 @@ namespace PriteTec.AppUnitTests
             timeEntry.Descendants().OfType<Editor>().Single().Text = "Bunkering";
             Assert.Equal("Bunkering", ((TimeEntryViewModel)timeEntry.BindingContext).Comment);
 
-            Tap(Rows(timeEntry).Single().Row);
-            AppFixture.WaitFor(() => ModalStack.LastOrDefault() is EditSegmentPage);
-            Assert.IsType<EditSegmentPage>(ModalStack.Last());
+            TapOpens<EditSegmentPage>(Rows(timeEntry).Single().Row);
             GoBack();
         }
 
@@ -140,9 +134,7 @@ namespace PriteTec.AppUnitTests
         public async Task Choosing_an_earlier_start_of_a_period_keeps_its_end()
         {
             var timeEntry = await PastDayOfTimeEntryWorked4To8();
-            Tap(Rows(timeEntry).Single().Row);
-            AppFixture.WaitFor(() => ModalStack.LastOrDefault() is EditSegmentPage);
-            var edit = (EditSegmentPage)ModalStack.Last();
+            var edit = TapOpens<EditSegmentPage>(Rows(timeEntry).Single().Row);
 
             edit.Descendants().OfType<Picker>().Single(picker => picker.AutomationId == "StartTimePicker").SelectedItem = TimeSpan.FromHours(2);
 
@@ -210,7 +202,13 @@ namespace PriteTec.AppUnitTests
                 }).ToList();
             });
 
-        private static void Tap(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(view);
+        // Taps the row and returns the page its tap opened on top of the modal stack.
+        private T TapOpens<T>(View row) where T : Page
+        {
+            row.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(row);
+            AppFixture.WaitFor(() => ModalStack.LastOrDefault() is T);
+            return Assert.IsType<T>(ModalStack.Last());
+        }
 
         private IReadOnlyList<Page> ModalStack => _fixture.App.MainPage.Navigation.ModalStack;
 

@@ -63,8 +63,7 @@ namespace PriteTec.Server
                     var id = store.CrewSchedules.Any(s => s.Id == schedule.Id) ? schedule.Id : store.CrewSchedules.Max(s => s.Id ?? 0) + 1;
                     Put(store.CrewSchedules, s => s.Id == id, new CrewSchedule
                     {
-                        // The app marks the open schedule's end with DateTime.MaxValue; the API with null.
-                        Id = id, ActiveFrom = schedule.ActiveFrom, ActiveTo = schedule.ActiveTo == DateTime.MaxValue ? null : schedule.ActiveTo,
+                        Id = id, ActiveFrom = schedule.ActiveFrom, ActiveTo = schedule.ActiveTo,
                         NwkHoursMayVary = schedule.NWKHoursMayVary, Watchkeeper = schedule.Watchkeeper,
                         Schedule = schedule.Schedule.Select(w => new WeekSchedule
                         {

@@ -4,7 +4,10 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using PriteTec.Controls;
+using PriteTec.Core.Automation;
+using PriteTec.Core.Clients;
 using PriteTec.Core.Models.DataModels;
 using PriteTec.Core.Models.DisplayModels;
 using PriteTec.Core.Services;
@@ -142,6 +145,38 @@ namespace PriteTec.AppUnitTests
             Assert.Equal((TimeSpan.FromHours(2), TimeSpan.FromHours(8)), (segment.SelectedStartTime, segment.SelectedEndTime));
             Assert.Equal(TimeSpan.FromHours(8), edit.Descendants().OfType<Picker>().Single(picker => picker.AutomationId == "EndTimePicker").SelectedItem);
             GoBack();
+        }
+
+        [Fact]
+        public void After_signing_in_again_an_inbound_message_is_handled_once()
+        {
+            var app = _fixture.App;
+            var first = app.MainPage;
+            App.LocateInstance<IMessagingService>().NavigateToPage(this, "Login"); // the sign-in again, a second main page
+            AppFixture.WaitFor(() => app.MainPage is MasterDetail && app.MainPage != first);
+            var second = app.MainPage;
+            var alerts = 0;
+            Page.AlertAnswer = (title, message, accept, cancel) =>
+            {
+                alerts += title == "Schedule Updated" ? 1 : 0;
+                return accept != null;
+            };
+            try
+            {
+                // The backend's ScheduleUpdated, as the realtime channel hands it on: it stores the schedule, then signs in again.
+                var schedule = JsonConvert.SerializeObject(new PriteTec.Sync.Model.Payloads.CrewSchedule { Id = 1, ActiveFrom = DateTime.Today.AddMonths(-3) });
+                var client = App.LocateInstance<IRealtimeClient>();
+                client.GetType().GetMethod("OnMessageReceived", BindingFlags.NonPublic | BindingFlags.Instance)
+                      .Invoke(client, new object[] { new IO.Ably.Message("ScheduleUpdated", schedule) { ClientId = "pritetec-api-client" } });
+                AppFixture.WaitFor(() => app.MainPage is MasterDetail && app.MainPage != second);
+
+                Assert.Equal(1, alerts);
+            }
+            finally
+            {
+                Page.AlertAnswer = null;
+                new DatabaseClient().Get().InsertOrReplace(new DbObjectsMocker().MockCrewSchedules());
+            }
         }
 
         [Theory]

@@ -14,7 +14,7 @@ namespace PriteTec.Pages
 {
 	public partial class MasterDetail
 	{
-        private readonly IUpdateService _updateService;
+        private static IUpdateService _updateService;
 
 		public MasterDetail()
 		{
@@ -48,7 +48,7 @@ namespace PriteTec.Pages
             return !((masterDetailPage.Detail as NavigationPage).CurrentPage.BindingContext is IClosePage closePage) || await closePage.OnClosing();
         }
         
-        private void OnMessageReceived(string type, object data)
+        private static void OnMessageReceived(string type, object data)
         {
             _updateService.ProcessInboundMessages(type, data);
         }

@@ -34,10 +34,8 @@ namespace Prediction.Engine
                 {
                     var checkRegime = regimes[j];
 
-                    if ((regime.DateRange.StartDateTime >= checkRegime.DateRange.StartDateTime &&
-                         regime.DateRange.StartDateTime <= (checkRegime.DateRange.EndDateTime ?? DateTimeOffset.MaxValue)) ||
-                        (regime.DateRange.EndDateTime ?? DateTimeOffset.MaxValue) > checkRegime.DateRange.StartDateTime &&
-                        (regime.DateRange.EndDateTime ?? DateTimeOffset.MaxValue) < (checkRegime.DateRange.EndDateTime ?? DateTimeOffset.MaxValue))
+                    if (regime.DateRange.StartDateTime < (checkRegime.DateRange.EndDateTime ?? DateTimeOffset.MaxValue) &&
+                        checkRegime.DateRange.StartDateTime < (regime.DateRange.EndDateTime ?? DateTimeOffset.MaxValue))
                         throw new ArgumentException(
                             $"Overlapping dates on received regimes: [Regime 1: {regime.DateRange.StartDateTime.ToString("d", CultureInfo.InvariantCulture)}-{regime.DateRange.EndDateTime?.ToString("d", CultureInfo.InvariantCulture) ?? "NULL"}]" +
                             $" and[Regime 2: {checkRegime.DateRange.StartDateTime.ToString("d", CultureInfo.InvariantCulture)}-{checkRegime.DateRange.EndDateTime?.ToString("d", CultureInfo.InvariantCulture) ?? "NULL"}].",

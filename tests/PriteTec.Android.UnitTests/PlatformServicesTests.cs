@@ -1,11 +1,13 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using Android;
 using Android.App;
 using Android.Content.PM;
 using Android.Graphics;
 using Android.OS;
+using IdentityModel.OidcClient.Browser;
 using PriteTec.Core.Models.Enums;
 using PriteTec.Droid.Services;
 using Xunit;
@@ -22,6 +24,18 @@ namespace PriteTec.Droid.UnitTests
             Apk.Install(Apk.Config("http://127.0.0.1:1"));
 
             Assert.Equal("PriteTec", new PackageService(new Activity()).AppName);
+        }
+
+        [Fact]
+        public async Task ACancelledSignInEndsTheBrowserWaitAsTheUsersCancel()
+        {
+            Apk.Install(null);
+            using var cancel = new CancellationTokenSource();
+            var result = new AuthSessionBrowser(new Activity()).InvokeAsync(new BrowserOptions("http://127.0.0.1:1/connect/authorize", "io.identitymodel.native://callback"), cancel.Token);
+
+            cancel.Cancel();
+
+            Assert.Equal(BrowserResultType.UserCancel, (await result.WaitAsync(TimeSpan.FromSeconds(5))).ResultType);
         }
 
         [Fact]

@@ -71,7 +71,7 @@ namespace PriteTec.AppUnitTests
             var taps = page.FindByName<Grid>("CalendarGrid").Children.SelectMany(day => day.GestureRecognizers).OfType<TapGestureRecognizer>().ToList();
 
             Assert.All(taps, tap => Assert.Same(((NCDaysDetailViewModel)page.BindingContext).TapCalendarDayCommand, tap.Command));
-            Assert.Equal(Enumerable.Range(0, 35).Cast<object>(), taps.Select(tap => tap.CommandParameter).Distinct().OrderBy(index => index as int?));
+            Assert.Equal(Enumerable.Range(0, 42).Cast<object>(), taps.Select(tap => tap.CommandParameter).Distinct().OrderBy(index => index as int?));
         }
 
         [Fact]

@@ -58,6 +58,26 @@ namespace PriteTec.Core.UnitTests
         }
 
         [Fact]
+        public async Task Hours_queued_before_the_connection_is_up_are_published_once_it_comes()
+        {
+            using var auth = new LocalHttp(path => path == "/api/ably" ? (200, "{\"token\":\"ably-token\"}") : (404, ""));
+            var channel = await Backend(auth, "auth-4");
+            var received = new TaskCompletionSource<Message>();
+            channel.Subscribe(m => received.TrySetResult(m));
+            using var app = new CoreApp(authUrl: auth.Url.TrimEnd('/'));
+            app.Clock.Now = Today.AddHours(23);
+            Seed.SignedIn(app, Today);
+            await Seed.Tokens(app, "auth-4");
+            await app.Timelines.SaveTimelineHours(new List<Timeline> { Timeline.Create(Today, new List<TimelineSegment> { Seed.Work(Today, 4, 22) }) }, false);
+            await app.Realtime.PublishOnStart(); // the connection is not up within its waits
+
+            await app.Realtime.Start();
+
+            Assert.Equal("HourRecordUpdated", (await received.Task.WaitAsync(TimeSpan.FromSeconds(5))).Name);
+            await Seed.Until(() => !app.Realtime.GetOutboundMessages().Any());
+        }
+
+        [Fact]
         public async Task Hour_record_from_the_backend_updates_the_timeline()
         {
             using var auth = new LocalHttp(path => path == "/api/ably" ? (200, "{\"token\":\"ably-token\"}") : (404, ""));

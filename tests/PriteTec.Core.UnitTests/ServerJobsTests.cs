@@ -108,6 +108,18 @@ namespace PriteTec.Core.UnitTests
             await _app.Sync.SetSeafarerAccount("Maria Santos", await _app.Identity.GetBearerToken());
             Assert.True(_app.Seafarers.GetSeafarer().HasActiveSeaService(_today));
 
+            // The new sea service's schedule is given an end date: it still applies within it.
+            await Online();
+            var schedule = _app.Seafarers.GetSchedule(_today);
+            await _app.Sync.SendCrewSchedule(new PriteTec.Sync.Model.Payloads.CrewSchedule
+            {
+                Id = schedule.Id.Value, WorkHistoryId = 2, ActiveFrom = schedule.ActiveFrom.Value, ActiveTo = _today.AddDays(7),
+                Schedule = new List<PriteTec.Sync.Model.Payloads.WeekSchedule>()
+            });
+            await Seed.Until(() => _app.Realtime.LastSyncedOn != null);
+            await _app.Sync.SetSeafarerAccount("Maria Santos", await _app.Identity.GetBearerToken());
+            Assert.Equal(_today.AddDays(7), _app.Seafarers.GetSchedule(_today)?.ActiveTo);
+
             Assert.True((await _app.Sync.RequestOffboard(_today, false)).IsSuccess);
             var crew = await CurrentCrew();
             Assert.Null(crew.ActiveWorkHistory);
@@ -171,6 +183,33 @@ namespace PriteTec.Core.UnitTests
             Assert.False(flow.CanContinue);
             Assert.Equal(new[] { "New Version Available" }, _app.Messaging.Alerts);
             Assert.Equal(1, _app.Store.Launches);
+
+            // Asked at most once in two days, also after a day in which the app kept running.
+            _app.Clock.Now = DateTime.Now.AddDays(1);
+            await _app.VersionUpdate.Handle(new UserPromptNotificationFlow());
+            Assert.Single(_app.Messaging.Alerts);
+        }
+
+        [Fact]
+        public async Task The_dashboards_pdf_of_this_month_is_this_years_timesheet()
+        {
+            await SignIn();
+            var path = System.IO.Path.Combine(_app.Package.TimesheetsPath, $"{_today:MMMMyyyy}.pdf");
+            System.IO.File.Delete(path);
+            _app.Seafarers.SetTimesheets(new List<Timesheet>
+            {
+                new Timesheet(_month.AddYears(-1), _month.AddYears(-1).AddMonths(1).AddDays(-1), ValidationStatus.SignedOff),
+                new Timesheet(_month, _month.AddMonths(1).AddDays(-1), ValidationStatus.NotSignedOff)
+            });
+            var dashboard = new PriteTec.Core.ViewModels.DashboardViewModel(_app.Realtime, _app.Messaging, _app.Timelines, _app.Clock, _app.Package,
+                _app.Reports, _app.Files, _app.Seafarers, _app.Compliance, _app.Reporter);
+
+            dashboard.CurrentMonthsPdfCommand.Execute(null);
+
+            await Seed.Until(() => dashboard.IsCurrentMonthsPdfButtonVisible);
+            var report = Encoding.Latin1.GetString(System.IO.File.ReadAllBytes(path));
+            System.IO.File.Delete(path);
+            Assert.Contains($"{_month:yyyy-MM-dd} to", report);
         }
 
         [Fact]

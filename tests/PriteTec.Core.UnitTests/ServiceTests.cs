@@ -4,6 +4,7 @@ using System.IO;
 using PriteTec.Core.Automation;
 using PriteTec.Core.Exceptions;
 using PriteTec.Core.Models.Enums;
+using PriteTec.Core.Repositories.DataObjects;
 using PriteTec.Core.Services;
 using PriteTec.Core.UnitTests.Composition;
 using Xunit;
@@ -55,6 +56,18 @@ namespace PriteTec.Core.UnitTests
 
             Assert.Equal(AppEnvironment.Staging, package.AppEnvironment);
             Assert.Equal("http://127.0.0.1:5000/api/ably", package.AblyAuthUrl);
+        }
+
+        [Fact]
+        public void A_write_or_clear_that_the_locked_database_refuses_is_not_taken_for_done()
+        {
+            using var app = new CoreApp();
+            app.AppData.InsertOrUpdate(new AppDataDataObject { Key = "HourInterval", Value = "4" });
+            using var other = new SQLite.SQLiteConnection(app.Database.DatabasePath);
+            other.Execute("BEGIN EXCLUSIVE");
+
+            Assert.ThrowsAny<Exception>(() => app.AppData.InsertOrUpdate(new AppDataDataObject { Key = "HourInterval", Value = "1" }));
+            Assert.ThrowsAny<Exception>(() => app.AppData.RemoveAll());
         }
 
         [Fact]

@@ -45,6 +45,26 @@ namespace PriteTec.Core.UnitTests
         }
 
         [Fact]
+        public async Task Joining_a_vessel_asks_again_when_the_backend_warns_of_recorded_hours()
+        {
+            using var api = new LocalHttp(path => path.EndsWith("/vessels") ? (200, "[{\"id\":2,\"name\":\"MV Coral Bay\"}]")
+                : path.EndsWith("/ranks") ? (200, "[{\"id\":21,\"name\":\"Second Engineer\"}]")
+                : (400, "{\"errorCode\":4,\"errorMessage\":\"There are hours recorded after the date.\"}"));
+            using var app = new CoreApp(apiUrl: api.Url);
+            app.Clock.Now = Today.AddHours(12);
+            Seed.SignedIn(app, Today, leftOn: Today.AddDays(-5));
+            await Seed.Tokens(app, "auth-1");
+            var join = new ViewModels.JoinVesselViewModel(app.Realtime, app.Messaging, app.Clock, app.Seafarers, app.Analytics, app.Sync, app.Reporter);
+            await join.Init();
+
+            await join.OnOnboardCommand();
+
+            // Confirmed, warned (code 4), confirmed again: the retry goes out and its refusal is shown.
+            Assert.Equal(new[] { "Join Vessel Request", "Join Vessel Error", "Join Vessel Error" }, app.Messaging.Alerts);
+            Assert.Equal(2, api.Requests.Count(r => r.path.EndsWith("/onboard")));
+        }
+
+        [Fact]
         public async Task Api_calls_go_out_with_the_current_token()
         {
             using var api = new LocalHttp(path => (200, "[]"));

@@ -101,6 +101,46 @@ namespace PriteTec.Core.UnitTests
         }
 
         [Fact]
+        public async Task A_failed_logout_says_so_keeps_the_account_and_goes_back_to_sign_in()
+        {
+            using var app = new CoreApp();
+            app.Clock.Now = Today.AddHours(12);
+            Seed.SignedIn(app, Today);
+            var logout = new LogoutViewModel(app.Accounts, app.Identity, app.Seafarers, app.Timelines, app.Realtime, app.Messaging, app.Notifications, app.UserPrompts, app.Analytics);
+
+            Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.None; // the network drops as the logout starts
+            try
+            {
+                await logout.Logout();
+            }
+            finally
+            {
+                Xamarin.Essentials.Connectivity.NetworkAccess = Xamarin.Essentials.NetworkAccess.Internet;
+            }
+
+            Assert.Equal(new[] { "Logout Error" }, app.Messaging.Alerts);
+            Assert.Equal(new[] { "Login" }, app.Messaging.Pages);
+            Assert.False(logout.IsSignInTextVisible);
+            Assert.True(app.Seafarers.AccountExists);
+        }
+
+        [Fact]
+        public void Non_conformity_calendar_shows_every_day_of_a_month_that_starts_on_a_sunday()
+        {
+            var today = new DateTime(2024, 9, 30);
+            using var app = new CoreApp();
+            app.Clock.Now = today.AddHours(12);
+            Seed.SignedIn(app, today);
+            app.Timelines.SetTimelines(Enumerable.Range(0, 30).Select(d => Timeline.Create(today.AddDays(-d), null, null, null, ValidationStatus.NotSignedOff)).ToList());
+            var calendar = new NCDaysDetailViewModel(app.Messaging, app.Clock, app.Timelines, app.Seafarers);
+
+            calendar.Init(new Dictionary<string, Color> { ["White"] = Color.White, ["LightGray"] = Color.LightGray, ["Red"] = Color.Red, ["Blue"] = Color.Blue }, 800);
+
+            Assert.Equal(Enumerable.Range(1, 30), calendar.Days.Where(d => d.Day > 0).Select(d => d.Day));
+            Assert.Equal(6, calendar.Days.FindIndex(d => d.Day == 1));
+        }
+
+        [Fact]
         public void Licence_page_shows_the_licence_agreement()
         {
             var licence = new LicenceViewModel(new RecordingMessagingService());

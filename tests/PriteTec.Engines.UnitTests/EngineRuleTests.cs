@@ -21,6 +21,10 @@ public class EngineRuleTests
 
         Assert.Throws<ArgumentException>(() => new ComplianceEngine(Engines.IntervalsPerHour, []));
         Assert.Throws<ArgumentException>(() => new ComplianceEngine(Engines.IntervalsPerHour, [mlc[0], mlc[0]]));
+        // An open-ended regime holds a later bounded one: both engines refuse the pair.
+        Regime[] nested = [mlc[0], new Regime(4, TestBasis.MLC, RegimeBasis.Rest, Engines.Mlc, Day, Day.AddMonths(1))];
+        Assert.Throws<ArgumentException>(() => new ComplianceEngine(Engines.IntervalsPerHour, nested));
+        Assert.Throws<ArgumentException>(() => new Prediction.Engine.PredictionEngine(Engines.IntervalsPerHour, nested));
         Assert.Throws<ArgumentException>(() => new ComplianceEngine(Engines.IntervalsPerHour, Engines.Regimes(TestBasis.STCW, RegimeBasis.Work, Engines.Mlc)));
         await Assert.ThrowsAsync<ArgumentException>(() => engine.CheckForConformity(Day, new int[7 * 24 * Engines.IntervalsPerHour]));
         await Assert.ThrowsAsync<ArgumentException>(() => engine.CheckForConformity(Day.AddHours(1), eightDays));
@@ -35,7 +39,8 @@ public class EngineRuleTests
             new Regime(1, TestBasis.MLC, RegimeBasis.Rest, Engines.Mlc, Day.AddMonths(-3), Day),
             new Regime(2, TestBasis.USLW8104, RegimeBasis.Rest, Engines.Uslw8104, Day, null),
         ];
-        var engine = new ComplianceEngine(Engines.IntervalsPerHour, regimes);
+        // One regime ends where the next starts, in whichever order they come.
+        var engine = new ComplianceEngine(Engines.IntervalsPerHour, [regimes[1], regimes[0]]);
         Func<DateTimeOffset, bool> thirteenHours = t => t.Hour is >= 6 and < 19;
 
         var underMlc = await engine.CheckForConformity(Day.AddDays(-1), Engines.Hours(Day.AddDays(-8), 8, thirteenHours));

@@ -80,6 +80,19 @@ public class SyncValidationTests
         Assert.False(new DatesValidator().Validate(delete).IsValid);
     }
 
+    [Fact]
+    public async Task Delete_payloads_require_a_device()
+    {
+        var hours = new HourRecordDelete { AlteredSessionDates = new List<DateTime> { Day }, NonConformityDates = new List<DateTime>() };
+        var comments = new DailyCommentsDelete { DailyCommentsDates = new List<DateTime> { Day } };
+
+        Assert.Contains((await hours.ValidateAsync()).Errors, e => e.PropertyName.EndsWith("DeviceId"));
+        Assert.Contains((await comments.ValidateAsync()).Errors, e => e.PropertyName.EndsWith("DeviceId"));
+
+        hours.DeviceId = comments.DeviceId = "device-1";
+        Assert.True((await hours.ValidateAsync()).IsValid && (await comments.ValidateAsync()).IsValid);
+    }
+
     // Slip: KillSwitch was built with a plain PayloadValidator, so its AffectedDeviceId rule never ran.
     [Fact]
     public async Task KillSwitch_RequiresTheAffectedDevice()

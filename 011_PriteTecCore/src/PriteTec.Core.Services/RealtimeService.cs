@@ -175,6 +175,8 @@ namespace PriteTec.Core.Services
 
                     realtimeRetryCount--;
                 }
+
+                _canAutoPublishMessages = true;
             }
             catch (Exception exception)
             {

@@ -19,14 +19,14 @@ namespace PriteTec.Core.UnitTests.Composition
             "{\"minTotalRestInSevenDays\":77.00,\"minTotalRestInTwentyFourHours\":10.00,\"minContRestInTwentyFourHours\":6.00,\"checkOpa90\":false," +
             "\"opa90MaxWorkInTwentyFourHours\":15.00,\"opa90MaxWorkInSeventyTwoHours\":36.00,\"checkZenlelinException\":" + (zenlelin ? "true" : "false") + ",\"zenlelinExceptionMinRest\":10.00}";
 
-        /// <summary>A seafarer on board from a month before <paramref name="today"/>, under STCW, with the given daily work (null: no schedule).</summary>
-        public static void SignedIn(CoreApp app, DateTime today, bool zenlelin = false, (int from, int to)? dailyWork = null)
+        /// <summary>A seafarer on board from a month before <paramref name="today"/> (until <paramref name="leftOn"/>), under STCW, with the given daily work (null: no schedule).</summary>
+        public static void SignedIn(CoreApp app, DateTime today, bool zenlelin = false, (int from, int to)? dailyWork = null, DateTime? leftOn = null)
         {
             var from = today.AddDays(-30);
             app.Seafarers.SetSeafarer(new Seafarer("joe.bloggs", new Crew
             {
                 Id = CrewId, FirstName = "Joe", LastName = "Bloggs", EmailAddress = "joe@bloggs.example", WorkspaceId = 10,
-                WorkHistories = new List<WorkHistory> { new WorkHistory { PlaceOfWorkId = 22, PlaceOfWork = "MV Example", RankId = 1, Rank = "Master", ActiveFrom = from } }
+                WorkHistories = new List<WorkHistory> { new WorkHistory { PlaceOfWorkId = 22, PlaceOfWork = "MV Example", RankId = 1, Rank = "Master", ActiveFrom = from, ActiveTo = leftOn } }
             }));
             app.Seafarers.SetRegimes(new List<DatedRegime> { new DatedRegime
             {

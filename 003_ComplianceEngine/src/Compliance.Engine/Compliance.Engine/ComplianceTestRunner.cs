@@ -83,7 +83,7 @@ namespace Compliance.Engine
                 if (outsideStart != null)
                 {
                     NonConformity closeNc = new NonConformity(_testDate, complianceTest.NonConformityType, outsideStart.Value,
-                        ComplianceHelper.DateTimeFromIndex(_testDate, i, complianceTest.IntervalsPerHour), true,
+                        ComplianceHelper.DateTimeFromIndex(_testDate, i - 1, complianceTest.IntervalsPerHour), true,
                         outsideZenlelinExceptionCandidate);
                     localNcs.Add(closeNc);
                     outsideStart = null;

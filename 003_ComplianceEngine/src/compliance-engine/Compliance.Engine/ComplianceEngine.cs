@@ -140,8 +140,8 @@ namespace Compliance.Engine
                 for (int j = i + 1; j < regimes.Length; j++)
                 {
                     var otherRegime = regimes[j];
-                    if ((regime.DateRange.StartDateTime >= otherRegime.DateRange.StartDateTime && regime.DateRange.StartDateTime <= (otherRegime.DateRange.EndDateTime ?? DateTimeOffset.MaxValue)) ||
-                        ((regime.DateRange.EndDateTime ?? DateTimeOffset.MaxValue) > otherRegime.DateRange.StartDateTime && (regime.DateRange.EndDateTime ?? DateTimeOffset.MaxValue) < (otherRegime.DateRange.EndDateTime ?? DateTimeOffset.MaxValue)))
+                    if (regime.DateRange.StartDateTime < (otherRegime.DateRange.EndDateTime ?? DateTimeOffset.MaxValue) &&
+                        otherRegime.DateRange.StartDateTime < (regime.DateRange.EndDateTime ?? DateTimeOffset.MaxValue))
                         throw new ArgumentException($"Overlapping dates on received regimes: [Regime 1: {regime.DateRange.StartDateTime.ToString("d", CultureInfo.InvariantCulture)}-{regime.DateRange.EndDateTime?.ToString("d", CultureInfo.InvariantCulture) ?? "NULL"}] and[Regime 2: {otherRegime.DateRange.StartDateTime.ToString("d", CultureInfo.InvariantCulture)}-{otherRegime.DateRange.EndDateTime?.ToString("d", CultureInfo.InvariantCulture) ?? "NULL"}].", nameof(regimes));
                 }
 

@@ -48,10 +48,15 @@ namespace PriteTec.Droid
                 intent.AddFlags(ActivityFlags.ReorderToFront);
                 _context.StartActivity(intent);
 
-                source.SetResult(new BrowserResult { Response = response, ResultType = BrowserResultType.Success });
+                source.TrySetResult(new BrowserResult { Response = response, ResultType = BrowserResultType.Success });
             };
 
             AuthSessionApplication.Messenger.AuthSessionMessageReceived += callback;
+            cancellationToken.Register(() =>
+            {
+                AuthSessionApplication.Messenger.AuthSessionMessageReceived -= callback;
+                source.TrySetResult(new BrowserResult { ResultType = BrowserResultType.UserCancel });
+            });
 
             // This will launch the browser/custom tab and suspend the current activity.
             customTabsIntent.LaunchUrl(_context, Android.Net.Uri.Parse(options.StartUrl));

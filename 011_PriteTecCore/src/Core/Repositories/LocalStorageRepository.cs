@@ -58,6 +58,7 @@ namespace PriteTec.Core.Repositories
             catch (System.Exception)
             {
                 _db.Rollback();
+                throw;
             }
             finally
             {
@@ -80,6 +81,7 @@ namespace PriteTec.Core.Repositories
             catch (System.Exception)
             {
                 _db.Rollback();
+                throw;
             }
             finally
             {

@@ -102,7 +102,7 @@ namespace PriteTec.Core.Services
 
                     // setup crew schedules
                     IEnumerable<CrewSchedule> crewSchedulesForThisWorkHistory = crewSchedules
-                        .Where(s => s.ActiveFrom >= wh.ActiveFrom && ((s.ActiveTo != null && s.ActiveFrom < wh.ActiveTo) || s.ActiveTo == null))
+                        .Where(s => s.ActiveFrom >= wh.ActiveFrom && (wh.ActiveTo == null || s.ActiveFrom < wh.ActiveTo))
                         .Select(s => new CrewSchedule
                         {
                             Id = s.Id,

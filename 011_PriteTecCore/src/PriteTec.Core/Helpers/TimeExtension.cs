@@ -53,7 +53,7 @@ namespace PriteTec.Core.Helpers
             var first = range.Start;
             while (first % minuteInterval > 0)
             {
-                first += 15;
+                first += minuteInterval - first % minuteInterval;
             }
 
             first = addFirst || range.Start % minuteInterval > 0 ? first : first + minuteInterval;
@@ -61,7 +61,7 @@ namespace PriteTec.Core.Helpers
             var last = range.End;
             while (last % minuteInterval > 0)
             {
-                last -= 15;
+                last -= last % minuteInterval;
             }
 
             last = addLast || range.End % minuteInterval > 0 ? last : last - minuteInterval;

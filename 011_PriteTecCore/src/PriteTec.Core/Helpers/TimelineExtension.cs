@@ -43,7 +43,7 @@ namespace PriteTec.Core.Helpers
                 return true;
             }
 
-            for (var i = 0; i < t1.WorkSegments.Count; i++)
+            for (var i = 0; i < (t1?.WorkSegments?.Count ?? 0); i++)
             {
                 if (t2.WorkSegments[i].StartTime != t1.WorkSegments[i].StartTime
                     || t2.WorkSegments[i].EndTime != t1.WorkSegments[i].EndTime

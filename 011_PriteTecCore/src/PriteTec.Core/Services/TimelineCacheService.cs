@@ -82,6 +82,7 @@ namespace PriteTec.Core.Services
             var existingTimeline = _allTimelines.FirstOrDefault(t => t.Date == timeline.Date);
 
             _timelineService.UpdateTimeline(timeline);
+            _allTimelines = new List<Timeline>();
         }
 
         /// <summary>
@@ -90,6 +91,7 @@ namespace PriteTec.Core.Services
         public void DeleteTimelines()
         {
             _timelineService.DeleteTimelines();
+            _allTimelines = new List<Timeline>();
         }
 
         /// <summary>
@@ -172,9 +174,9 @@ namespace PriteTec.Core.Services
                     // Get the existing timeline.
                     var timeline = GetTimeline(date);
                     // Get the most current segment. Time past will be recorded up to this point.
-                    var currentSegment = timeline.AllSegments.First(s => s.StartDateTime <= _dateTimeProviderService.Now && s.EndDateTime > _dateTimeProviderService.Now);
+                    var currentSegment = timeline.AllSegments.FirstOrDefault(s => s.StartDateTime <= _dateTimeProviderService.Now && s.EndDateTime > _dateTimeProviderService.Now);
                     // Drop work segments starting after the current segment.
-                    timeline.WorkSegments = timeline.WorkSegments.Where(s => s.StartDateTime < currentSegment.EndDateTime).ToList();
+                    timeline.WorkSegments = timeline.WorkSegments.Where(s => s.StartDateTime < (currentSegment?.EndDateTime ?? DateTime.MaxValue)).ToList();
                     // Save the timeline updates.
                     await SaveTimelineHours(new List<Timeline> { timeline }, false);
                 }

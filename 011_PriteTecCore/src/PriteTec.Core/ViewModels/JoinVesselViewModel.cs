@@ -185,10 +185,7 @@ namespace PriteTec.Core.ViewModels
       try
       {
         string message = $"You will join the {SelectedVessel.Name} as a {SelectedRank.Name} from {SelectedDate.DisplayDayMonthYear()}?";
-        if (!isRetry)
-          isRetry = await _messagingService.DisplayAlert("Join Vessel Request", message, "Join Vessel", "Cancel");
-
-        if (!isRetry)
+        if (!isRetry && !await _messagingService.DisplayAlert("Join Vessel Request", message, "Join Vessel", "Cancel"))
           return;
 
         MobileApiResponse response = await _syncService.RequestOnboard(SelectedDate, SelectedVessel.Id!.Value, SelectedRank.Id!.Value, false, isRetry);

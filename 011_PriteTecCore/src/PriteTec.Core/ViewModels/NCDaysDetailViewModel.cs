@@ -52,7 +52,7 @@ namespace PriteTec.Core.ViewModels
             var offset = ((int)new DateTime(Today.Year, Today.Month, 1).DayOfWeek - 1);
             if (offset < 0) offset = 6;
             var totalDays = DateTime.DaysInMonth(Today.Year, Today.Month);
-            Days = Enumerable.Range(-offset + 1, 35).Select(day =>
+            Days = Enumerable.Range(-offset + 1, 42).Select(day =>
             {
                 var result = new DisplayDay
                 {

@@ -502,31 +502,36 @@ namespace PriteTec.Core.ViewModels
             if (_isRefreshingAnimation) return;
             _isRefreshingAnimation = true;
 
-            RefreshOpenSegment();
-
-            if (OpenSegmentRunningTime.Seconds == 0)
+            try
             {
-                if (IsPossibleComplianceChange())
-                    await RefreshComplianceData();
+                RefreshOpenSegment();
 
-                RefreshTimelineData();
-                RefreshIfNewDay();
-            }
-            else if (OpenSegmentRunningTime.Seconds == 2)
-            {
-                if (IsPossibleComplianceChange())
+                if (OpenSegmentRunningTime.Seconds == 0)
                 {
-                    RefreshVisualRestCheckDetails();
-                    RefreshVisualComplianceDetails();
+                    if (IsPossibleComplianceChange())
+                        await RefreshComplianceData();
+
+                    RefreshTimelineData();
+                    RefreshIfNewDay();
+                }
+                else if (OpenSegmentRunningTime.Seconds == 2)
+                {
+                    if (IsPossibleComplianceChange())
+                    {
+                        RefreshVisualRestCheckDetails();
+                        RefreshVisualComplianceDetails();
+                    }
+                }
+                else if (OpenSegmentRunningTime.Seconds == 4)
+                {
+                    if (IsPossibleComplianceChange())
+                        RefreshVisualNonConformityDates();
                 }
             }
-            else if (OpenSegmentRunningTime.Seconds == 4)
+            finally
             {
-                if (IsPossibleComplianceChange())
-                    RefreshVisualNonConformityDates();
+                _isRefreshingAnimation = false;
             }
-
-            _isRefreshingAnimation = false;
         }
 
         public string NonConformitiesLabel => "Non-Conformities";

@@ -226,7 +226,7 @@ namespace PriteTec.Core.ViewModels
 
         ICommand _selectedDayOfMonthCommand;
 
-        void InitializeDaysOfMonth()
+        async void InitializeDaysOfMonth()
         {
             if (DateTime.TryParse(SelectedMonth, out DateTime selectedMonth))
             {
@@ -289,7 +289,7 @@ namespace PriteTec.Core.ViewModels
                             }
                         }
                     }
-                    OnSelectedDayOfMonth();
+                    await OnSelectedDayOfMonth();
 
                     OnPropertyChanged(nameof(this.SelectedDayOfMonth));
                     SelectedMonthChanged?.Invoke();

@@ -9,6 +9,7 @@ namespace PriteTec.Sync.Model.Validators
     {
         public DailyCommentsDeleteValidator(IValidator<IPayload> payloadValidator)
         {
+            RuleFor(entry => entry).SetValidator(payloadValidator);
             RuleForEach(entry => entry.DailyCommentsDates)
                 .Must(BeAValidDate);
         }

@@ -9,6 +9,7 @@ namespace PriteTec.Sync.Model.Validators
     {
         public HourRecordDeleteValidator(IValidator<IPayload> payloadValidator)
         {
+            RuleFor(entry => entry).SetValidator(payloadValidator);
             RuleForEach(entry => entry.AlteredSessionDates)
                 .Must(BeAValidDate);
             RuleForEach(entry => entry.NonConformityDates)

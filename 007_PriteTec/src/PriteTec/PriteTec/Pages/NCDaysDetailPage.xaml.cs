@@ -50,6 +50,8 @@ namespace PriteTec.Pages
             var lastDays = CreateLastCalendarDayCells();
             Place(lastDays[0], 33);
             Place(lastDays[1], 34);
+            for (var index = 35; index < 42; index++)
+                Place(CreateCalendarDayCell(index), index);
         }
     }
 }

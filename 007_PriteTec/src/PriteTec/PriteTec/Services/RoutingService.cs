@@ -91,7 +91,6 @@ namespace PriteTec.Services
                     break;
                 case "Login":
                     _app.MainPage = new LoginPage();
-                    ((MessagingService)_messagingService).SetMainPage(_app.MainPage);
                     break;
                 case "Logout":
                     _app.MainPage = new LogoutPage();
@@ -103,6 +102,7 @@ namespace PriteTec.Services
                     _app.MainPage = new WhatIsNewPage();
                     break;
             }
+            ((MessagingService)_messagingService).SetMainPage(_app.MainPage);
         }
 
         private void NavigateToMenuPage(string pageMessage)

@@ -36,6 +36,7 @@ namespace PriteTec.Core.Services.UserPrompts
                 else
                 {
                     _userPromptCacheList.Remove(currentUserPromptCache);
+                    userPrompt = _userPromptService.GetUserPrompt(type);
                 }
             }
 

@@ -75,6 +75,12 @@ namespace PriteTec.Core.ViewModels
 
                 _analyticsService.Logout();
             }
+            else
+            {
+                await _messagingService.DisplayAlert("Logout Error", "There has been an error processing your logout request. Make sure you are online and try again or contact support if the error persists.", "Close");
+                _messagingService.NavigateToPage(this, "Login");
+                return;
+            }
 
             await UpdateLoadingControlLabel(100, 200);
         }

@@ -98,11 +98,11 @@ namespace PriteTec.Core.ViewModels
                 // Health - Past 24 Hours
                 double totalHours = Math.Truncate(workCheckDisplay.WorkCheck24h);
                 DisplayTotalWorkPast24h =
-                    $"{totalHours}h {(workCheckDisplay.WorkCheck24h - totalHours) * 60}m";
+                    $"{totalHours}h {Math.Round((workCheckDisplay.WorkCheck24h - totalHours) * 60)}m";
 
                 double totalRestHours = Math.Truncate(workCheckDisplay.RestCheck24h);
                 DisplayTotalRestPast24h =
-                    $"{totalRestHours}h {(workCheckDisplay.RestCheck24h - totalRestHours) * 60}m";
+                    $"{totalRestHours}h {Math.Round((workCheckDisplay.RestCheck24h - totalRestHours) * 60)}m";
 
                 NCsPast24h = todayTimeline.NCs.Any() || timelines.FirstOrDefault(t => t.Date == _today.AddDays(-1))?
                                                             .NCs.Any(x => x.EndDateTime >= _dateTimeProviderService.Now.AddDays(-1)) == true
@@ -111,10 +111,10 @@ namespace PriteTec.Core.ViewModels
 
                 // Health - Last 7 Days
                 totalHours = Math.Truncate(workCheckDisplay.WorkCheck7d);
-                DisplayTotalWorkLast7d = $"{totalHours}h {(workCheckDisplay.WorkCheck7d - totalHours) * 60}m";
+                DisplayTotalWorkLast7d = $"{totalHours}h {Math.Round((workCheckDisplay.WorkCheck7d - totalHours) * 60)}m";
 
                 totalRestHours = Math.Truncate(workCheckDisplay.RestCheck7d);
-                DisplayTotalRestLast7d = $"{totalRestHours}h {(workCheckDisplay.RestCheck7d - totalRestHours) * 60}m";
+                DisplayTotalRestLast7d = $"{totalRestHours}h {Math.Round((workCheckDisplay.RestCheck7d - totalRestHours) * 60)}m";
 
                 NCsLast7d = lastSevenDays.SelectMany(t => t.NCs).Any()
                     ? ComplianceState.NonCompliant
@@ -331,7 +331,7 @@ namespace PriteTec.Core.ViewModels
             {
                 string presentationPdfName = $"{_today:MMMMyyyy}.pdf";
                 string reportPath = Path.Combine(_packageService.TimesheetsPath, presentationPdfName);
-                Timesheet currentMonthTimesheet = _seafarerService.GetAllTimesheets().FirstOrDefault(x => x.StartDate.Month == _today.Month);
+                Timesheet currentMonthTimesheet = _seafarerService.GetAllTimesheets().FirstOrDefault(x => x.StartDate.Month == _today.Month && x.StartDate.Year == _today.Year);
                 string location = await _reportsService.RenderReport(currentMonthTimesheet);
                 byte[] binary = await _reportsService.DownloadReport(location);
                 await _reportsService.SaveReport(binary, reportPath, true);

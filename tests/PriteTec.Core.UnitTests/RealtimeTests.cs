@@ -24,12 +24,18 @@ namespace PriteTec.Core.UnitTests
             return backend.Channels.Get("Persist:" + authenticationId);
         }
 
-        private static async Task<CoreApp> Online(LocalHttp auth, string authenticationId)
+        private static async Task<CoreApp> SignedIn(LocalHttp auth, string authenticationId)
         {
             var app = new CoreApp(authUrl: auth.Url.TrimEnd('/'));
             app.Clock.Now = Today.AddHours(23);
             Seed.SignedIn(app, Today);
             await Seed.Tokens(app, authenticationId);
+            return app;
+        }
+
+        private static async Task<CoreApp> Online(LocalHttp auth, string authenticationId)
+        {
+            var app = await SignedIn(auth, authenticationId);
             await app.Realtime.Start();
             await Seed.Until(() => app.Realtime.HasRealtimeConnection);
             await app.Realtime.PublishOnStart();
@@ -64,10 +70,7 @@ namespace PriteTec.Core.UnitTests
             var channel = await Backend(auth, "auth-4");
             var received = new TaskCompletionSource<Message>();
             channel.Subscribe(m => received.TrySetResult(m));
-            using var app = new CoreApp(authUrl: auth.Url.TrimEnd('/'));
-            app.Clock.Now = Today.AddHours(23);
-            Seed.SignedIn(app, Today);
-            await Seed.Tokens(app, "auth-4");
+            using var app = await SignedIn(auth, "auth-4");
             await app.Timelines.SaveTimelineHours(new List<Timeline> { Timeline.Create(Today, new List<TimelineSegment> { Seed.Work(Today, 4, 22) }) }, false);
             await app.Realtime.PublishOnStart(); // the connection is not up within its waits
 

@@ -8,7 +8,7 @@ namespace Compliance.Core.Tests;
 public class MinTotalRestSevenDayTest : ITestInterface
 {
     private readonly double _checkValue;
-    private readonly double? _checkValueForWeeklyMe;
+    private readonly double? _checkValueForWeeklyZenlelinException;
 
     public NonConformityType NonConformityType => NonConformityType.MinTotalRest7;
     public int Days => 7;
@@ -27,11 +27,11 @@ public class MinTotalRestSevenDayTest : ITestInterface
 
     public bool CheckForZenlelinExceptionCandidate(int[] hours)
     {
-        if (!_checkValueForWeeklyMe.HasValue) return false;
-        return TestHelper.BasisTotal(hours, RegimeBasis.Rest) >= _checkValueForWeeklyMe * IntervalsPerHour;
+        if (!_checkValueForWeeklyZenlelinException.HasValue) return false;
+        return TestHelper.BasisTotal(hours, RegimeBasis.Rest) >= _checkValueForWeeklyZenlelinException * IntervalsPerHour;
     }
 
-    public bool CheckForZenlelinCompliance(int[] previousZenlelinUsage, bool[] previousWeeklyZenlelinUsage)
+    public bool CheckForZenlelinCompliance(int[] previousDailyZenlelinUsage, bool[] previousWeeklyZenlelinUsage)
     {
         if (!previousWeeklyZenlelinUsage.Any())
             return true;
@@ -77,10 +77,10 @@ public class MinTotalRestSevenDayTest : ITestInterface
         IntervalsPerHour = intervalsPerHour;
     }
 
-    public MinTotalRestSevenDayTest(double checkVal, double checkValForWeeklyME, int intervalsPerHour)
+    public MinTotalRestSevenDayTest(double checkVal, double checkValForWeeklyZenlelinException, int intervalsPerHour)
     {
         _checkValue = checkVal;
-        _checkValueForWeeklyMe = checkValForWeeklyME;
+        _checkValueForWeeklyZenlelinException = checkValForWeeklyZenlelinException;
         IntervalsPerHour = intervalsPerHour;
     }
 }

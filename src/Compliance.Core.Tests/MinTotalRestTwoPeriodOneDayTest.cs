@@ -7,7 +7,7 @@ namespace Compliance.Core.Tests;
 public class MinTotalRestTwoPeriodOneDayTest : ITestInterface
 {
     private readonly double _checkValue;
-    private readonly double? _checkValueForDailyMe;
+    private readonly double? _checkValueForDailyZenlelinException;
     private readonly int[] _checkHours;
 
     public NonConformityType NonConformityType => NonConformityType.MinTotalRest2Periods24;
@@ -26,8 +26,8 @@ public class MinTotalRestTwoPeriodOneDayTest : ITestInterface
 
     public bool CheckForZenlelinExceptionCandidate(int[] hours)
     {
-        if (!_checkValueForDailyMe.HasValue) return false;
-        return TestHelper.NumberOfPeriodsEqualOrGreaterThanOneHour(hours, RegimeBasis.Rest, IntervalsPerHour) > 2 && TestHelper.SumOfLongestPeriods(hours, RegimeBasis.Rest, 3) >= _checkValueForDailyMe * IntervalsPerHour;
+        if (!_checkValueForDailyZenlelinException.HasValue) return false;
+        return TestHelper.NumberOfPeriodsEqualOrGreaterThanOneHour(hours, RegimeBasis.Rest, IntervalsPerHour) > 2 && TestHelper.SumOfLongestPeriods(hours, RegimeBasis.Rest, 3) >= _checkValueForDailyZenlelinException * IntervalsPerHour;
     }
 
     public bool CheckForZenlelinCompliance(int[] previousDailyZenlelinUsage, bool[] previousWeeklyZenlelinUsage)
@@ -51,10 +51,10 @@ public class MinTotalRestTwoPeriodOneDayTest : ITestInterface
         IntervalsPerHour = intervalsPerHour;
     }
 
-    public MinTotalRestTwoPeriodOneDayTest(double checkVal, double checkValForDailyME, int[] checkHours, int intervalsPerHour)
+    public MinTotalRestTwoPeriodOneDayTest(double checkVal, double checkValForDailyZenlelinException, int[] checkHours, int intervalsPerHour)
     {
         _checkValue = checkVal;
-        _checkValueForDailyMe = checkValForDailyME;
+        _checkValueForDailyZenlelinException = checkValForDailyZenlelinException;
         _checkHours = checkHours;
         IntervalsPerHour = intervalsPerHour;
     }

@@ -12,17 +12,17 @@ namespace Zenlelin.Compliance.Core.Tests
             if (previousWeeklyZenlelinUsage[lastTimeItWasIncluded..]
                 .Where(m => m).Count() < 2)
             {
-                var maxGap = 0;
-                var currentGap= 0;
+                var exceptionSectionCount = 0;
+                var restSectionCount= 0;
                 for (int i = previousWeeklyZenlelinUsage.Length-1; i >=0; i --)
                 {
                     if (previousWeeklyZenlelinUsage[i])
                     {
-                        maxGap++;
+                        exceptionSectionCount++;
                     }
-                    else if(maxGap == 0)
+                    else if(exceptionSectionCount == 0)
                     {
-                        currentGap++;
+                        restSectionCount++;
                     }
                     else
                     {
@@ -30,7 +30,7 @@ namespace Zenlelin.Compliance.Core.Tests
                     }
                 }
 
-                if (currentGap > 0 && currentGap < 2 * maxGap)
+                if (restSectionCount > 0 && restSectionCount < 2 * exceptionSectionCount)
                 {
                     return false;
                 }

@@ -60,8 +60,7 @@ namespace Zenlelin.Compliance.Engine
 
                 foreach (var nc in dailyCandidates)
                 {
-                    var fatal = !await CheckForDailyCompliance(testDate, nc, previousNCList.ToArray());
-                    nc.Fatal = fatal;
+                    nc.Fatal = !await CheckForDailyCompliance(testDate, nc, previousNCList.ToArray());
                 }
             }
 

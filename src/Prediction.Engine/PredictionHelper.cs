@@ -40,59 +40,13 @@ namespace Prediction.Engine
             switch (testBasis)
             {
                 case TestBasis.MLC:
-                    schema = JsonSchema.FromJsonAsync(@"{
-            'type': 'object',
-            'properties': {
-                'minTotalRestInSevenDays': {'type': 'number', 'multipleOf': 0.01},
-                'maxTotalWorkInSevenDays': {'type': 'number', 'multipleOf': 0.01},
-                'maxTotalWorkInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
-                'minTotalRestInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
-                'minContRestInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
-                'checkOpa90': {'type': 'boolean'},
-                'opa90MaxWorkInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
-                'opa90MaxWorkInSeventyTwoHours': {'type': 'number', 'multipleOf': 0.01}
-            },
-            'required': [
-                'maxTotalWorkInSevenDays', 'maxTotalWorkInTwentyFourHours', 'minTotalRestInTwentyFourHours', 
-                'minContRestInTwentyFourHours', 'checkOpa90', 'opa90MaxWorkInTwentyFourHours', 'opa90MaxWorkInSeventyTwoHours'
-            ],
-            'additionalProperties': false
-        }").GetAwaiter().GetResult();
+                    schema = JsonSchema.FromJsonAsync(Constants.MlcSchemaJson).GetAwaiter().GetResult();
                     break;
                 case TestBasis.STCW:
-                    schema = JsonSchema.FromJsonAsync(@"{
-            'type': 'object',
-            'properties': {
-                'minTotalRestInSevenDays': {'type': 'number', 'multipleOf': 0.01},
-                'minTotalRestInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
-                'minContRestInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
-                'checkOpa90': {'type': 'boolean'},
-                'opa90MaxWorkInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
-                'opa90MaxWorkInSeventyTwoHours': {'type': 'number', 'multipleOf': 0.01},
-                'checkZenlelinException': {'type': 'boolean'},
-                'zenlelinExceptionMinRest': {'type': 'number', 'multipleOf': 0.01}
-            },
-            'required': [
-                'minTotalRestInSevenDays', 'minTotalRestInTwentyFourHours', 'minContRestInTwentyFourHours', 'checkOpa90', 
-                'opa90MaxWorkInTwentyFourHours', 'opa90MaxWorkInSeventyTwoHours', 'checkZenlelinException', 'zenlelinExceptionMinRest'
-            ],
-            'additionalProperties': false
-        }").GetAwaiter().GetResult();
+                    schema = JsonSchema.FromJsonAsync(Constants.StcwSchemaJson).GetAwaiter().GetResult();
                     break;
                 case TestBasis.USLW8104:
-                    schema = JsonSchema.FromJsonAsync(@"{
-            'type': 'object',
-            'properties': {
-                'maxTotalWorkInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
-                'checkOpa90': {'type': 'boolean'},
-                'opa90MaxWorkInTwentyFourHours': {'type': 'number', 'multipleOf': 0.01},
-                'opa90MaxWorkInSeventyTwoHours': {'type': 'number', 'multipleOf': 0.01}
-            },
-            'required': [
-                'maxTotalWorkInTwentyFourHours', 'checkOpa90', 'opa90MaxWorkInTwentyFourHours', 'opa90MaxWorkInSeventyTwoHours'
-            ],
-            'additionalProperties': false
-        }").GetAwaiter().GetResult();
+                    schema = JsonSchema.FromJsonAsync(Constants.UsLw8104SchemaJson).GetAwaiter().GetResult();
                     break;
                 default:
                     throw new InvalidEnumArgumentException(
@@ -138,8 +92,7 @@ namespace Prediction.Engine
             // Calculate the index in the hours array in which the non-conformance needs to start
             var difference = (int)(datetime - baseDate).TotalMinutes;
             var minsPerInterval = 60/intervalsPerHour;
-            int index = difference / minsPerInterval;
-            return index;
+            return difference / minsPerInterval;
         }
 
         /// <summary>

@@ -45,8 +45,7 @@ namespace Prediction.Engine
 
                 if (checkForZenlelinExceptions && complianceTest.CheckForZenlelinExceptionCandidate(hours))
                 {
-                    var result = complianceTest.CheckForZenlelinCompliance(previousDailyZenlelinUsage, previousWeeklyZenlelinExceptionUsage);
-                    if (result == false)
+                    if (!complianceTest.CheckForZenlelinCompliance(previousDailyZenlelinUsage, previousWeeklyZenlelinExceptionUsage))
                         throw new NonConformingException();
                 }
                 else

@@ -55,9 +55,9 @@ namespace Prediction.Engine
             NonConformity[] previousMinTotalRest2Periods24,
             bool[] weeklyZenlelinExceptionCache)
         {
-            var intervalsPerDay = 7 * (24 * _intervalsPerHour);
+            var intervalsPerWeek = 7 * (24 * _intervalsPerHour);
 
-            if (sevenDayHours.Count != intervalsPerDay) throw new ArgumentException($"Expected length {intervalsPerDay} but found {sevenDayHours.Count}.", nameof(sevenDayHours));
+            if (sevenDayHours.Count != intervalsPerWeek) throw new ArgumentException($"Expected length {intervalsPerWeek} but found {sevenDayHours.Count}.", nameof(sevenDayHours));
 
             var twentyFourHourIndex = _intervalsPerHour * 24;
             var predictionTestRunner = new PredictionTestRunner();
@@ -67,8 +67,8 @@ namespace Prediction.Engine
             List<int> previousDailyZenlelinUsage = null;
             if (activeRegime.TestBasis == TestBasis.STCW && (bool) regimeConfiguration.checkZenlelinException)
             {
-                var regimeStartDateTime = currentDateTime.AddDays(-7);
-                previousDailyZenlelinUsage = PredictionHelper.BuildNonConformingHours(regimeStartDateTime, previousMinTotalRest2Periods24.Where(n => !n.Fatal), _intervalsPerHour, 7).ToList();
+                var previousWeekStart = currentDateTime.AddDays(-7);
+                previousDailyZenlelinUsage = PredictionHelper.BuildNonConformingHours(previousWeekStart, previousMinTotalRest2Periods24.Where(n => !n.Fatal), _intervalsPerHour, 7).ToList();
             }
 
             int i;
@@ -102,11 +102,11 @@ namespace Prediction.Engine
             NonConformity[] previousMinTotalRest2Periods24,
             bool[] weeklyZenlelinExceptionCache)
         {
-            var intervalsPerDay = 7 * (24 * _intervalsPerHour);
+            var intervalsPerWeek = 7 * (24 * _intervalsPerHour);
 
-            if (sevenDayHours.Count != intervalsPerDay) 
+            if (sevenDayHours.Count != intervalsPerWeek) 
                 throw new ArgumentException(
-                    $"Expected length {intervalsPerDay} but found {sevenDayHours.Count}.", nameof(sevenDayHours));
+                    $"Expected length {intervalsPerWeek} but found {sevenDayHours.Count}.", nameof(sevenDayHours));
 
             var twentyFourHourIndex = _intervalsPerHour * 24;
             var predictionTestRunner = new PredictionTestRunner();
@@ -116,9 +116,9 @@ namespace Prediction.Engine
             List<int> previousDailyZenlelinUsage = null;
             if (activeRegime.TestBasis == TestBasis.STCW && (bool) regimeConfiguration.checkZenlelinException)
             {
-                var regimeStartDateTime = currentDateTime.AddDays(-7);
+                var previousWeekStart = currentDateTime.AddDays(-7);
                 previousDailyZenlelinUsage = PredictionHelper
-                    .BuildNonConformingHours(regimeStartDateTime, 
+                    .BuildNonConformingHours(previousWeekStart, 
                         previousMinTotalRest2Periods24
                             .Where(n => !n.Fatal), _intervalsPerHour, 7)
                     .ToList();
@@ -223,7 +223,7 @@ namespace Prediction.Engine
                     new MinTotalRestOneDayTest((double) regimeConfiguration.minTotalRestInTwentyFourHours, _intervalsPerHour)));
 
                 tasks.Add(predictionTestRunner.Run(twentyFourHourArr,
-                    new MinTotalRestTwoPeriodOneDayTest((double) regimeConfiguration.minTotalRestInTwentyFourHours, (int[]) null, _intervalsPerHour)));
+                    new MinTotalRestTwoPeriodOneDayTest((double) regimeConfiguration.minTotalRestInTwentyFourHours, null, _intervalsPerHour)));
 
                 tasks.Add(predictionTestRunner.Run(sevenDayHours,
                     new MinTotalRestSevenDayTest((double) regimeConfiguration.minTotalRestInSevenDays, _intervalsPerHour)));
@@ -237,7 +237,7 @@ namespace Prediction.Engine
                     new MaxTotalWorkOneDayTest((double) regimeConfiguration.maxTotalWorkInTwentyFourHours, _intervalsPerHour)));
 
                 tasks.Add(predictionTestRunner.Run(twentyFourHourArr,
-                    new MinTotalRestTwoPeriodOneDayTest((double) regimeConfiguration.minTotalRestInTwentyFourHours, (int[]) null, _intervalsPerHour)));
+                    new MinTotalRestTwoPeriodOneDayTest((double) regimeConfiguration.minTotalRestInTwentyFourHours, null, _intervalsPerHour)));
 
                 tasks.Add(predictionTestRunner.Run(sevenDayHours,
                     new MaxTotalWorkSevenDayTest((double) regimeConfiguration.maxTotalWorkInSevenDays, _intervalsPerHour)));
@@ -271,7 +271,7 @@ namespace Prediction.Engine
                 previousWeeklyZenlelinExceptionUsage,
                 new MinTotalRestTwoPeriodOneDayTest((double) regimeConfiguration.minTotalRestInTwentyFourHours,
                     (double) regimeConfiguration.zenlelinExceptionMinRest, 
-                    (int[]) null,
+                    null,
                     _intervalsPerHour)));
 
             double zenlelinExceptionWeeklyMinRest = (double) regimeConfiguration.zenlelinExceptionMinRest * 7;

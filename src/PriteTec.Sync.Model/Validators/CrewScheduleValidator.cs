@@ -16,7 +16,7 @@ namespace PriteTec.Sync.Model.Validators
             RuleFor(entry => entry.ActiveFrom).NotEmpty().Must(BeAValidDate);
             RuleFor(entry => entry.ActiveTo).Must(BeANullableValidDate);
             RuleFor(entry => entry.Schedule)
-                .IsUnique("Weekday");
+                .IsUnique(nameof(WeekSchedule.Weekday));
             RuleForEach(entry => entry.Schedule)
                 .SetValidator(weekScheduleValidator);
         }

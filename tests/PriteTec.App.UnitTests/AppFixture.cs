@@ -64,7 +64,7 @@ namespace PriteTec.AppUnitTests
             db.InsertOrReplace(mocker.MockCurrentCrew());
             db.InsertOrReplace(mocker.MockCrewSchedules());
             db.InsertOrReplace(mocker.MockAppPackageStatus());
-            db.InsertOrReplace(mocker.MockLockingMode());
+            db.InsertOrReplace(mocker.MockLoggingMode());
             db.InsertOrReplace(mocker.MockHourInterval());
             db.InsertOrReplace(mocker.MockCanNotify());
             db.InsertOrReplace(mocker.MockLastSyncOn());

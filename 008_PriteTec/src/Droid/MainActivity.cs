@@ -127,7 +127,7 @@ namespace PriteTec.Droid
                     db.InsertOrReplace(dbObjectsMocker.MockCurrentCrew());
                     db.InsertOrReplace(dbObjectsMocker.MockCrewSchedules());
                     db.InsertOrReplace(dbObjectsMocker.MockAppPackageStatus());
-                    db.InsertOrReplace(dbObjectsMocker.MockLockingMode());
+                    db.InsertOrReplace(dbObjectsMocker.MockLoggingMode());
                     db.InsertOrReplace(dbObjectsMocker.MockHourInterval());
                     db.InsertOrReplace(dbObjectsMocker.MockCanNotify());
                     db.InsertOrReplace(dbObjectsMocker.MockLastSyncOn());

@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using PriteTec.Api.Mobile.Client.Contracts;
 using PriteTec.Core.Models.DataModels;
 using PriteTec.Core.Repositories.DataObjects;
+using PriteTec.Core.Services;
 using PriteTec.Core.Models.Enums;
 
 namespace PriteTec.Core.Automation
@@ -31,7 +32,7 @@ namespace PriteTec.Core.Automation
 
             var dataObject = new SeafarerDataObject
             {
-                Key = "Seafarer",
+                Key = SeafarerService.SeafarerKey,
                 Value = JsonConvert.SerializeObject(crew)
             };
             return dataObject;
@@ -60,7 +61,7 @@ namespace PriteTec.Core.Automation
 
             var dataObject = new SeafarerDataObject
             {
-                Key = "Schedules",
+                Key = SeafarerService.SchedulesKey,
                 Value = JsonConvert.SerializeObject(schedules)
             };
             return dataObject;
@@ -98,17 +99,17 @@ namespace PriteTec.Core.Automation
         {
             var dataObject = new AppDataDataObject
             {
-                Key = "AppPackageStatus",
+                Key = AppDataDataObject.AppPackageStatusKey,
                 Value = AppPackageStatus.SameVersionAsInstalled.ToString()
             };
             return dataObject;
         }
 
-        public AppDataDataObject MockLockingMode()
+        public AppDataDataObject MockLoggingMode()
         {
             var dataObject = new AppDataDataObject
             {
-                Key = "LoggingMode",
+                Key = AppDataDataObject.LoggingModeKey,
                 Value = Models.Enums.LoggingMode.Auto.ToString()
             };
             return dataObject;
@@ -118,7 +119,7 @@ namespace PriteTec.Core.Automation
         {
             var dataObject = new AppDataDataObject
             {
-                Key = "HourInterval",
+                Key = AppDataDataObject.HourIntervalKey,
                 Value = "30"
             };
             return dataObject;
@@ -128,7 +129,7 @@ namespace PriteTec.Core.Automation
         {
             var dataObject = new AppDataDataObject
             {
-                Key = "CanNotify",
+                Key = AppDataDataObject.CanNotifyKey,
                 Value = false.ToString()
             };
             return dataObject;
@@ -138,7 +139,7 @@ namespace PriteTec.Core.Automation
         {
             var dataObject = new AppDataDataObject
             {
-                Key = "LastSyncOn",
+                Key = AppDataDataObject.LastSyncOnKey,
                 Value = DateTimeOffset.UtcNow.ToString()
             };
             return dataObject;
@@ -162,7 +163,7 @@ namespace PriteTec.Core.Automation
 
             var dataObject = new AppDataDataObject
             {
-                Key = "AppInfo",
+                Key = AppDataDataObject.AppInfoKey,
                 Value = JsonConvert.SerializeObject(appInfo)
             };
             return dataObject;
@@ -193,7 +194,7 @@ namespace PriteTec.Core.Automation
 
             var dataObject = new SeafarerDataObject
             {
-                Key = "Regimes",
+                Key = SeafarerService.RegimesKey,
                 Value = JsonConvert.SerializeObject(regimes)
             };
             return dataObject;

@@ -84,16 +84,12 @@ namespace PriteTec.Core.Clients
 
         public async Task<RefreshTokenResult> RefreshToken(string refreshToken, string priteTecAuthUrl)
         {
-            var result = await Initialize(priteTecAuthUrl, 10).RefreshTokenAsync(refreshToken);
-
-            return result;
+            return await Initialize(priteTecAuthUrl, 10).RefreshTokenAsync(refreshToken);
         }
 
         public async Task<RefreshTokenResult> QuickRefreshToken(string refreshToken, string priteTecAuthUrl)
         {
-            var result = await Initialize(priteTecAuthUrl, 3).RefreshTokenAsync(refreshToken);
-
-            return result;
+            return await Initialize(priteTecAuthUrl, 3).RefreshTokenAsync(refreshToken);
         }
 
         private OidcClient Initialize(string priteTecAuthUrl, double backchannelTimeout)

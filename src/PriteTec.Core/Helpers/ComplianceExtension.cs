@@ -15,13 +15,13 @@ namespace PriteTec.Core.Helpers
         public static string GetRegimeDescription(this DatedRegime datedRegime)
         {
             if (!datedRegime.IsZenlelinException()) return "";
-            return "(+ Zenlelin)";
+            return Labels.Regime.PlusZenlelin;
         }
 
         public static bool IsZenlelinException(this DatedRegime datedRegime)
         {
-            var obj = !string.IsNullOrEmpty(datedRegime?.Regime?.TestConfiguration) ? JsonConvert.DeserializeObject(datedRegime?.Regime?.TestConfiguration) as dynamic : null;
-            return (bool)(obj?.checkZenlelinException ?? false);
+            var testConfiguration = !string.IsNullOrEmpty(datedRegime?.Regime?.TestConfiguration) ? JsonConvert.DeserializeObject(datedRegime?.Regime?.TestConfiguration) as dynamic : null;
+            return (bool)(testConfiguration?.checkZenlelinException ?? false);
         }
 
         public static global::Compliance.Core.Models.Regime ToEngineRegime(this DatedRegime datedRegime)
@@ -34,11 +34,10 @@ namespace PriteTec.Core.Helpers
             var testConfiguration = datedRegime.Regime.TestConfiguration;
             var activeFrom = (DateTimeOffset)datedRegime.ActiveFrom.GetValueOrDefault();
             var activeTo = datedRegime.ActiveTo?.ToUniversalTime();
-            var from = activeFrom;
-            var utc = activeTo != null
+            var endDate = activeTo != null
                 ? (DateTimeOffset?)new DateTimeOffset((DateTime)activeTo)
                 : (DateTimeOffset?)null;
-            return new global::Compliance.Core.Models.Regime(id, testBasis, regimeBasis, testConfiguration, from, utc);
+            return new global::Compliance.Core.Models.Regime(id, testBasis, regimeBasis, testConfiguration, activeFrom, endDate);
         }
 
         public static global::Compliance.Core.Models.TestBasis ToEngineTestBasis(this PriteTec.Api.Mobile.Client.Contracts.TestBasis? testBasis)
@@ -62,8 +61,8 @@ namespace PriteTec.Core.Helpers
       .Concat(result.TwoDayDerogationNonConformities)
       .Select(nc => new NC()
       {
-          StartDateTime = ((NullableDateRange)nc.DateRange).StartDateTime.DateTime,
-          EndDateTime = ((NullableDateRange)nc.DateRange).EndDateTime.Value.DateTime,
+          StartDateTime = nc.DateRange.StartDateTime.DateTime,
+          EndDateTime = nc.DateRange.EndDateTime.Value.DateTime,
           OccurredOn = nc.OccurredOn.DateTime,
           NonConformityType = nc.NonConformityType.ToModelNonConformityType(),
           Fatal = nc.Fatal,
@@ -178,7 +177,7 @@ namespace PriteTec.Core.Helpers
                 case PriteTec.Core.Models.Enums.NCType.MinTotalRest2Periods24:
                     return PriteTec.Common.NonConformityType.MinTotalRest2Periods24;
                 default:
-                    throw new Exception(string.Format("Unhandled NC Type {0}", (object)ncType));
+                    throw new Exception(string.Format("Unhandled NC Type {0}", ncType));
             }
         }
 
@@ -199,24 +198,24 @@ namespace PriteTec.Core.Helpers
 
         public static string Description(this NC nc, DatedRegime regime)
         {
-            var obj = !string.IsNullOrEmpty(regime?.Regime?.TestConfiguration) ? JsonConvert.DeserializeObject(regime?.Regime?.TestConfiguration) as dynamic : null;
+            var testConfiguration = !string.IsNullOrEmpty(regime?.Regime?.TestConfiguration) ? JsonConvert.DeserializeObject(regime?.Regime?.TestConfiguration) as dynamic : null;
 
             switch (nc.NonConformityType)
             {
                 case Core.Models.Enums.NCType.MaxTotalWork24:
-                    return $"{"More than"} {obj?.MaxTotalWorkIn24Hours ?? 14}h {"of total work in 24h period"}";
+                    return $"{Labels.Compliance.MoreThanUpper} {testConfiguration?.MaxTotalWorkIn24Hours ?? 14}h {Labels.Compliance.OfTotalWork24hPeriod}";
                 case Core.Models.Enums.NCType.MaxTotalWork7:
-                    return string.Format("{0} {1}h {2}", "More than", obj?.TotalIn7Days ?? 77, "work in 7d period");
+                    return string.Format("{0} {1}h {2}", Labels.Compliance.MoreThanUpper, testConfiguration?.TotalIn7Days ?? 77, Labels.Compliance.WorkIn7dPeriod);
                 case Core.Models.Enums.NCType.MinContinuousRest24:
-                    return string.Format("{0} {1}h {2}", "No minimum", obj?.MinContRestIn24Hours ?? 6, "consecutive rest period");
+                    return string.Format("{0} {1}h {2}", Labels.Compliance.NoMinimum, testConfiguration?.MinContRestIn24Hours ?? 6, Labels.Compliance.ConsecutiveRestPeriod);
                 case Core.Models.Enums.NCType.MinTotalRest24:
-                    return string.Format("{0} {1}h {2}", "Less than", obj?.MinTotalRestIn24Hours ?? 10, "total rest in 24h period");
+                    return string.Format("{0} {1}h {2}", Labels.Compliance.LessThan, testConfiguration?.MinTotalRestIn24Hours ?? 10, Labels.Compliance.TotalRestIn24hPeriod);
                 case Core.Models.Enums.NCType.MinTotalRest2Periods24:
-                    return "Min total rest comprises more than 2 periods";
+                    return Labels.Compliance.MinTotalRest2Periods;
                 case Core.Models.Enums.NCType.MinTotalRest7:
-                    return string.Format("{0} {1}h {2}", "Less than", obj?.TotalIn7Days ?? 77, "rest in 7d period");
+                    return string.Format("{0} {1}h {2}", Labels.Compliance.LessThan, testConfiguration?.TotalIn7Days ?? 77, Labels.Compliance.RestIn7dPeriod);
                 case Core.Models.Enums.NCType.TwoDayDerogation:
-                    return "Two day derogation";
+                    return Labels.Compliance.TwoDayDerogation;
                 default:
                     return "";
             }
@@ -227,7 +226,7 @@ namespace PriteTec.Core.Helpers
             DateTime checkFrom)
         {
             DateTime dateTime168hAgo = checkFrom.AddHours(-168.0);
-            return timelines.SelectMany(nc => nc.NCs).Where(nc =>
+            return timelines.SelectMany(t => t.NCs).Where(nc =>
             {
                 if (nc.NonConformityType == Core.Models.Enums.NCType.MinTotalRest2Periods24 && nc.EndDateTime >= dateTime168hAgo)
                     return nc.StartDateTime <= checkFrom;
@@ -240,35 +239,33 @@ namespace PriteTec.Core.Helpers
         {
             var sunday1 = timelines.FirstOrDefault(t => t.Date.DayOfWeek == DayOfWeek.Sunday)?.Date ?? DateTime.MaxValue;
             var sunday2 = timelines.LastOrDefault(t => t.Date.DayOfWeek == DayOfWeek.Sunday)?.Date ?? DateTime.MinValue;
-            List<bool> boolList = new List<bool>();
+            List<bool> weeklyCache = new List<bool>();
             while (sunday1 <= sunday2)
             {
-                var newItem = timelines.Where(t => t.Date >= sunday1 && t.Date < sunday1.AddDays(7.0)).SelectMany(nc => nc.NCs).Any(nc => nc.NonConformityType == Core.Models.Enums.NCType.MinTotalRest7 && !nc.Fatal);
-                boolList.Add(newItem);
+                weeklyCache.Add(timelines.Where(t => t.Date >= sunday1 && t.Date < sunday1.AddDays(7.0)).SelectMany(t => t.NCs).Any(nc => nc.NonConformityType == Core.Models.Enums.NCType.MinTotalRest7 && !nc.Fatal));
                 sunday1 = sunday1.AddDays(7.0);
             }
-            return boolList.ToArray();
+            return weeklyCache.ToArray();
         }
 
         public static List<int> GetComplianceWorkTimings(this Timeline timeline, List<Timeline> previousTimelines)
         {
-            IEnumerable<Timeline> source = (previousTimelines).Concat((IEnumerable<Timeline>)new Timeline[1] { timeline });
+            IEnumerable<Timeline> allTimelines = previousTimelines.Concat(new Timeline[1] { timeline });
             IEnumerable<DateTime> dateTimes = (from d in Enumerable.Range(0, 8)
-                                               select timeline.Date.AddDays((double)-d)).Reverse();
-            List<int> intList = new List<int>();
+                                               select timeline.Date.AddDays(-d)).Reverse();
+            List<int> workTimings = new List<int>();
             foreach (DateTime weekDay in dateTimes)
             {
-                DateTime datetime = weekDay;
-                Timeline timeline1 = source.FirstOrDefault(t => t.Date.Equals(datetime));
-                IEnumerable<int> collection = timeline1?.WorkSegments == null ? Enumerable.Select(Enumerable.Range(0, 96), x => 0) : Enumerable.Select(Enumerable.Range(0, 96), index =>
+                Timeline dayTimeline = allTimelines.FirstOrDefault(t => t.Date.Equals(weekDay));
+                IEnumerable<int> dayIntervals = dayTimeline?.WorkSegments == null ? Enumerable.Select(Enumerable.Range(0, 96), x => 0) : Enumerable.Select(Enumerable.Range(0, 96), index =>
                 {
-                    if (!Enumerable.Any(timeline1.WorkSegments, t => t.StartTime <= TimeSpan.FromMinutes((double)(index * 15)) && t.EndTime > TimeSpan.FromMinutes((double)(index * 15))))
+                    if (!Enumerable.Any(dayTimeline.WorkSegments, t => t.StartTime <= TimeSpan.FromMinutes(index * 15) && t.EndTime > TimeSpan.FromMinutes(index * 15)))
                         return 0;
                     return 1;
                 });
-                intList.AddRange(collection);
+                workTimings.AddRange(dayIntervals);
             }
-            return intList;
+            return workTimings;
         }
 
         public static List<int> GetPredictionWorkTimings(
@@ -276,22 +273,21 @@ namespace PriteTec.Core.Helpers
           DateTime now)
         {
             IEnumerable<DateTime> dateTimes = (from d in Enumerable.Range(0, 8)
-                                               select now.Date.AddDays((double)-d)).Reverse();
-            int count = 96;
-            List<int> intList = new List<int>();
+                                               select now.Date.AddDays(-d)).Reverse();
+            int intervalsPerDay = 96;
+            List<int> workTimings = new List<int>();
             foreach (DateTime weekDay in dateTimes)
             {
-                DateTime datetime = weekDay;
-                Timeline timeline = timelines.FirstOrDefault(t => t.Date.Equals(datetime));
-                IEnumerable<int> collection = timeline?.WorkSegments == null ? Enumerable.Select(Enumerable.Range(0, count), x => 0) : Enumerable.Select(Enumerable.Range(0, count), index =>
+                Timeline timeline = timelines.FirstOrDefault(t => t.Date.Equals(weekDay));
+                IEnumerable<int> dayIntervals = timeline?.WorkSegments == null ? Enumerable.Select(Enumerable.Range(0, intervalsPerDay), x => 0) : Enumerable.Select(Enumerable.Range(0, intervalsPerDay), index =>
                 {
-                    if (!Enumerable.Any(timeline.WorkSegments, t => t.StartTime <= TimeSpan.FromMinutes((double)(index * 15)) && t.EndTime > TimeSpan.FromMinutes((double)(index * 15))))
+                    if (!Enumerable.Any(timeline.WorkSegments, t => t.StartTime <= TimeSpan.FromMinutes(index * 15) && t.EndTime > TimeSpan.FromMinutes(index * 15)))
                         return 0;
                     return 1;
                 });
-                intList.AddRange(collection);
+                workTimings.AddRange(dayIntervals);
             }
-            return ((IEnumerable<int>)intList).Skip<int>((int)now.TimeOfDay.TotalMinutes / 15).Take<int>(7 * count).ToList<int>();
+            return workTimings.Skip((int)now.TimeOfDay.TotalMinutes / 15).Take(7 * intervalsPerDay).ToList();
         }
     }
 }

@@ -83,8 +83,8 @@ namespace PriteTec.Core.Helpers
 		{
 			public const string ChangeSchedule = "Change Schedule";
 			public const string StartChangeSchedule = "Start Change Schedule";
-			public const string TotaWork = WorkType.Work;
-			public const string TotaRest = WorkType.Rest;
+			public const string TotalWork = WorkType.Work;
+			public const string TotalRest = WorkType.Rest;
 			public const string AddWorkSegment = "Add work segment";
 			public const string ChangeScheduleNoEditModeTitle = "Change Schedule";
 			public const string ChangeScheduleNoEditModeMessage = "Change Schedule is not editable at the moment. Click on Start Change Schedule to start editing.";
@@ -413,8 +413,8 @@ namespace PriteTec.Core.Helpers
 			public const string NotEditableInvalidStatusAlertMessage = "Time entry is not editable for this day";
 			public const string LockedSignedOffAlertTitle = "Time Entry Locked";
 			public const string LockedSignedOffAlertMessage = "Time entry for this day is locked due to timesheet signoff. To edit hours you would need to revoke your current signature";
-			public const string TotaWork = WorkType.Work;
-			public const string TotaRest = WorkType.Rest;
+			public const string TotalWork = WorkType.Work;
+			public const string TotalRest = WorkType.Rest;
 			public const string To = "to";
 			public const string Compliant = "Compliant";
 			public const string NonConformities = "Non-conformities";

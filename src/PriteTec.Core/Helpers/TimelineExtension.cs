@@ -32,8 +32,8 @@ namespace PriteTec.Core.Helpers
             }
 
             var t2SegmentsInitialized = t2?.WorkSegments?.Any();
-            var t1SequencesInitialized = t1?.WorkSegments?.Any();
-            if (t2SegmentsInitialized != t1SequencesInitialized)
+            var t1SegmentsInitialized = t1?.WorkSegments?.Any();
+            if (t2SegmentsInitialized != t1SegmentsInitialized)
             {
                 return true;
             }

@@ -8,7 +8,7 @@ namespace PriteTec.Core.Helpers
     {
         public static bool IsValid(this ValidationStatus validationStatus)
         {
-            return validationStatus != ValidationStatus.NotValid && validationStatus != default(ValidationStatus);
+            return validationStatus != ValidationStatus.NotValid && validationStatus != ValidationStatus.NotUsed;
         }
 
         public static bool IsNotValid(this ValidationStatus validationStatus)

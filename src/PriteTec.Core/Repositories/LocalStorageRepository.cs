@@ -7,7 +7,7 @@ namespace PriteTec.Core.Repositories
 {
     public class LocalStorageRepository<T> : IRepository<T> where T : IDataObject, new()
     {
-        private static readonly SemaphoreSlim _messagesSemaphore = new SemaphoreSlim(1, 1);
+        private static readonly SemaphoreSlim _semaphore = new SemaphoreSlim(1, 1);
         private readonly SQLite.SQLiteConnection _db;
 
         public LocalStorageRepository(IDatabaseClient databaseClient)
@@ -17,7 +17,7 @@ namespace PriteTec.Core.Repositories
 
         public List<T> GetAll()
         {
-            _messagesSemaphore.Wait();
+            _semaphore.Wait();
 
             try
             {
@@ -25,13 +25,13 @@ namespace PriteTec.Core.Repositories
             }
             finally
             {
-                _messagesSemaphore.Release();
+                _semaphore.Release();
             }
         }
 
         public T Get(string key)
         {
-            _messagesSemaphore.Wait();
+            _semaphore.Wait();
 
             try
             {
@@ -39,13 +39,13 @@ namespace PriteTec.Core.Repositories
             }
             finally
             {
-                _messagesSemaphore.Release();
+                _semaphore.Release();
             }
         }
 
         public void InsertOrUpdate(T item)
         {
-            _messagesSemaphore.Wait();
+            _semaphore.Wait();
 
             try
             {
@@ -62,13 +62,13 @@ namespace PriteTec.Core.Repositories
             }
             finally
             {
-                _messagesSemaphore.Release();
+                _semaphore.Release();
             }
         }
 
         public void RemoveAll()
         {
-            _messagesSemaphore.Wait();
+            _semaphore.Wait();
 
             try
             {
@@ -85,13 +85,13 @@ namespace PriteTec.Core.Repositories
             }
             finally
             {
-                _messagesSemaphore.Release();
+                _semaphore.Release();
             }
         }
 
         public void Remove(string key)
         {
-            _messagesSemaphore.Wait();
+            _semaphore.Wait();
 
             try
             {
@@ -100,13 +100,13 @@ namespace PriteTec.Core.Repositories
             }
             finally
             {
-                _messagesSemaphore.Release();
+                _semaphore.Release();
             }
         }
 
         public int Count()
         {
-            _messagesSemaphore.Wait();
+            _semaphore.Wait();
 
             try
             {
@@ -114,7 +114,7 @@ namespace PriteTec.Core.Repositories
             }
             finally
             {
-                _messagesSemaphore.Release();
+                _semaphore.Release();
             }
         }
     }

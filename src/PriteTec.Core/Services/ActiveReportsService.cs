@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using PriteTec.Core.Clients;
+using PriteTec.Core.Models.Constants;
 
 namespace PriteTec.Core.Services
 {
@@ -48,7 +49,7 @@ namespace PriteTec.Core.Services
                     isRenderComplete = await _mobileApiClient.GetReportRenderProgress(renderResponse.ViewId,
                         _priteTecApiUri, token);
                 });
-                if (timeoutCount >= 30)
+                if (timeoutCount >= ReportConstants.MaxTimeoutLength)
                 {
                     throw new TimeoutException();
                 }
@@ -81,8 +82,8 @@ namespace PriteTec.Core.Services
             {
                 WorkspaceId = new List<string> { seafarer?.WorkspaceId.ToString() },
                 SeafarerIds = new List<string> { seafarer?.CrewId.ToString() },
-                StartDate = new List<string> { timesheet.StartDate.ToString("yyyy-MM-dd") },
-                EndDate = new List<string> { GetTimesheetEndDate(timesheet).ToString("yyyy-MM-dd") }
+                StartDate = new List<string> { timesheet.StartDate.ToString(ReportConstants.APIDateFormat) },
+                EndDate = new List<string> { GetTimesheetEndDate(timesheet).ToString(ReportConstants.APIDateFormat) }
             };
         }
 

@@ -46,8 +46,6 @@ namespace PriteTec.Core.Services
             if (!_realtimeService.HasInternetConnection)
                 return IdentityLoginResult.Failure(AuthResult.NoInternetConnection);
 
-            var loginRequest = new LoginRequest();
-
             try
             {
                 var loginResult = await _identityClient.Login(_packageService.PriteTecAuthUrl);
@@ -103,9 +101,9 @@ namespace PriteTec.Core.Services
                 if (!_seafarerService.AccountExists)
                     return IdentityLogoutResult.Failure(AuthResult.UnAuthenticated);
 
-                string priteTecTokenId = await _accountService.GetIdentityToken();
+                string identityToken = await _accountService.GetIdentityToken();
 
-                return await _identityClient.Logout(priteTecTokenId, _packageService.PriteTecAuthUrl);
+                return await _identityClient.Logout(identityToken, _packageService.PriteTecAuthUrl);
             }
             catch (Exception ex)
             {

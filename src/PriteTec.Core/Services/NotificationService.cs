@@ -17,7 +17,7 @@ namespace PriteTec.Core.Services
 	public class NotificationService : INotificationService
 	{
 		private const int _notificationPossibleNC = 15;              // 15 minutes before a possible NC
-		private const int _notificationEndOfSegment = 15;            // 15 minutes before a scheduled work segment start
+		private const int _notificationStartOfSegment = 15;            // 15 minutes before a scheduled work segment start
 		private const int _notificationEndOfSegmentAuto = 5;		 // 5 minutes after a scheduled work segment end
 
 		private readonly IDateTimeProviderService _dateTimeProviderService;
@@ -40,7 +40,7 @@ namespace PriteTec.Core.Services
 			_notificationClient = notificationClient;
 			_appDataRepository = appDataRepository;
 
-			_canNotify = !bool.TryParse(_appDataRepository.Get("CanNotify")?.Value, out bool canNotifyA) || canNotifyA;
+			_canNotify = !bool.TryParse(_appDataRepository.Get(AppDataDataObject.CanNotifyKey)?.Value, out bool canNotify) || canNotify;
 		}
 
 		/// <summary>
@@ -55,7 +55,7 @@ namespace PriteTec.Core.Services
 				{
 					// set preference
 					_canNotify = value;
-					_appDataRepository.InsertOrUpdate(new AppDataDataObject {Key = "CanNotify", Value = value.ToString()});
+					_appDataRepository.InsertOrUpdate(new AppDataDataObject {Key = AppDataDataObject.CanNotifyKey, Value = value.ToString()});
 
 					// renotify
 					RefreshNotifications();
@@ -79,7 +79,7 @@ namespace PriteTec.Core.Services
 				var notifications = CalculateNotifications(timelines, openSegment, calculatedPossibleNC);
 				_appDataRepository.InsertOrUpdate(new AppDataDataObject
 				{
-					Key = "Notifications", Value = JsonConvert.SerializeObject(notifications)
+					Key = AppDataDataObject.NotificationsKey, Value = JsonConvert.SerializeObject(notifications)
 				});
 
 				ShowNotifications(notifications);
@@ -152,7 +152,7 @@ namespace PriteTec.Core.Services
 					var title = string.Format("{0} {1:HH\\:mm}", "Scheduled Work starting at", x.StartDateTime);
 					var body = "Open Nautora Watchkeeper 4 to update your hours";
 
-					var notificationScheduledOn = x.StartDateTime.AddMinutes(-_notificationEndOfSegment);
+					var notificationScheduledOn = x.StartDateTime.AddMinutes(-_notificationStartOfSegment);
 					int notificationId = notifications.Count() + 1;
 
 					// add notification
@@ -198,7 +198,7 @@ namespace PriteTec.Core.Services
 		/// </summary>
 		public List<Notification> GetAllNotifications()
 		{
-			var notificationsData = _appDataRepository.Get("Notifications");
+			var notificationsData = _appDataRepository.Get(AppDataDataObject.NotificationsKey);
 			var notifications = new List<Notification>();
 			if (!string.IsNullOrEmpty(notificationsData?.Value))
 			{
@@ -215,7 +215,7 @@ namespace PriteTec.Core.Services
 		{
 			var notifications = GetAllNotifications();
 			CancelNotifications(notifications);
-			_appDataRepository.Remove(key: "Notifications");
+			_appDataRepository.Remove(key: AppDataDataObject.NotificationsKey);
 		}
 
 		private void ShowNotifications(List<Notification> notifications)

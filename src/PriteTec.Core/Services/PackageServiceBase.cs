@@ -15,7 +15,7 @@ namespace PriteTec.Core.Services
     {
         private const string _hash = "HASH_PLACEHOLDER";
         private const string _saltKey = "SALT_PLACEHOLDER";
-        private const string _viKey = "IV_PLACEHOLDER16"; //16 characters
+        private const string _ivKey = "IV_PLACEHOLDER16"; //16 characters
 
         private string _deviceId;
 
@@ -34,15 +34,15 @@ namespace PriteTec.Core.Services
             if (string.IsNullOrEmpty(_deviceId) && !string.IsNullOrEmpty(login))
             {
                 var saltKeyByteArray = Encoding.ASCII.GetBytes(_saltKey);
-                var deviceIdKeyByteArray = new Rfc2898DeriveBytes(_hash, saltKeyByteArray);
-                var byteArray = deviceIdKeyByteArray.GetBytes(32);
+                var deviceIdKeyDeriveBytes = new Rfc2898DeriveBytes(_hash, saltKeyByteArray);
+                var byteArray = deviceIdKeyDeriveBytes.GetBytes(32);
                 var symmetricKey = new RijndaelManaged()
                 {
                     Mode = CipherMode.CBC,
                     Padding = PaddingMode.Zeros
                 };
 
-                var encryptor = symmetricKey.CreateEncryptor(byteArray, Encoding.ASCII.GetBytes(_viKey));
+                var encryptor = symmetricKey.CreateEncryptor(byteArray, Encoding.ASCII.GetBytes(_ivKey));
                 byte[] encrypted;
                 using (var memoryStream = new MemoryStream())
                 {

@@ -80,7 +80,7 @@ namespace PriteTec.Core.Services
 
             _ablyAuthUri = new Uri(_packageService.AblyAuthUrl);
 
-            if (DateTimeOffset.TryParse(_appDataRepository.Get("LastSyncOn")?.Value, out var value))
+            if (DateTimeOffset.TryParse(_appDataRepository.Get(AppDataDataObject.LastSyncOnKey)?.Value, out var value))
             {
                 LastSyncedOn = value;
             }
@@ -106,7 +106,7 @@ namespace PriteTec.Core.Services
 
             _appDataRepository.InsertOrUpdate(new AppDataDataObject
             {
-                Key = "LastSyncOn",
+                Key = AppDataDataObject.LastSyncOnKey,
                 Value = LastSyncedOn?.ToString()
             });
         }
@@ -117,7 +117,7 @@ namespace PriteTec.Core.Services
 
             _appDataRepository.InsertOrUpdate(new AppDataDataObject
                 {
-                    Key = "LastSyncOn",
+                    Key = AppDataDataObject.LastSyncOnKey,
                     Value = LastSyncedOn?.ToString()
                 }
             );

@@ -92,8 +92,8 @@ namespace PriteTec.Core.Services
         {
             var dataObject = _seafarerRepository.Get(SchedulesKey);
             var allSchedules = !string.IsNullOrEmpty(dataObject?.Value) ? JsonConvert.DeserializeObject<List<CrewSchedule>>(dataObject.Value) : new List<CrewSchedule>();
-            var regime = allSchedules.FirstOrDefault(s => s.ActiveFrom.Value <= date && (!s.ActiveTo.HasValue || s.ActiveTo.Value > date));
-            return regime;
+            var schedule = allSchedules.FirstOrDefault(s => s.ActiveFrom.Value <= date && (!s.ActiveTo.HasValue || s.ActiveTo.Value > date));
+            return schedule;
         }
 
         public List<TimelineSegment> GetScheduledSegments(DateTime date)

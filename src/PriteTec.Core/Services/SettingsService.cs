@@ -28,7 +28,7 @@ namespace PriteTec.Core.Services
             {
                 if (_hourInterval <= 0)
                 {
-                    var dataObject = _appDataRepository.Get("HourInterval");
+                    var dataObject = _appDataRepository.Get(AppDataDataObject.HourIntervalKey);
                     _hourInterval = int.TryParse(dataObject?.Value, out var interval) ? interval : 2;
                 }
 
@@ -38,11 +38,11 @@ namespace PriteTec.Core.Services
             set
             {
                 _hourInterval = value;
-                _appDataRepository.InsertOrUpdate(new AppDataDataObject{Key = "HourInterval", Value = value.ToString()});
+                _appDataRepository.InsertOrUpdate(new AppDataDataObject{Key = AppDataDataObject.HourIntervalKey, Value = value.ToString()});
             }
         }
 
-        public int HourIntervalInMinutes => 60 / HourInterval;
+        public int HourIntervalInMinutes => DateTimeProviderService.MinutesInAnHour / HourInterval;
 
         public string LoggingMode
         {
@@ -50,7 +50,7 @@ namespace PriteTec.Core.Services
             {
                 if (string.IsNullOrEmpty(_loggingMode))
                 {
-                    var dataObject = _appDataRepository.Get("LoggingMode");
+                    var dataObject = _appDataRepository.Get(AppDataDataObject.LoggingModeKey);
 
                     LoggingMode = dataObject?.Value == "Manual" ? "Manual" : "Auto";
                 }
@@ -61,7 +61,7 @@ namespace PriteTec.Core.Services
             set
             {
                 _loggingMode = value;
-                _appDataRepository.InsertOrUpdate(new AppDataDataObject { Key = "LoggingMode", Value = value });
+                _appDataRepository.InsertOrUpdate(new AppDataDataObject { Key = AppDataDataObject.LoggingModeKey, Value = value });
             }
         }
 
@@ -73,7 +73,7 @@ namespace PriteTec.Core.Services
             {
                 if (null == _appInfo)
                 {
-                    var dataObject = _appDataRepository.Get("AppInfo");
+                    var dataObject = _appDataRepository.Get(AppDataDataObject.AppInfoKey);
                     _appInfo = null != dataObject?.Value ? JsonConvert.DeserializeObject<AppInfo>(dataObject.Value) : null;
                 }
 
@@ -85,7 +85,7 @@ namespace PriteTec.Core.Services
                 _appInfo = null;
 
                 _appDataRepository.InsertOrUpdate(new AppDataDataObject
-                    { Key = "AppInfo", Value = JsonConvert.SerializeObject(value) });
+                    { Key = AppDataDataObject.AppInfoKey, Value = JsonConvert.SerializeObject(value) });
             }
         }
 
@@ -93,7 +93,7 @@ namespace PriteTec.Core.Services
         {
             get
             {
-                var dataObject = _appDataRepository.Get("AppPackageStatus");
+                var dataObject = _appDataRepository.Get(AppDataDataObject.AppPackageStatusKey);
 
                 return Enum.TryParse(typeof(AppPackageStatus), dataObject?.Value, true, out object result) 
                     ? (AppPackageStatus)result 
@@ -103,7 +103,7 @@ namespace PriteTec.Core.Services
             set
             {
                 _appDataRepository.InsertOrUpdate(new AppDataDataObject
-                    { Key = "AppPackageStatus", Value = value.ToString() });
+                    { Key = AppDataDataObject.AppPackageStatusKey, Value = value.ToString() });
             }
         }
 
@@ -133,7 +133,7 @@ namespace PriteTec.Core.Services
             }
 
             _appDataRepository.InsertOrUpdate(new AppDataDataObject
-                { Key = "AppPackageStatus", Value = newPackageStatus.ToString() });
+                { Key = AppDataDataObject.AppPackageStatusKey, Value = newPackageStatus.ToString() });
         }
     }
 }

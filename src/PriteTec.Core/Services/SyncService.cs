@@ -156,7 +156,7 @@ namespace PriteTec.Core.Services
 
                 foreach (var dateRange in dateRanges)
                 {
-                    for (var lockedDate = (DateTime?)dateRange.FromDate;
+                    for (var lockedDate = dateRange.FromDate;
                         lockedDate < dateRange.ToDate;
                         lockedDate = lockedDate.Value.AddDays(1))
                     {
@@ -173,11 +173,11 @@ namespace PriteTec.Core.Services
             }
         }
 
-        private async Task<TimeEntry> GetTimeEntry(Seafarer crew, DateTime firstDayTwoMonthsAgo, string token)
+        private async Task<TimeEntry> GetTimeEntry(Seafarer seafarer, DateTime firstDayTwoMonthsAgo, string token)
         {
             try
             {
-                return await _mobileApiClient.GetTimeEntry(crew.CrewId, firstDayTwoMonthsAgo, _priteTecApiUri, token);
+                return await _mobileApiClient.GetTimeEntry(seafarer.CrewId, firstDayTwoMonthsAgo, _priteTecApiUri, token);
             }
             catch
             {
@@ -283,8 +283,8 @@ namespace PriteTec.Core.Services
             {
                 string token = await _identityService.GetBearerToken();
 
-                ICollection<Rank> regimes = await _mobileApiClient.GetRanks(placeOfWorkId, _priteTecApiUri, token);
-                return regimes.ToList();
+                ICollection<Rank> ranks = await _mobileApiClient.GetRanks(placeOfWorkId, _priteTecApiUri, token);
+                return ranks.ToList();
             }
             catch (Exception e)
             {
@@ -300,7 +300,7 @@ namespace PriteTec.Core.Services
                 string token = await _identityService.GetBearerToken();
 
                 await _mobileApiClient.PutOffboard(from, isRetry, _priteTecApiUri, token);
-                return MobileApiResponse.Sucess();
+                return MobileApiResponse.Success();
             }
             catch (ApiException<ErrorResponse> e)
             {
@@ -321,7 +321,7 @@ namespace PriteTec.Core.Services
                 string token = await _identityService.GetBearerToken();
 
                 await _mobileApiClient.PostDepart(from, state, isRetry, _priteTecApiUri, token);
-                return MobileApiResponse.Sucess();
+                return MobileApiResponse.Success();
             }
             catch (ApiException<ErrorResponse> e)
             {
@@ -342,7 +342,7 @@ namespace PriteTec.Core.Services
                 string token = await _identityService.GetBearerToken();
 
                 await _mobileApiClient.PostOnboard(from, placeOfWorkId, rankId, watchkeeper, isRetry, _priteTecApiUri, token);
-                return MobileApiResponse.Sucess();
+                return MobileApiResponse.Success();
             }
             catch (ApiException<ErrorResponse> e)
             {
@@ -484,8 +484,8 @@ namespace PriteTec.Core.Services
 
                 string hrJsonObj = JsonConvert.SerializeObject(hourRecordDelete);
                 string hrTimestamps = JsonConvert.SerializeObject(hourRecordDelete.AlteredSessionDates);
-                OutboundMessage dcMessage = new OutboundMessage("HourRecordDeleted", hrJsonObj, hrTimestamps);
-                _realtimeService.Publish(dcMessage);
+                OutboundMessage hrMessage = new OutboundMessage("HourRecordDeleted", hrJsonObj, hrTimestamps);
+                _realtimeService.Publish(hrMessage);
             }
             catch (Exception e)
             {

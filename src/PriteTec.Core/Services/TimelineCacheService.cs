@@ -79,8 +79,6 @@ namespace PriteTec.Core.Services
         /// </summary>
         public void UpdateTimeline(Timeline timeline)
         {
-            var existingTimeline = _allTimelines.FirstOrDefault(t => t.Date == timeline.Date);
-
             _timelineService.UpdateTimeline(timeline);
             _allTimelines = new List<Timeline>();
         }

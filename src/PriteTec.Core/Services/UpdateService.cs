@@ -160,22 +160,22 @@ namespace PriteTec.Core.Services
 
         void UpdateHourRecord(object data)
         {
-            var hour = JsonConvert.DeserializeObject<HourRecordUpdate>(data.ToString());
+            var hourRecordUpdate = JsonConvert.DeserializeObject<HourRecordUpdate>(data.ToString());
 
-            if (hour == null)
+            if (hourRecordUpdate == null)
             {
                 return;
             }
 
-            var maxDate = hour.AlteredSessions.Select(x => x.OccurredOn).FirstOrDefault();
+            var maxDate = hourRecordUpdate.AlteredSessions.Select(x => x.OccurredOn).FirstOrDefault();
 
             if (maxDate != null && maxDate > _dateTimeProviderService.DateNow)
             {
                 return;
             }
 
-            var datesAlteredSessions = hour.AlteredSessions
-                .Select(x => x.OccurredOn).Union(hour.NonConformities.Select(x => x.TestDate)).Distinct();
+            var datesAlteredSessions = hourRecordUpdate.AlteredSessions
+                .Select(x => x.OccurredOn).Union(hourRecordUpdate.NonConformities.Select(x => x.TestDate)).Distinct();
 
             foreach (var date in datesAlteredSessions)
             {
@@ -186,7 +186,7 @@ namespace PriteTec.Core.Services
                     return; // Immediately return because the signing off backend logic will take care of changing work sessions and NCs.
                 }
 
-                var alteredSession = hour.AlteredSessions.FirstOrDefault(x => x.OccurredOn == date);
+                var alteredSession = hourRecordUpdate.AlteredSessions.FirstOrDefault(x => x.OccurredOn == date);
                 var segmentLastUpdated = alteredSession?.Modified.ToUniversalTime() ?? DateTimeOffset.MinValue;
                 if (timeline.TimeEntryLastUpdated <= segmentLastUpdated)
                 {
@@ -194,9 +194,9 @@ namespace PriteTec.Core.Services
                     timeline.TimeEntryLastUpdated = segmentLastUpdated;
                 }
 
-                var updatedAt = hour?.NonConformities.Where(x => x.TestDate == date).Select(x => x.Modified);
+                var updatedAt = hourRecordUpdate?.NonConformities.Where(x => x.TestDate == date).Select(x => x.Modified);
                 var ncLastUpdated = (updatedAt != null && updatedAt.Any()) ? updatedAt.Max().ToUniversalTime() : DateTimeOffset.MinValue;
-                var nonConformities = hour.NonConformities.FirstOrDefault(x => x.TestDate == date);
+                var nonConformities = hourRecordUpdate.NonConformities.FirstOrDefault(x => x.TestDate == date);
                 var ncs = nonConformities?.NonConformities.Select(nc =>
                                 new NC
                                 {

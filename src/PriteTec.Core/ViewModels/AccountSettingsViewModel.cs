@@ -33,13 +33,13 @@ namespace PriteTec.Core.ViewModels
             _dateTimeProviderService = dateTimeProviderService;
             _appCenterReporterService = appCenterReporterService;
 
-            _realtimeService.ConnectionChanged -= Init;
-            _realtimeService.ConnectionChanged += Init;
-            _realtimeService.OutboundMessagesSent -= Init;
-            _realtimeService.OutboundMessagesSent += Init;
+            _realtimeService.ConnectionChanged -= RefreshConnectionStatusItems;
+            _realtimeService.ConnectionChanged += RefreshConnectionStatusItems;
+            _realtimeService.OutboundMessagesSent -= RefreshConnectionStatusItems;
+            _realtimeService.OutboundMessagesSent += RefreshConnectionStatusItems;
         }
 
-        private void Init()
+        private void RefreshConnectionStatusItems()
         {
             OnPropertyChanged(nameof(ConnectionStatusItems));
         }
@@ -59,12 +59,11 @@ namespace PriteTec.Core.ViewModels
                 var email = _seafarerService.GetSeafarer().Email;
                 email = $"{email[0]}***{email.Substring(email.IndexOf('@') - 1, email.Length - email.IndexOf('@') + 1)}";
 
-                var items = new List<ListControlItem>
+                return new List<ListControlItem>
                 {
                     ListControlItem.CreateLabel(_seafarerService.GetSeafarer().FullName),
                     ListControlItem.CreateLabel($"{_seafarerService.GetSeafarer().Username} ({email})"),
                 };
-                return items;
             }
         }
 
@@ -240,7 +239,7 @@ namespace PriteTec.Core.ViewModels
                 _appCenterReporterService.ReportException(ex, customProperties);
             }
             // Update view in all cases
-            Init();
+            RefreshConnectionStatusItems();
         };
 
         /// <summary>
@@ -286,8 +285,8 @@ namespace PriteTec.Core.ViewModels
         {
             await base.OnClosing();
 
-            _realtimeService.ConnectionChanged -= Init;
-            _realtimeService.OutboundMessagesSent -= Init;
+            _realtimeService.ConnectionChanged -= RefreshConnectionStatusItems;
+            _realtimeService.OutboundMessagesSent -= RefreshConnectionStatusItems;
 
             return true;
         }

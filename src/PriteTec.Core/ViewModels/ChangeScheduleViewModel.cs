@@ -120,7 +120,7 @@ namespace PriteTec.Core.ViewModels
         {
             if (dayHasChanged)
             {
-                var interval = Enumerable.Range(0, _settingsService.HourInterval * 24);
+                var interval = Enumerable.Range(0, _settingsService.HourInterval * DateTimeProviderService.HoursInADay);
 
                 HoursOfDay = interval.Select(i => i * _settingsService.HourIntervalInMinutes).Select(m =>
                 {
@@ -147,25 +147,25 @@ namespace PriteTec.Core.ViewModels
         {
             if (IsEditModeAvailable)
             {
-                var hoursOfDay = HoursOfDay?.FirstOrDefault(x => x.Hour == selectedHourOfDay?.Hour);
-                if (hoursOfDay != null)
+                var selectedHour = HoursOfDay?.FirstOrDefault(x => x.Hour == selectedHourOfDay?.Hour);
+                if (selectedHour != null)
                 {
-                    hoursOfDay.WorkType = hoursOfDay.WorkType == "Rest" ? "Work" : "Rest";
+                    selectedHour.WorkType = selectedHour.WorkType == "Rest" ? "Work" : "Rest";
 
                     var workSegments = new List<TimelineSegment>();
 
                     foreach (var hod in HoursOfDay.Where(h => h.WorkType == "Work"))
                     {
-                        var oneMinuteMore = hod.Hour.Add(TimeSpan.FromMinutes(_settingsService.HourIntervalInMinutes));
+                        var intervalEnd = hod.Hour.Add(TimeSpan.FromMinutes(_settingsService.HourIntervalInMinutes));
                         var workSegmentIndex = workSegments.FindIndex(s => s.EndTime == hod.Hour);
                         if (workSegmentIndex >= 0)
                         {
                             var s = workSegments[workSegmentIndex].StartDateTime;
-                            workSegments[workSegmentIndex] = TimelineSegment.CreateWork(s, SelectedDayOfWeek.Timeline.Date.Add(oneMinuteMore));
+                            workSegments[workSegmentIndex] = TimelineSegment.CreateWork(s, SelectedDayOfWeek.Timeline.Date.Add(intervalEnd));
                         }
                         else
                         {
-                            workSegments.Add(TimelineSegment.CreateWork(SelectedDayOfWeek.Timeline.Date.Add(hod.Hour), SelectedDayOfWeek.Timeline.Date.Add(oneMinuteMore)));
+                            workSegments.Add(TimelineSegment.CreateWork(SelectedDayOfWeek.Timeline.Date.Add(hod.Hour), SelectedDayOfWeek.Timeline.Date.Add(intervalEnd)));
                         }
 
                     }
@@ -197,8 +197,8 @@ namespace PriteTec.Core.ViewModels
 
             if (SelectedDayOfWeek.Timeline.NCs.Any())
             {
-                var nc = $"Non-conformities ({SelectedDayOfWeek.Timeline.NCs.Count})";
-                editActionsList.Insert(1, ListControlItem.CreateAction("\uF06A", nc, null, "Red", null, NCDetailsAction));
+                var ncLabel = $"Non-conformities ({SelectedDayOfWeek.Timeline.NCs.Count})";
+                editActionsList.Insert(1, ListControlItem.CreateAction("\uF06A", ncLabel, null, "Red", null, NCDetailsAction));
             }
             else
             {

@@ -63,7 +63,7 @@ namespace PriteTec.Core.ViewModels
                 {
                     if (_daysOfWeek[i] && (int)_parent.CopyFrom != i)
                     {
-                        daysToCopy.Add((DayOfWeek) Enum.ToObject(typeof(DayOfWeek), i));
+                        daysToCopy.Add((DayOfWeek)i);
                     }
                 }
 

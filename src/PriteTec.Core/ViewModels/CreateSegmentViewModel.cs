@@ -108,12 +108,12 @@ namespace PriteTec.Core.ViewModels
             _createCommand ??= new AnonymousCommand(async () =>
             {
                 DateTime date = _parentViewModel.SegmentDetailsDate;
-                List<TimelineSegment> newSegment = new List<TimelineSegment>(_parentViewModel.SegmentDetailsWorkSegments)
+                List<TimelineSegment> workSegments = new List<TimelineSegment>(_parentViewModel.SegmentDetailsWorkSegments)
                 {
                     TimelineSegment.CreateWork(date.Add(SelectedStartTime), date.Add(SelectedEndTime))
                 };
 
-                await _parentViewModel.UpdateWorkSegments(TimelineExtension.GetValidatedRecordedSegments(newSegment));
+                await _parentViewModel.UpdateWorkSegments(TimelineExtension.GetValidatedRecordedSegments(workSegments));
                 _analyticsService.CreateTimeEntrySegment(SelectedStartTime, SelectedEndTime);
                 _messagingService.PopModalPage(this);
             });

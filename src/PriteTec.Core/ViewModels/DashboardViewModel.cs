@@ -92,17 +92,17 @@ namespace PriteTec.Core.ViewModels
                     timelines.Where(t => _today.AddDays(-7) <= t.Date && _today.AddDays(-1) >= t.Date)
                         .ToList();
 
-                RestCheckResults workCheckDisplay =
+                RestCheckResults restCheckResults =
                     _complianceService.RestCheck(todayTimeline, lastSevenDays);
                 
                 // Health - Past 24 Hours
-                double totalHours = Math.Truncate(workCheckDisplay.WorkCheck24h);
+                double totalHours = Math.Truncate(restCheckResults.WorkCheck24h);
                 DisplayTotalWorkPast24h =
-                    $"{totalHours}h {Math.Round((workCheckDisplay.WorkCheck24h - totalHours) * 60)}m";
+                    $"{totalHours}h {Math.Round((restCheckResults.WorkCheck24h - totalHours) * DateTimeProviderService.MinutesInAnHour)}m";
 
-                double totalRestHours = Math.Truncate(workCheckDisplay.RestCheck24h);
+                double totalRestHours = Math.Truncate(restCheckResults.RestCheck24h);
                 DisplayTotalRestPast24h =
-                    $"{totalRestHours}h {Math.Round((workCheckDisplay.RestCheck24h - totalRestHours) * 60)}m";
+                    $"{totalRestHours}h {Math.Round((restCheckResults.RestCheck24h - totalRestHours) * DateTimeProviderService.MinutesInAnHour)}m";
 
                 NCsPast24h = todayTimeline.NCs.Any() || timelines.FirstOrDefault(t => t.Date == _today.AddDays(-1))?
                                                             .NCs.Any(x => x.EndDateTime >= _dateTimeProviderService.Now.AddDays(-1)) == true
@@ -110,11 +110,11 @@ namespace PriteTec.Core.ViewModels
                     : ComplianceState.Compliant;
 
                 // Health - Last 7 Days
-                totalHours = Math.Truncate(workCheckDisplay.WorkCheck7d);
-                DisplayTotalWorkLast7d = $"{totalHours}h {Math.Round((workCheckDisplay.WorkCheck7d - totalHours) * 60)}m";
+                totalHours = Math.Truncate(restCheckResults.WorkCheck7d);
+                DisplayTotalWorkLast7d = $"{totalHours}h {Math.Round((restCheckResults.WorkCheck7d - totalHours) * DateTimeProviderService.MinutesInAnHour)}m";
 
-                totalRestHours = Math.Truncate(workCheckDisplay.RestCheck7d);
-                DisplayTotalRestLast7d = $"{totalRestHours}h {Math.Round((workCheckDisplay.RestCheck7d - totalRestHours) * 60)}m";
+                totalRestHours = Math.Truncate(restCheckResults.RestCheck7d);
+                DisplayTotalRestLast7d = $"{totalRestHours}h {Math.Round((restCheckResults.RestCheck7d - totalRestHours) * DateTimeProviderService.MinutesInAnHour)}m";
 
                 NCsLast7d = lastSevenDays.SelectMany(t => t.NCs).Any()
                     ? ComplianceState.NonCompliant
@@ -332,8 +332,8 @@ namespace PriteTec.Core.ViewModels
                 string presentationPdfName = $"{_today:MMMMyyyy}.pdf";
                 string reportPath = Path.Combine(_packageService.TimesheetsPath, presentationPdfName);
                 Timesheet currentMonthTimesheet = _seafarerService.GetAllTimesheets().FirstOrDefault(x => x.StartDate.Month == _today.Month && x.StartDate.Year == _today.Year);
-                string location = await _reportsService.RenderReport(currentMonthTimesheet);
-                byte[] binary = await _reportsService.DownloadReport(location);
+                string documentId = await _reportsService.RenderReport(currentMonthTimesheet);
+                byte[] binary = await _reportsService.DownloadReport(documentId);
                 await _reportsService.SaveReport(binary, reportPath, true);
                 _fileService.OpenFileInDefaultApp(reportPath);
             }

@@ -22,7 +22,7 @@ namespace PriteTec.Core.ViewModels
     private readonly IAnalyticsService _analyticsService;
     private readonly Dictionary<Vessel, List<Rank>> _ranksByVessel = new Dictionary<Vessel, List<Rank>>();
 
-    private bool _isUpcomingEndOfSeaServiceVisible;
+    private bool _isUpcomingSeaServiceVisible;
     private string _upcomingSeaServiceText;
     private string _disclaimerText;
     private DateTime _selectedDate;
@@ -96,8 +96,8 @@ namespace PriteTec.Core.ViewModels
 
     public bool IsUpcomingSeaServiceVisible
     {
-      get => _isUpcomingEndOfSeaServiceVisible;
-      private set => SetProperty(ref _isUpcomingEndOfSeaServiceVisible, value);
+      get => _isUpcomingSeaServiceVisible;
+      private set => SetProperty(ref _isUpcomingSeaServiceVisible, value);
     }
 
     public string UpcomingSeaServiceText
@@ -197,8 +197,8 @@ namespace PriteTec.Core.ViewModels
         {
           if (!isRetry && response.ErrorCode == 4)
           {
-            string messageDisconnect = response.ErrorMessage + " Do you want to join the vessel anyway?";
-            if (await _messagingService.DisplayAlert("Join Vessel Error", messageDisconnect, "Join Vessel", "Cancel")) await OnOnboardCommand(true);
+            string errorMessage = response.ErrorMessage + " Do you want to join the vessel anyway?";
+            if (await _messagingService.DisplayAlert("Join Vessel Error", errorMessage, "Join Vessel", "Cancel")) await OnOnboardCommand(true);
           }
           else
           {

@@ -258,9 +258,7 @@ namespace PriteTec.Core.ViewModels
 
                 if (retryConnection)
                 {
-                    var result = await RefreshToken(isUserRetry: true);
-
-                    return result;
+                    return await RefreshToken(isUserRetry: true);
                 }
                 else
                 {

@@ -28,10 +28,10 @@ namespace PriteTec.Core.ViewModels
 
         public ICommand SubmitCommand => new AnonymousCommand(async () =>
         {
-            await SendFeeback();
+            await SendFeedback();
         });
 
-        private async Task SendFeeback()
+        private async Task SendFeedback()
         {
             if (string.IsNullOrWhiteSpace(Comments))
             {

@@ -48,14 +48,14 @@ namespace PriteTec.Core.ViewModels
         private Action<object> NavigateToUpcomingEvents => data => _messagingService.PushModalPage(this, "Upcoming Events");
 
         public string LoggingModeText => @"Logging Mode: " + (_settingsService.LoggingMode == "Manual" ? "Manual" : "Auto");
-        List<ListControlItem> _loggingModeItems;
-        public List<ListControlItem> HourIntervalItems => _loggingModeItems ?? (_loggingModeItems = new List<ListControlItem>
+        List<ListControlItem> _hourIntervalItems;
+        public List<ListControlItem> HourIntervalItems => _hourIntervalItems ?? (_hourIntervalItems = new List<ListControlItem>
         {
             ListControlItem.CreatePicker(
                 "Logging Interval (mins)", new List<object>{ 15, 30, 60 }, _settingsService.HourIntervalInMinutes, ChangeLoggingInterval
             )
         });
-        private Action<object> ChangeLoggingInterval => data => _settingsService.HourInterval = 60 / Convert.ToInt32(data);
+        private Action<object> ChangeLoggingInterval => data => _settingsService.HourInterval = DateTimeProviderService.MinutesInAnHour / Convert.ToInt32(data);
 
         public bool IsStagingEnvironment => _packageService.AppEnvironment != AppEnvironment.Live;
         public string StagingOptionsLabel => "Staging Options";

@@ -61,18 +61,18 @@ namespace PriteTec.Core.ViewModels
 
         private void InitLoggingAuto()
         {
-            var maxTime = _todayVM.SegmentDetailsOpenSegment.StartOnToday.TimeOfDay;
+            var openSegmentStart = _todayVM.SegmentDetailsOpenSegment.StartOnToday.TimeOfDay;
 
             var tomorrow = _dateTimeProviderService.DateNow.AddDays(1);
-            var minTime =
+            var openSegmentEnd =
             _todayVM.SegmentDetailsOpenSegment.End >= tomorrow
             ? DateTimeProviderService.Midnight24
             : _todayVM.SegmentDetailsOpenSegment.End.TimeOfDay;
 
             var isWork = _todayVM.SegmentDetailsOpenSegment.WorkType == "Rest";
 
-            Times = maxTime.CalculateTimeRange(
-                minTime, _dateTimeProviderService.NowRounded.TimeOfDay, isWork, false, _settingsService.HourInterval);
+            Times = openSegmentStart.CalculateTimeRange(
+                openSegmentEnd, _dateTimeProviderService.NowRounded.TimeOfDay, isWork, false, _settingsService.HourInterval);
 
             OnPropertyChanged(nameof(Times));
             OnPropertyChanged(nameof(IsTimesVisible));
@@ -82,9 +82,9 @@ namespace PriteTec.Core.ViewModels
 
         private void InitLoggingManual()
         {
-            var maxTime = _todayVM.SegmentDetailsOpenSegment.StartOnToday.TimeOfDay;
+            var openSegmentStart = _todayVM.SegmentDetailsOpenSegment.StartOnToday.TimeOfDay;
 
-            Times = maxTime.CalculateTimeRange(
+            Times = openSegmentStart.CalculateTimeRange(
                 DateTimeProviderService.Midnight24, _dateTimeProviderService.NowRounded.TimeOfDay, true, true, _settingsService.HourInterval);
 
             OnPropertyChanged(nameof(Times));

@@ -104,7 +104,7 @@ namespace PriteTec.Core.ViewModels
 
         void InitializeMonths()
         {
-            DateTime activeScheduleDate = new DateTime(), dayToAdd;
+            DateTime activeScheduleDate = new DateTime();
 
             // months
             Months = new List<string>();
@@ -119,14 +119,14 @@ namespace PriteTec.Core.ViewModels
             else
             {
                 // get last day of next month & first day of last month
-                var lastDayNexMonth = _dateTimeProviderService.DateNow.AddMonths(1);
-                lastDayNexMonth = new DateTime(lastDayNexMonth.Year, lastDayNexMonth.Month, DateTime.DaysInMonth(lastDayNexMonth.Year, lastDayNexMonth.Month));
+                var lastDayNextMonth = _dateTimeProviderService.DateNow.AddMonths(1);
+                lastDayNextMonth = new DateTime(lastDayNextMonth.Year, lastDayNextMonth.Month, DateTime.DaysInMonth(lastDayNextMonth.Year, lastDayNextMonth.Month));
 
                 // 1) check next months
-                var dayToStart = seafarer.WorkHistories.FirstOrDefault(wh => wh.ActiveFrom <= lastDayNexMonth && wh.ActiveFrom > _dateTimeProviderService.DateNow);
-                if (dayToStart != null)
+                var upcomingWorkHistory = seafarer.WorkHistories.FirstOrDefault(wh => wh.ActiveFrom <= lastDayNextMonth && wh.ActiveFrom > _dateTimeProviderService.DateNow);
+                if (upcomingWorkHistory != null)
                 {
-                    activeScheduleDate = dayToStart.ActiveFrom;
+                    activeScheduleDate = upcomingWorkHistory.ActiveFrom;
                 }
                 else
                 {
@@ -134,11 +134,10 @@ namespace PriteTec.Core.ViewModels
                     firstDayLastMonth = new DateTime(firstDayLastMonth.Year, firstDayLastMonth.Month, 1);
 
                     // 2) check last month
-                    var dayToEnd = seafarer.WorkHistories.FirstOrDefault(wh => wh.ActiveTo >= firstDayLastMonth && wh.ActiveTo <= _dateTimeProviderService.DateNow);
-                    if (dayToEnd != null)
+                    var endedWorkHistory = seafarer.WorkHistories.FirstOrDefault(wh => wh.ActiveTo >= firstDayLastMonth && wh.ActiveTo <= _dateTimeProviderService.DateNow);
+                    if (endedWorkHistory != null)
                     {
-                        dayToAdd = dayToEnd.ActiveTo;
-                        activeScheduleDate = dayToAdd.AddDays(-1);
+                        activeScheduleDate = endedWorkHistory.ActiveTo.AddDays(-1);
                     }
                 }
             }
@@ -293,12 +292,6 @@ namespace PriteTec.Core.ViewModels
 
                     OnPropertyChanged(nameof(this.SelectedDayOfMonth));
                     SelectedMonthChanged?.Invoke();
-
-                    var dummy = Enumerable.Range(1, daysInMonth).Select(day =>
-                    {
-                        var date = new DateTime(selectedMonth.Year, selectedMonth.Month, day);
-                        return timelines.SingleOrDefault(x => x.Date == date) ?? Timeline.Create(date, null, null, null, ValidationStatus.NotValid);
-                    });
                 }
                 catch (Exception ex)
                 {
@@ -384,7 +377,7 @@ namespace PriteTec.Core.ViewModels
             }
             else
             {
-                var minutesInterval = Enumerable.Range(0, 24 * _settingsService.HourInterval)
+                var minutesInterval = Enumerable.Range(0, DateTimeProviderService.HoursInADay * _settingsService.HourInterval)
                     .Select(interval => interval * _settingsService.HourIntervalInMinutes);
 
                 var hoursOfDay = minutesInterval.Select(m =>

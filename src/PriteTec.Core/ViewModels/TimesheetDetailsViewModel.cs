@@ -8,6 +8,7 @@ using System.Windows.Input;
 using Newtonsoft.Json;
 using PriteTec.Core.Commands;
 using PriteTec.Core.Helpers;
+using PriteTec.Core.Models.Constants;
 using PriteTec.Core.Models.DataModels;
 using PriteTec.Core.Models.Enums;
 using PriteTec.Core.Services;
@@ -125,25 +126,25 @@ namespace PriteTec.Core.ViewModels
                 {
                     if (_parent.SelectedTimesheet.ValidationStatus == ValidationStatus.FullyValidated)
                     {
-                        var useCache = _reportsService.CanUseCachedFile(_parent.SelectedTimesheet.Filename, 20);
+                        var useCache = _reportsService.CanUseCachedFile(_parent.SelectedTimesheet.Filename, ReportConstants.FullySignedTimesheetCacheMinutes);
                         if (!useCache)
                         {
                             RenderReportStatus = RenderReportStatus.DownloadReport;
 
-                            var downloadReport2 = await _reportsService.DownloadTimesheetSignOffReport(_parent.SelectedTimesheet);
+                            var signOffReport = await _reportsService.DownloadTimesheetSignOffReport(_parent.SelectedTimesheet);
                             if (RenderReportStatus == RenderReportStatus.None) return;
 
-                            await _reportsService.SaveReport(downloadReport2, _parent.SelectedTimesheet.Filename, true);
+                            await _reportsService.SaveReport(signOffReport, _parent.SelectedTimesheet.Filename, true);
                         }
                     }
                     else
                     {
                         RenderReportStatus = RenderReportStatus.RenderReport;
-                        var filehash = await _reportsService.RenderReport(_parent.SelectedTimesheet);
+                        var documentId = await _reportsService.RenderReport(_parent.SelectedTimesheet);
                         if (RenderReportStatus == RenderReportStatus.None) return;
 
                         RenderReportStatus = RenderReportStatus.DownloadReport;
-                        var downloadReport = await _reportsService.DownloadReport(filehash);
+                        var downloadReport = await _reportsService.DownloadReport(documentId);
                         if (RenderReportStatus == RenderReportStatus.None) return;
 
                         await _reportsService.SaveReport(downloadReport, _parent.SelectedTimesheet.Filename, true);
@@ -155,7 +156,7 @@ namespace PriteTec.Core.ViewModels
                 }
                 else
                 {
-                    var useCache = _reportsService.CanUseCachedFile(_parent.SelectedTimesheet.Filename, 50000);
+                    var useCache = _reportsService.CanUseCachedFile(_parent.SelectedTimesheet.Filename, ReportConstants.OfflineTimesheetCacheMinutes);
                     if (useCache)
                     {
                         SetAsFileRequested();

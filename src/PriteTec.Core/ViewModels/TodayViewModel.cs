@@ -45,7 +45,7 @@ namespace PriteTec.Core.ViewModels
         private DisplayTimeline _clocksTimeline;
         private DateTime _predictionResult;
         private CompliancePrediction _compliancePrediction;
-        private OpenSegment _displayOpenSegment;
+        private OpenSegment _openSegment;
         private ICommand _switchWorkModeCommand;
         private bool _isRefreshingAnimation;
         private bool _isRefreshing;
@@ -308,10 +308,10 @@ namespace PriteTec.Core.ViewModels
 
         public OpenSegment OpenSegment
         {
-            get => _displayOpenSegment;
+            get => _openSegment;
             private set
             {
-                SetProperty(ref _displayOpenSegment, value);
+                SetProperty(ref _openSegment, value);
                 RefreshOpenSegmentDetails();
             }
         }
@@ -540,10 +540,10 @@ namespace PriteTec.Core.ViewModels
 
         private void RefreshVisualNonConformityDates()
         {
-            var last7PositionInArray = _dateTimeProviderService.DateNow.AddDays(-6);
-            var last30PositionInArray = _dateTimeProviderService.DateNow.AddDays(-29);
-            var ncDaysInLast7Days = _timelineService.GetTimelines(last7PositionInArray, _dateTimeProviderService.DateNow).Where(t => t.NCs != null).SelectMany(t => t.NCs).Where(nc => nc.StartDateTime <= _dateTimeProviderService.Now).Select(nc => nc.OccurredOn).Distinct().Count();
-            var ncDaysInLast30Days = _timelineService.GetTimelines(last30PositionInArray, _dateTimeProviderService.DateNow).Where(t => t.NCs != null).SelectMany(t => t.NCs).Where(nc => nc.StartDateTime <= _dateTimeProviderService.Now).Select(nc => nc.OccurredOn).Distinct().Count();
+            var last7DaysStart = _dateTimeProviderService.DateNow.AddDays(-6);
+            var last30DaysStart = _dateTimeProviderService.DateNow.AddDays(-29);
+            var ncDaysInLast7Days = _timelineService.GetTimelines(last7DaysStart, _dateTimeProviderService.DateNow).Where(t => t.NCs != null).SelectMany(t => t.NCs).Where(nc => nc.StartDateTime <= _dateTimeProviderService.Now).Select(nc => nc.OccurredOn).Distinct().Count();
+            var ncDaysInLast30Days = _timelineService.GetTimelines(last30DaysStart, _dateTimeProviderService.DateNow).Where(t => t.NCs != null).SelectMany(t => t.NCs).Where(nc => nc.StartDateTime <= _dateTimeProviderService.Now).Select(nc => nc.OccurredOn).Distinct().Count();
 
             var detailsLabel1 = $"NC days in the last 7 days ({ncDaysInLast7Days}):";
             var detailsLabel2 = $"NC days in the last 30 days ({ncDaysInLast30Days}):";
@@ -663,15 +663,15 @@ namespace PriteTec.Core.ViewModels
 
             var firstDay = _dateTimeProviderService.DateNow;
             var secondDay = firstDay.AddDays(1);
-            var seafarerFirstDay = _seafarerService.GetScheduledSegments(firstDay);
-            var seafarerSecondDay = _seafarerService.GetScheduledSegments(secondDay);
+            var firstDayScheduledSegments = _seafarerService.GetScheduledSegments(firstDay);
+            var secondDayScheduledSegments = _seafarerService.GetScheduledSegments(secondDay);
             var firstDayWorkSegments = TodaysTimeline.WorkSegments.Where(s => s.EndDateTime <= OpenSegment.StartOnToday).ToList();
             var to = secondDay;
 
             if (OpenSegment.End < secondDay)
             {
                 to = OpenSegment.End;
-                firstDayWorkSegments.AddRange(seafarerFirstDay.Where(s => s.StartDateTime >= OpenSegment.End));
+                firstDayWorkSegments.AddRange(firstDayScheduledSegments.Where(s => s.StartDateTime >= OpenSegment.End));
             }
 
             if (OpenSegment.WorkType == "Work")
@@ -686,7 +686,7 @@ namespace PriteTec.Core.ViewModels
                 if (OpenSegment.WorkType == "Work")
                     otherWorkSegments.Add(TimelineSegment.CreateWork(secondDay, OpenSegment.End));
 
-                otherWorkSegments.AddRange(seafarerSecondDay.Where(s => s.StartDateTime >= OpenSegment.End));
+                otherWorkSegments.AddRange(secondDayScheduledSegments.Where(s => s.StartDateTime >= OpenSegment.End));
 
                 timelines.Add(Timeline.Create(secondDay, otherWorkSegments, null, null, Models.Enums.ValidationStatus.NotUsed));
             }
@@ -742,7 +742,7 @@ namespace PriteTec.Core.ViewModels
             var ncs = new List<NC>();
             var recordedTimeline = _timelineService.GetTimeline(TodaysTimeline.Date);
 
-            var nextNC = false;
+            var hasOngoingNC = false;
 
             foreach (var nc in recordedTimeline.NCs.Where(x => x.StartDateTime <= _dateTimeProviderService.Now))
             {
@@ -761,7 +761,7 @@ namespace PriteTec.Core.ViewModels
                         NonConformityType = nc.NonConformityType
                     });
 
-                    nextNC = true;
+                    hasOngoingNC = true;
                 }
             }
 
@@ -793,7 +793,7 @@ namespace PriteTec.Core.ViewModels
                     PredictionResult = await _complianceService.CheckForNextNonConformity(timelines, minFilterToCheck);
                 }
             }
-            else if (nextNC)
+            else if (hasOngoingNC)
             {
                 _complianceState = ComplianceState.NonCompliant;
                 PredictionResult = await _complianceService.CheckForNextConformity(timelines);

@@ -35,12 +35,12 @@ namespace PriteTec.Core.ViewModels
             {
                 foreach (Notification notification in notifications.OrderBy(n => n.ScheduledOn))
                 {
-                    var exists = UpcomingEventsItems
+                    var existingGroup = UpcomingEventsItems
                         .FirstOrDefault(x => x.Date == notification.ScheduledOn.Date.DisplayFullDayMonth());
 
-                    if (exists != null)
+                    if (existingGroup != null)
                     {
-                        exists.Add(notification);
+                        existingGroup.Add(notification);
                         continue;
                     }
 

@@ -11,7 +11,7 @@ namespace PriteTec.Core.Models.DataModels
 
         private MobileApiResponse() { }
 
-        public static MobileApiResponse Sucess()
+        public static MobileApiResponse Success()
             => new MobileApiResponse();
         
         public static MobileApiResponse Failure(ApiException<ErrorResponse> apiException)

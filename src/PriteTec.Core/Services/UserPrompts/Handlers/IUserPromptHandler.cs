@@ -5,5 +5,5 @@ namespace PriteTec.Core.Services.UserPrompts.Handlers;
 
 public interface IUserPromptHandler
 {
-    Task Handle(UserPromptNotificationFlow userPrompt);
+    Task Handle(UserPromptNotificationFlow flow);
 }

@@ -14,16 +14,16 @@ namespace PriteTec.Core.Services.UserPrompts.Handlers
             _userPromptReceivers = receivers;
         }
 
-        public async Task Handle(UserPromptNotificationFlow userPrompt)
+        public async Task Handle(UserPromptNotificationFlow flow)
         {
             foreach(var receiver in _userPromptReceivers)
             {
-                if(!userPrompt.CanContinue)
+                if(!flow.CanContinue)
                 {
                     break;
                 }
 
-                await receiver.Handle(userPrompt);
+                await receiver.Handle(flow);
             }
         }
     }

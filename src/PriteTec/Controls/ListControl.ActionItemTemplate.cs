@@ -6,10 +6,10 @@ namespace PriteTec.Controls
 {
     public partial class ListControl : ContentView
     {
-        private static DataTemplate LoadDataTemplate() =>
+        private static DataTemplate CreateActionItemTemplate() =>
             new DataTemplate(() =>
             {
-                var frame = new BoxView
+                var separator = new BoxView
                 {
                     BackgroundColor = (Color)Application.Current.Resources["AlphaGray100"],
                     HeightRequest = 1,
@@ -22,7 +22,7 @@ namespace PriteTec.Controls
 
                 var iconLabel = new Label
                 {
-                    VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                    VerticalTextAlignment = TextAlignment.Center
                 };
                 Grid.SetColumn(iconLabel, 0);
                 iconLabel.SetBinding(Label.TextProperty, new Binding("Icon"));
@@ -36,7 +36,7 @@ namespace PriteTec.Controls
                 var textLabel = new Label();
                 textLabel.SetBinding(Grid.ColumnProperty, new Binding("LabelColumn"));
                 textLabel.SetBinding(Grid.ColumnSpanProperty, new Binding("LabelColumnSpan"));
-                textLabel.VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center");
+                textLabel.VerticalTextAlignment = TextAlignment.Center;
                 textLabel.SetBinding(Label.TextProperty, new Binding("Label"));
                 textLabel.FontSize = (double)Application.Current.Resources["MidFontSize"];
                 textLabel.SetBinding(Label.TextColorProperty, new Binding(
@@ -45,7 +45,7 @@ namespace PriteTec.Controls
 
                 var actionLabel = new Label
                 {
-                    VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                    VerticalTextAlignment = TextAlignment.Center
                 };
                 Grid.SetColumn(actionLabel, 2);
                 actionLabel.SetBinding(Label.TextProperty, new Binding("Action"));
@@ -61,9 +61,9 @@ namespace PriteTec.Controls
                     Padding = new Thickness(10, 0, 5, 0),
                     ColumnDefinitions =
                     {
-                        new ColumnDefinition {Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*")},
-                        new ColumnDefinition {Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("8*")},
-                        new ColumnDefinition {Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*")},
+                        new ColumnDefinition {Width = GridLength.Star},
+                        new ColumnDefinition {Width = new GridLength(8, GridUnitType.Star)},
+                        new ColumnDefinition {Width = GridLength.Star},
                     },
                     GestureRecognizers =
                     {
@@ -82,7 +82,7 @@ namespace PriteTec.Controls
                     VerticalOptions = LayoutOptions.Center,
                     Children =
                     {
-                        frame,
+                        separator,
                         grid
                     }
                 };

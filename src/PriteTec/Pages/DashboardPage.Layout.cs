@@ -7,7 +7,7 @@ namespace PriteTec.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DashboardPage : ContentPage
     {
-        #region Constructor
+        #region Layout
 
         /// <summary>
         /// Builds the dashboard's layout into the loaded content view.

@@ -28,10 +28,10 @@ namespace PriteTec.Pages
 
             var colors = new Dictionary<string, System.Drawing.Color>
             {
-                { "Red", (System.Drawing.Color)ResourcesManager.GetColorValue("Red") },
-                { "White", (System.Drawing.Color)ResourcesManager.GetColorValue("White") },
-                { "Blue", (System.Drawing.Color)ResourcesManager.GetColorValue("DarkBlue") },
-                { "LightGray", (System.Drawing.Color)ResourcesManager.GetColorValue("Gray200") }
+                { "Red", ResourcesManager.GetColorValue("Red") },
+                { "White", ResourcesManager.GetColorValue("White") },
+                { "Blue", ResourcesManager.GetColorValue("DarkBlue") },
+                { "LightGray", ResourcesManager.GetColorValue("Gray200") }
             };
 
             var height = Application.Current.MainPage.Height;

@@ -1,17 +1,17 @@
-#pragma warning disable 1591
+using PriteTec.Core.ViewModels;
+using Xamarin.Forms;
 
 namespace PriteTec.Pages
 {
-	public partial class SendFeedbackPage : global::Xamarin.Forms.ContentPage
+	public partial class SendFeedbackPage : ContentPage
 	{
-		private readonly global::PriteTec.Core.ViewModels.SendFeedbackViewModel _vm;
+		private readonly SendFeedbackViewModel _vm;
 
 		public SendFeedbackPage ()
 		{
 			InitializeComponent ();
-			_vm = App.LocateInstance<global::PriteTec.Core.ViewModels.SendFeedbackViewModel>();
+			_vm = App.LocateInstance<SendFeedbackViewModel>();
 			BindingContext = _vm;
 		}
 	}
 }
-#pragma warning restore 1591

@@ -63,7 +63,7 @@ namespace PriteTec.Pages
             timeEntryLayout.Children.Add(DaysOfMonthView);
 
             HoursOfDayView = new BindableScrollView();
-            HoursOfDayView.ItemTemplate = (DataTemplate)Resources["LoadDataTemplate"];
+            HoursOfDayView.ItemTemplate = (DataTemplate)Resources["HourOfDayTemplate"];
             HoursOfDayView.SetBinding(BindableScrollView.ItemsSourceProperty, nameof(TimeEntryViewModel.HoursOfDay));
             HoursOfDayView.SetBinding(VisualElement.HeightRequestProperty, nameof(TimeEntryViewModel.HoursHeightRequest));
             timeEntryLayout.Children.Add(HoursOfDayView);

@@ -31,11 +31,11 @@ namespace PriteTec.Pages
 
             var colors = new Dictionary<string, System.Drawing.Color>
             {
-                { "Red", (System.Drawing.Color)ResourcesManager.GetColorValue("Red") },
-                { "Green", (System.Drawing.Color)ResourcesManager.GetColorValue("Green") },
-                { "Orange", (System.Drawing.Color)ResourcesManager.GetColorValue("Orange") },
-                { "Blue", (System.Drawing.Color)ResourcesManager.GetColorValue("DarkBlue") },
-                { "LightGray", (System.Drawing.Color)ResourcesManager.GetColorValue("Gray200") }
+                { "Red", ResourcesManager.GetColorValue("Red") },
+                { "Green", ResourcesManager.GetColorValue("Green") },
+                { "Orange", ResourcesManager.GetColorValue("Orange") },
+                { "Blue", ResourcesManager.GetColorValue("DarkBlue") },
+                { "LightGray", ResourcesManager.GetColorValue("Gray200") }
             };
 
             await _vm.Init(colors);

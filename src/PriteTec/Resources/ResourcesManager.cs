@@ -6,12 +6,12 @@ namespace PriteTec.Resources
     {
         public static Color GetColorValue(string key)
         {
-            var hasColor = Application.Current.Resources.TryGetValue(key, out var color);
+            Application.Current.Resources.TryGetValue(key, out var color);
             return (Color) color;
         }
         public static double GetFontSizeValue(string key)
         {
-            var hasSize = Application.Current.Resources.TryGetValue(key, out var fontSize);
+            Application.Current.Resources.TryGetValue(key, out var fontSize);
             return (double)fontSize;
         }
     }

@@ -153,7 +153,6 @@ namespace PriteTec.Services
 
         private void NavigateToErrorPage(string pageMessage)
         {
-            var mainPage = _app;
             ErrorPage errorPage;
 
             switch (pageMessage)
@@ -190,7 +189,7 @@ namespace PriteTec.Services
                     break;
             }
 
-            mainPage.MainPage = errorPage;
+            _app.MainPage = errorPage;
         }
 
 

@@ -20,6 +20,7 @@ namespace Android.OS
     public static class Environment
     {
         public const string MediaMounted = "mounted";
+        public const string MediaMountedReadOnly = "mounted_ro";
         public static string ExternalStorageState => MediaMounted;
     }
 }

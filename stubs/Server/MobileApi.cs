@@ -1,4 +1,4 @@
-// Stand-in for the maker's mobile API: the routes that 009's ApiClient calls for the app (011 MobileApiClient),
+// Stand-in for the maker's mobile API: the routes that PriteTec.Api.Mobile.Client's ApiClient calls for the app (PriteTec.Core's MobileApiClient),
 // answered from an in-memory store loaded from data.json. Every route needs a bearer access token of the sign-in part.
 using System.Text;
 using Newtonsoft.Json;

@@ -1,6 +1,6 @@
 // Stand-in for the maker's backend as the consumer of the seafarers' realtime channels: the Ably stand-in hands it
 // each message published on a channel (POST /channels/{name}/messages, with the realtime token given for the channel),
-// and it applies what the app sends (012's payloads) to the store as the backend does; the rest is kept as received.
+// and it applies what the app sends (PriteTec.Sync.Model's payloads) to the store as the backend does; the rest is kept as received.
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PriteTec.Api.Mobile.Client.Contracts;

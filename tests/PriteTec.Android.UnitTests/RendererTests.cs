@@ -1,5 +1,5 @@
 using PriteTec.Controls;
-using PriteTec.Droid.Renderrers;
+using PriteTec.Droid.Renderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;

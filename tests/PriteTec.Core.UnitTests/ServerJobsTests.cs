@@ -17,7 +17,7 @@ using Xunit;
 
 namespace PriteTec.Core.UnitTests
 {
-    /// <summary>The jobs that talk to the backend and sign-in, through 011's services, against stubs/Server hosted on a free loopback port.</summary>
+    /// <summary>The jobs that talk to the backend and sign-in, through PriteTec.Core's services, against stubs/Server hosted on a free loopback port.</summary>
     public class ServerJobsTests : IAsyncLifetime
     {
         private readonly DateTime _today = DateTime.Today;

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace PriteTec.Engines.UnitTests;
 
-// The mobile API called as 011's MobileApiClient calls it, against a small HTTP listener on 127.0.0.1.
+// The mobile API called as PriteTec.Core's MobileApiClient calls it, against a small HTTP listener on 127.0.0.1.
 public sealed class ContractsTests : IDisposable
 {
     readonly HttpListener _listener = new();

@@ -9,14 +9,14 @@ using Zenlelin.Compliance.Engine;
 
 namespace PriteTec.Engines.UnitTests;
 
-// Regimes built as 011's ComplianceExtension.ToEngineRegime builds them; 4 intervals per hour as the app's ComplianceClient.
+// Regimes built as PriteTec.Core's ComplianceExtension.ToEngineRegime builds them; 4 intervals per hour as the app's ComplianceClient.
 internal static class Engines
 {
     public const int IntervalsPerHour = 4;
     public static readonly DateTimeOffset Day = new(2024, 3, 6, 0, 0, 0, TimeSpan.Zero);
 
     public const string Mlc = "{\"minTotalRestInSevenDays\":77.00,\"maxTotalWorkInSevenDays\":72.00,\"maxTotalWorkInTwentyFourHours\":14.00,\"minTotalRestInTwentyFourHours\":10.00,\"minContRestInTwentyFourHours\":6.00,\"checkOpa90\":false,\"opa90MaxWorkInTwentyFourHours\":15.00,\"opa90MaxWorkInSeventyTwoHours\":36.00}";
-    // As 011's DbObjectsMocker regime "IMO STCW 2010".
+    // As PriteTec.Core's DbObjectsMocker regime "IMO STCW 2010".
     public const string Stcw = "{\"minTotalRestInSevenDays\":77.00,\"minTotalRestInTwentyFourHours\":10.00,\"minContRestInTwentyFourHours\":6.00,\"checkOpa90\":false,\"opa90MaxWorkInTwentyFourHours\":15.00,\"opa90MaxWorkInSeventyTwoHours\":36.00,\"checkZenlelinException\":true,\"zenlelinExceptionMinRest\":10.00}";
     public const string Uslw8104 = "{\"maxTotalWorkInTwentyFourHours\":12.00,\"checkOpa90\":false,\"opa90MaxWorkInTwentyFourHours\":15.00,\"opa90MaxWorkInSeventyTwoHours\":36.00}";
 

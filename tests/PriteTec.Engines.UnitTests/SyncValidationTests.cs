@@ -11,7 +11,7 @@ using Xunit;
 
 namespace PriteTec.Engines.UnitTests;
 
-// Payloads built as 011's SyncService builds them before it publishes them.
+// Payloads built as PriteTec.Core's SyncService builds them before it publishes them.
 public class SyncValidationTests
 {
     static readonly DateTime Day = new(2024, 3, 6, 0, 0, 0, DateTimeKind.Utc);

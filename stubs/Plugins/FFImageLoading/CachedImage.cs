@@ -1,5 +1,5 @@
-// Stand-in for FFImageLoading.Forms (not served here): the CachedImage view 007's XAML uses and the renderer's Init that
-// 008's MainActivity calls. Nothing is downloaded, cached or drawn.
+// Stand-in for FFImageLoading.Forms (not served here): the CachedImage view PriteTec's XAML uses and the renderer's Init that
+// PriteTec.Android's MainActivity calls. Nothing is downloaded, cached or drawn.
 using Xamarin.Forms;
 
 namespace FFImageLoading.Forms

@@ -40,23 +40,17 @@ namespace PriteTec.Droid.Services
 
         public override string ReadConfigFromAssets()
         {
-            string text = null;
-
-            AssetManager assets = _activity.Assets;
-
             try
             {
-                using (var reader = new System.IO.StreamReader(assets.Open("config.json")))
+                using (var reader = new System.IO.StreamReader(_activity.Assets.Open("config.json")))
                 {
-                    text = reader.ReadToEnd();
+                    return reader.ReadToEnd();
                 }
             }
             catch (Java.IO.FileNotFoundException)
             {
                 return null;
             }
-
-            return text;
         }
     }
 }

@@ -4,6 +4,7 @@ using Android.OS;
 using AndroidX.Core.Content;
 using System;
 using Java.IO;
+using PriteTec.Core.Models.DisplayModels;
 using PriteTec.Core.Services;
 using Android.Widget;
 
@@ -22,21 +23,21 @@ namespace PriteTec.Droid.Services
 
         private bool CanAccessExternalStorage()
         {
-            if ((int)Build.VERSION.SdkInt < 23)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.M)
                 return true;
 
-            var isReadOnly = "mounted_ro".Equals(Android.OS.Environment.ExternalStorageState);
-            var mMountedStorage = "mounted".Equals(Android.OS.Environment.ExternalStorageState);
-            var canWrites = activity.CheckSelfPermission("android.permission.WRITE_EXTERNAL_STORAGE") == Android.Content.PM.Permission.Granted;
-            var canReads = activity.CheckSelfPermission("android.permission.READ_EXTERNAL_STORAGE") == Android.Content.PM.Permission.Granted;
+            var isReadOnly = Android.OS.Environment.MediaMountedReadOnly.Equals(Android.OS.Environment.ExternalStorageState);
+            var isMounted = Android.OS.Environment.MediaMounted.Equals(Android.OS.Environment.ExternalStorageState);
+            var canWrites = activity.CheckSelfPermission(Android.Manifest.Permission.WriteExternalStorage) == Android.Content.PM.Permission.Granted;
+            var canReads = activity.CheckSelfPermission(Android.Manifest.Permission.ReadExternalStorage) == Android.Content.PM.Permission.Granted;
 
-            return canWrites && canReads && mMountedStorage && !isReadOnly;
+            return canWrites && canReads && isMounted && !isReadOnly;
         }
 
         override public void OpenFileInDefaultApp(string internalPath)
         {
-            Xamarin.Forms.MessagingCenter.Unsubscribe<object, string>(activity, "Launch PDF Viewser");
-            Xamarin.Forms.MessagingCenter.Subscribe<object, string>(activity, "Launch PDF Viewser", (message, type) =>
+            Xamarin.Forms.MessagingCenter.Unsubscribe<object, string>(activity, Navigation.LaunchPDFViewer);
+            Xamarin.Forms.MessagingCenter.Subscribe<object, string>(activity, Navigation.LaunchPDFViewer, (sender, args) =>
             {
 
                 var file = new Java.IO.File(internalPath);
@@ -59,7 +60,7 @@ namespace PriteTec.Droid.Services
 
             if (CanAccessExternalStorage())
             {
-                Xamarin.Forms.MessagingCenter.Send<object, string>(activity, "Launch PDF Viewser", (string)null);
+                Xamarin.Forms.MessagingCenter.Send<object, string>(activity, Navigation.LaunchPDFViewer, null);
             }
             else
             {

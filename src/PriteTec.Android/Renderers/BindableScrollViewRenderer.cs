@@ -2,9 +2,9 @@ using PriteTec.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(BindableScrollView), typeof(PriteTec.Droid.Renderrers.BindableScrollViewRenderer))]
+[assembly: ExportRenderer(typeof(BindableScrollView), typeof(PriteTec.Droid.Renderers.BindableScrollViewRenderer))]
 
-namespace PriteTec.Droid.Renderrers
+namespace PriteTec.Droid.Renderers
 {
     public class BindableScrollViewRenderer : ScrollViewRenderer
     {

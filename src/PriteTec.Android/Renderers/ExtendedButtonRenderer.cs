@@ -5,9 +5,9 @@ using PriteTec.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(ExtendedButton), typeof(PriteTec.Droid.Renderrers.ExtendedButtonRenderer))]
+[assembly: ExportRenderer(typeof(ExtendedButton), typeof(PriteTec.Droid.Renderers.ExtendedButtonRenderer))]
 
-namespace PriteTec.Droid.Renderrers
+namespace PriteTec.Droid.Renderers
 {
     public class ExtendedButtonRenderer : ButtonRenderer
     {

@@ -2,9 +2,9 @@ using Android.Content;
 using PriteTec.Controls;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: Xamarin.Forms.ExportRenderer(typeof(ExtendedLabel), typeof(PriteTec.Droid.Renderrers.ExtendedLabelRenderer))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ExtendedLabel), typeof(PriteTec.Droid.Renderers.ExtendedLabelRenderer))]
 
-namespace PriteTec.Droid.Renderrers
+namespace PriteTec.Droid.Renderers
 {
     public class ExtendedLabelRenderer : LabelRenderer
     {

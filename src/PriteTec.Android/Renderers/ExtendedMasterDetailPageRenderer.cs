@@ -2,9 +2,9 @@ using Android.Content;
 using AndroidX.AppCompat.Widget;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
-[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.MasterDetailPage), typeof(PriteTec.Droid.Renderrers.ExtendedMasterDetailPageRenderer))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.MasterDetailPage), typeof(PriteTec.Droid.Renderers.ExtendedMasterDetailPageRenderer))]
 
-namespace PriteTec.Droid.Renderrers
+namespace PriteTec.Droid.Renderers
 {
     public class ExtendedMasterDetailPageRenderer : MasterDetailPageRenderer
     {

@@ -4,9 +4,9 @@ using Android.Widget;
 using Google.Android.Material.Tabs;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
-[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.TabbedPage), typeof(PriteTec.Droid.Renderrers.ExtendedTabbedPageRenderer))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.TabbedPage), typeof(PriteTec.Droid.Renderers.ExtendedTabbedPageRenderer))]
 
-namespace PriteTec.Droid.Renderrers
+namespace PriteTec.Droid.Renderers
 {
     public class ExtendedTabbedPageRenderer : TabbedPageRenderer
     {
@@ -24,11 +24,11 @@ namespace PriteTec.Droid.Renderrers
 
                 var tabStrip = (ViewGroup)tabLayout.GetChildAt(0);
 
-                ShowFirstTab(tabStrip);
+                CondenseTabTitles(tabStrip);
             }
 
         }
-        private void ShowFirstTab(ViewGroup tabStrip)
+        private void CondenseTabTitles(ViewGroup tabStrip)
         {
             for (int i = 0; i < tabStrip.ChildCount; i++)
             {
@@ -40,7 +40,7 @@ namespace PriteTec.Droid.Renderrers
                     if (tabViewChild is TextView)
                     {
                         var textView = tabViewChild as TextView;
-                        textView.TextScaleX = (float)0.9;
+                        textView.TextScaleX = 0.9f;
 
                     }
                 }

@@ -13,6 +13,8 @@ using Path = System.IO.Path;
 
 using PriteTec.Core;
 using PriteTec.Core.Automation;
+using PriteTec.Core.Helpers;
+using PriteTec.Core.Models.DisplayModels;
 using PriteTec.Core.Services;
 using PriteTec.Droid.Services;
 using PriteTec.Pages;
@@ -59,12 +61,12 @@ namespace PriteTec.Droid
             {
                 if ((grantResults.Length > 0) && (grantResults[0] == Permission.Granted))
                 {
-                    MessagingCenter.Send<object, string>(this, "Launch PDF Viewser", null);
+                    MessagingCenter.Send<object, string>(this, Navigation.LaunchPDFViewer, null);
                     return;
                 }
 
                 var messagingService = App.LocateInstance<IMessagingService>();
-                messagingService.DisplayAlert("Permission Warning", "File actions cannot be performed unless your device permissions have been granted.", "Close");
+                messagingService.DisplayAlert(Labels.Warning.LaunchPDFViewerDenied.Title, Labels.Warning.LaunchPDFViewerDenied.Message, Labels.Warning.LaunchPDFViewerDenied.Close);
             }
         }
 

@@ -32,7 +32,7 @@ namespace PriteTec.Droid
             _customTabManager = new CustomTabsActivityManager(_context);
 
              var builder = new CustomTabsIntent.Builder(_customTabManager.Session)
-                .SetToolbarColor((int)Color.Argb(255,255,255,255))                
+                .SetToolbarColor(Color.Argb(255,255,255,255))                
                 .SetShowTitle(false)
                 .EnableUrlBarHiding();                
                 

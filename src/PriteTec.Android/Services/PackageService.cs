@@ -1,4 +1,3 @@
-using Android.Content.Res;
 using PriteTec.Core.Services;
 
 namespace PriteTec.Droid.Services

@@ -41,6 +41,9 @@ namespace PriteTec.AppUnitTests
             WaitFor(() => !(App.MainPage is Pages.LoginPage));
             StartPage = App.MainPage;
 
+            // Noon, whatever the hour of the run: today's scheduled work (08:00-17:00) is under way.
+            App.LocateInstance<IDateTimeProviderService>().Now = DateTime.Today.AddHours(12);
+
             // The days a sign-in's sync would have stored: the last forty, on the seafarer's schedule.
             var today = App.LocateInstance<IDateTimeProviderService>().DateNow;
             App.LocateInstance<ITimelineService>().SetTimelines(Enumerable.Range(0, 40).Select(day => Timeline.Create(today.AddDays(-day), validationStatus: ValidationStatus.NotSignedOff)).ToList());

@@ -80,6 +80,23 @@ public class SyncValidationTests
         Assert.False(new DatesValidator().Validate(delete).IsValid);
     }
 
+    class Tag { public string Text { get; set; } }
+
+    class TagsValidator : AbstractValidator<List<Tag>>
+    {
+        public TagsValidator() => RuleFor(tags => tags.AsEnumerable()).IsUnique(nameof(Tag.Text));
+    }
+
+    [Fact]
+    public void IsUnique_TakesAnEmptyValueAsAValue()
+    {
+        var tags = new List<Tag> { new(), new() { Text = "Bunkering" } };
+        Assert.True(new TagsValidator().Validate(tags).IsValid);
+
+        tags.Add(new Tag());
+        Assert.False(new TagsValidator().Validate(tags).IsValid);
+    }
+
     [Fact]
     public async Task Delete_payloads_require_a_device()
     {

@@ -31,7 +31,7 @@ namespace PriteTec.Common.PropertyValidators
             var enumerable = (IEnumerable<T>)context.PropertyValue;
             var hashSet = new HashSet<string>();
 
-            if (enumerable.All(x => hashSet.Add(property.GetValue(x).ToString()))) 
+            if (enumerable.All(x => hashSet.Add(property.GetValue(x)?.ToString()))) 
             {
                 return true; 
             }

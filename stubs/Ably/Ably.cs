@@ -88,6 +88,9 @@ namespace IO.Ably
 
         internal Task Connected { get; }
 
+        // Closed for good: its channels deliver nothing more.
+        public void Close() => Connection.SetState(ConnectionState.Closed);
+
         // The publishes in order, each after the one before (and after the connection is settled).
         internal Task Sending { get; set; }
 
@@ -157,6 +160,7 @@ namespace IO.Ably.Realtime
 
         internal void SetState(ConnectionState state)
         {
+            if (State == ConnectionState.Closed) return;
             State = state;
             var change = new ConnectionStateChange(state);
             Action<ConnectionStateChange>[] handlers;

@@ -104,7 +104,7 @@ namespace PriteTec.Server
             }).ToList();
             return new TimeEntryNonConformities
             {
-                TestDate = info.TestDate,
+                TestDate = info.TestDate, LastUpdated = info.Modified,
                 MaxTotalWork24NCs = Of(NonConformityType.MaxTotalWork24), MaxTotalWork7NCs = Of(NonConformityType.MaxTotalWork7),
                 MinContinuousRest24NCs = Of(NonConformityType.MinContinuousRest24), MinTotalRest24NCs = Of(NonConformityType.MinTotalRest24),
                 MinTotalRest7NCs = Of(NonConformityType.MinTotalRest7), Opa9024NCs = Of(NonConformityType.OPA9024), Opa9072NCs = Of(NonConformityType.OPA9072),

@@ -166,6 +166,8 @@ namespace PriteTec.Core.UnitTests
             Assert.Contains("Maria Santos", text);
             Assert.Contains($"{timesheet.StartDate:yyyy-MM-dd} to {timesheet.EndDate:yyyy-MM-dd}", text);
             Assert.Equal(pdf, System.IO.File.ReadAllBytes(path));
+            Assert.Equal(path, await _app.Reports.SaveReport(new byte[] { 1 }, "test-" + timesheet.Filename, false));
+            Assert.Equal(pdf, System.IO.File.ReadAllBytes(path)); // not to be overwritten
             System.IO.File.Delete(path);
 
             var signedOff = await _app.Reports.DownloadTimesheetSignOffReport(new Timesheet(_month.AddMonths(-2), _month.AddMonths(-1).AddDays(-1), ValidationStatus.SignedOff));

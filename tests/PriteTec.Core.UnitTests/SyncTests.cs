@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using PriteTec.Api.Mobile.Client.Contracts;
@@ -18,7 +19,7 @@ namespace PriteTec.Core.UnitTests
         {
             var ncs = new TimeEntryNonConformities
             {
-                TestDate = Today,
+                TestDate = Today, LastUpdated = Today.AddHours(18),
                 MinTotalRest7NCs = new List<NonConformity> { new NonConformity
                 {
                     NonConformityType = NonConformityType.MinTotalRest7, OccurredOn = Today, StartDateTime = Today.AddHours(20), EndDateTime = Today.AddHours(24), Fatal = true
@@ -40,8 +41,28 @@ namespace PriteTec.Core.UnitTests
 
             var crewTimeEntry = await app.Sync.GetTimeEntry();
 
-            var nc = Assert.Single(crewTimeEntry.Timelines.Single(t => t.Date == Today).NCs);
+            var timeline = crewTimeEntry.Timelines.Single(t => t.Date == Today);
+            var nc = Assert.Single(timeline.NCs);
             Assert.Equal(Models.Enums.NCType.MinTotalRest7, nc.NonConformityType);
+            Assert.Equal(Today.AddHours(18).ToUniversalTime(), timeline.NCsLastUpdated.UtcDateTime);
+        }
+
+        [Fact]
+        public async Task A_report_render_waits_for_each_progress_answer()
+        {
+            using var api = new LocalHttp(path =>
+            {
+                if (!path.EndsWith("/progress")) return (200, "{\"documentId\":\"doc-1\",\"viewId\":\"view-1\"}");
+                Thread.Sleep(1500); // the progress takes time to answer
+                return (200, "true");
+            });
+            using var app = new CoreApp(apiUrl: api.Url);
+            app.Clock.Now = Today.AddHours(12);
+            Seed.SignedIn(app, Today);
+            await Seed.Tokens(app, "auth-1");
+
+            Assert.Equal("doc-1", await app.Reports.RenderReport(new Models.DataModels.Timesheet(Today.AddDays(-7), Today, Models.Enums.ValidationStatus.NotSignedOff)));
+            Assert.Single(api.Requests, r => r.path.EndsWith("/progress"));
         }
 
         [Fact]

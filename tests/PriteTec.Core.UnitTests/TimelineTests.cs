@@ -33,6 +33,24 @@ namespace PriteTec.Core.UnitTests
         }
 
         [Fact]
+        public async Task A_soft_save_of_another_day_is_kept_when_a_full_save_comes_before_its_timer()
+        {
+            using var app = new CoreApp();
+            app.Clock.Now = Today.AddHours(12);
+            Seed.SignedIn(app, Today);
+            var (first, second) = (Today.AddDays(-2), Today.AddDays(-1));
+            Timeline Commented(DateTime day, string comment) { var timeline = app.Timelines.GetTimeline(day); timeline.Comment = comment; return timeline; }
+
+            await app.Timelines.SaveTimelineHours(new List<Timeline> { Timeline.Create(first, new List<TimelineSegment> { Seed.Work(first, 8, 12) }) }, true);
+            await app.Timelines.SaveTimelineHours(new List<Timeline> { Timeline.Create(second, new List<TimelineSegment> { Seed.Work(second, 8, 12) }) }, false);
+            await app.Timelines.SaveTimelineComment(Commented(first, "Pilot on board."), true);
+            await app.Timelines.SaveTimelineComment(Commented(second, "Bunkering."), false);
+
+            Assert.Single(app.Timelines.GetTimeline(first).WorkSegments);
+            Assert.Equal("Pilot on board.", app.Timelines.GetTimeline(first).Comment);
+        }
+
+        [Fact]
         public void Updated_and_deleted_timelines_are_read_as_stored()
         {
             using var app = new CoreApp();

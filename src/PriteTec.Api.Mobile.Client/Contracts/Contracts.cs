@@ -72,6 +72,7 @@ namespace PriteTec.Api.Mobile.Client.Contracts
     public partial class TimeEntryNonConformities
     {
         [JsonProperty("testDate")] public System.DateTime? TestDate { get; set; }
+        [JsonProperty("lastUpdated")] public System.DateTime? LastUpdated { get; set; }
         [JsonProperty("minTotalRest7NCs")] public ICollection<NonConformity> MinTotalRest7NCs { get; set; }
         [JsonProperty("maxTotalWork7NCs")] public ICollection<NonConformity> MaxTotalWork7NCs { get; set; }
         [JsonProperty("maxTotalWork24NCs")] public ICollection<NonConformity> MaxTotalWork24NCs { get; set; }

@@ -43,10 +43,12 @@ namespace PriteTec.Core.Clients
 
         public void Start(string accessToken, Uri ablyAuthUri, string authenticationId, DateTimeOffset start)
         {
-            if (!_isStarting)
+            if (_isStarting)
             {
-                _isStarting = true;
+                return;
             }
+
+            _isStarting = true;
 
             _start = start;
             try
@@ -58,6 +60,7 @@ namespace PriteTec.Core.Clients
                     AuthUrl = ablyAuthUri,
                     EchoMessages = false
                 };
+                _ablyRealtime?.Close();
                 _ablyRealtime = new AblyRealtime(options);
                 var channelName = "Persist:" + authenticationId;
                 _realtimeChannel = _ablyRealtime.Channels.Get(channelName);

@@ -18,7 +18,16 @@ namespace PriteTec.Core.Repositories
 
         public List<T> GetAll()
         {
-            return _items;
+            _semaphore.Wait();
+
+            try
+            {
+                return _items.ToList();
+            }
+            finally
+            {
+                _semaphore.Release();
+            }
         }
 
         public T Get(string key)
@@ -28,7 +37,16 @@ namespace PriteTec.Core.Repositories
                 return default(T);
             }
 
-            return _items.FirstOrDefault(x => x.Key == key);
+            _semaphore.Wait();
+
+            try
+            {
+                return _items.FirstOrDefault(x => x.Key == key);
+            }
+            finally
+            {
+                _semaphore.Release();
+            }
         }
 
         public void InsertOrUpdate(T item)
@@ -80,7 +98,16 @@ namespace PriteTec.Core.Repositories
 
         public int Count()
         {
-            return _items.Count();
+            _semaphore.Wait();
+
+            try
+            {
+                return _items.Count();
+            }
+            finally
+            {
+                _semaphore.Release();
+            }
         }
     }
 }

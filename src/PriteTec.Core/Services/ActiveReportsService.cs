@@ -48,7 +48,7 @@ namespace PriteTec.Core.Services
                 {
                     isRenderComplete = await _mobileApiClient.GetReportRenderProgress(renderResponse.ViewId,
                         _priteTecApiUri, token);
-                });
+                }).Unwrap();
                 if (timeoutCount >= ReportConstants.MaxTimeoutLength)
                 {
                     throw new TimeoutException();
@@ -101,7 +101,7 @@ namespace PriteTec.Core.Services
         public async Task<string> SaveReport(byte[] fileData, string fileName, bool canOverwrite)
         {
             var reportPath = Path.Combine(_packageService.TimesheetsPath, fileName);
-            if (fileData != null)
+            if (fileData != null && (canOverwrite || !_fileService.FileExists(reportPath)))
             {
                 if (_fileService.FileExists(reportPath))
                 {

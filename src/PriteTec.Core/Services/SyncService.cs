@@ -804,7 +804,7 @@ namespace PriteTec.Core.Services
                 : DateTime.UtcNow;
 
             DateTime ncsLastModified = hourRecord?.NonConformities.Where(x => x.TestDate.Value == day)
-                            .Select(x => x.TestDate)
+                            .Select(x => x.LastUpdated)
                             .Max() ?? DateTime.MinValue;
 
             DateTime dailyCommentLastModified = dailyComment is null || dailyComment.LastUpdated == null || dailyComment.LastUpdated == DateTime.MinValue

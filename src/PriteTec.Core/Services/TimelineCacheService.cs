@@ -22,6 +22,7 @@ namespace PriteTec.Core.Services
         private readonly IDateTimeProviderService _dateTimeProviderService;
         private List<Timeline> _allTimelines = new List<Timeline>();
         protected List<Timeline> _timelinesWaitingToSave = new List<Timeline>();
+        private Timeline? _commentWaitingToSave;
 
         #endregion
 
@@ -115,6 +116,10 @@ namespace PriteTec.Core.Services
             }
             else
             {
+                // Process the previous soft save timeline of other dates
+                if (!AreSameTimelineDates(asTimelines))
+                    await SaveTimelineHours(_timelinesWaitingToSave, false);
+
                 _timelinesWaitingToSave = new List<Timeline>();
                 var dataToSync = await _timelineService.SaveTimelineHours(asTimelines, isSoftSave);
 
@@ -134,6 +139,12 @@ namespace PriteTec.Core.Services
         public async Task<DataToSync> SaveTimelineComment(Timeline timeline, bool isSoftSave)
         {
             _softSaveCommentTimer?.Dispose();
+
+            // Process the previous soft save comment of another date
+            if (_commentWaitingToSave is { } waiting && waiting.Date != timeline.Date)
+                await SaveTimelineComment(waiting, false);
+
+            _commentWaitingToSave = isSoftSave ? timeline : null;
 
             // Do a soft save if required
             if (isSoftSave)

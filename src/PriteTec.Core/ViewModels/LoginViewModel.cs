@@ -321,11 +321,11 @@ namespace PriteTec.Core.ViewModels
                     await UpdateLoadingControlLabel(80, 50);
 
                     await _syncService.SendAppInfo(appInfo.AppVersion);
-                    _settingsService.AppInfo = appInfo;
 
                     await UpdateLoadingControlLabel(85, 50);
 
                     await _syncService.SendDeviceInfo(_packageService.DeviceModelName, _packageService.DeviceModelNo, _packageService.NetworkProvider, _packageService.DeviceOSVersion);
+                    _settingsService.AppInfo = appInfo;
                 }
             }
             catch (Exception e)

@@ -65,7 +65,10 @@ namespace PriteTec.Controls
         public void Render()
         {
             if (ItemsSource == null || ItemTemplate == null)
+            {
+                Content = null;
                 return;
+            }
 
             var layout = new StackLayout
             {

@@ -65,7 +65,7 @@ namespace PriteTec.Controls
             Grid.SetRowSpan(iconLabel, 2);
             iconLabel.SetBinding(Label.TextProperty, "Icon");
             iconLabel.SetBinding(VisualElement.IsVisibleProperty, "IsIconVisible");
-            iconLabel.SetBinding(Label.TextColorProperty, new Binding("TextColor", converter: colorConverter));
+            iconLabel.SetBinding(Label.TextColorProperty, new Binding("IconColor", converter: colorConverter));
             grid.Children.Add(iconLabel);
 
             var titleLabel = new Label

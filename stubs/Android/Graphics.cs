@@ -16,13 +16,15 @@ namespace Android.Graphics
         public static implicit operator int(Color color) => color._argb;
     }
 
-    public sealed class Bitmap
+    public sealed class Bitmap : IDisposable
     {
         readonly SKBitmap _pixels;
         internal Bitmap(SKBitmap pixels) { _pixels = pixels; }
 
         public int Width => _pixels.Width;
         public int Height => _pixels.Height;
+
+        public void Dispose() => _pixels.Dispose();
 
         public static Bitmap CreateBitmap(int width, int height, Config config)
         {

@@ -16,7 +16,7 @@ namespace PriteTec.Droid.Services
 
         public byte[] CompressImage(byte[] data)
         {
-            var bitmap = BitmapFactory.DecodeByteArray(data, 0, data.Length);
+            using var bitmap = BitmapFactory.DecodeByteArray(data, 0, data.Length);
             using (var ms = new MemoryStream())
             {
                 bitmap.Compress(Bitmap.CompressFormat.Jpeg, 30, ms);

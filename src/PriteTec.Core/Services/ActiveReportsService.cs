@@ -101,10 +101,15 @@ namespace PriteTec.Core.Services
         public async Task<string> SaveReport(byte[] fileData, string fileName, bool canOverwrite)
         {
             var reportPath = Path.Combine(_packageService.TimesheetsPath, fileName);
-            if (fileData != null && (canOverwrite || !_fileService.FileExists(reportPath)))
+            if (fileData != null)
             {
                 if (_fileService.FileExists(reportPath))
                 {
+                    if (!canOverwrite)
+                    {
+                        return reportPath;
+                    }
+
                     _fileService.RemoveReport(_packageService.TimesheetsPath, reportPath);
                 }
 
